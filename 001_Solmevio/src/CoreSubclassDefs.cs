@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEditor;
+using Solmevio.CoroutineTrees;
+using Solmevio.Localization;
+using Solmevio.Miscellaneous;
+using Solmevio.Patterns;
+using Solmevio.Trigger;
+using Solmevio.UI;
+using Solmevio.Utils;
+using Solmevio.Web;

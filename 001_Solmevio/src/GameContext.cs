@@ -1,0 +1,11 @@
+using IoC;
+using UnityEngine;
+
+public class GameContext : UnityContext<Main>
+{
+	public GameContext ()
+	{
+	}
+
+
+}

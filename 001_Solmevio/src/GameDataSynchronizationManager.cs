@@ -1,0 +1,561 @@
+using Solmevio;
+using Solmevio.Persistency;
+using Solmevio.JSON;
+using Solmevio.Web;
+using Solmevio.Social.Facebook;
+using Solmevio.Patterns;
+using Solmevio.Providers.Providers;
+using Solmevio.Utils;
+using Solmevio.Utils.UnityPrefs;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+
+/// <summary>
+/// Keeps local saves, friends and queued actions in step with the server. Only one request callback
+/// is held at a time, so the public entry points refuse or overwrite while one is pending.
+/// </summary>
+public class GameDataSynchronizationManager {
+    public struct GameDataSynchronizationResponse {
+        public bool    m_bSuccess;
+        public string  m_sMessage;
+
+        public GameDataSynchronizationResponse( bool bSuccess = false, string sMessage = "" )
+        {
+            m_bSuccess = bSuccess;
+            m_sMessage = sMessage;
+        }
+    }
+
+    public delegate void GameDataSynchronizationCallback( GameDataSynchronizationResponse pResponse );
+
+    private PlayerData m_pPlayerData;
+    private IRenrenorDataManager m_pDataManager;
+    /// <summary>
+    /// Holds the caller's callback for the request in flight. A non-null value means busy, and
+    /// CallCallback clears it after one call.
+    /// </summary>
+    private GameDataSynchronizationCallback m_bCallback;
+    private ModelFactoryUtility m_pModelFactoryUtility;
+
+    public GameDataSynchronizationManager(PlayerData pPlayerData, IRenrenorDataManager pDataManager, ModelFactoryUtility pModelFactoryUtility){
+        m_pPlayerData = pPlayerData;
+        m_pDataManager = pDataManager;
+        m_pModelFactoryUtility = pModelFactoryUtility;
+        // Subscribes on a static event and never unsubscribes, so every instance created keeps
+        // reacting to new player data.
+        TriggerManager.OnNewPlayerDataReceived += OnNewPlayerDataReceived;
+    }
+
+    void OnNewPlayerDataReceived( TriggerManager.EVENT eEvent, params  object[] parameters )
+    {
+        // New player data from elsewhere makes every locally saved record stale, so all of it is
+        // wiped.
+        SingletonClass<GameDataStorageManager>.GetInstance().DeleteAllPlayerSavedData();
+    }
+
+    public bool IsBusy()
+    {
+        return m_bCallback != null;
+    }
+
+    public bool HasConnection(GameDataSynchronizationManager.GameDataSynchronizationCallback pCallback = null)
+    {
+ 
+        // Offline is reported through the stored callback, not pCallback. pCallback only decides
+        // whether to report, so a caller that has not yet stored its callback gets nothing.
+        if (!GameWebService.GetInstance().IsReady())
+        {
+            if (pCallback != null)
+            {
+                GameDataSynchronizationManager.GameDataSynchronizationResponse pResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
+                pResponse.m_bSuccess 	= false;
+                pResponse.m_sMessage 	= WS_MESSAGES.Offline.ToString();
+                CallCallback(pResponse);
+            }  
+            return false;
+        }
+        return true;
+
+    }
+ 
+    /// <summary>
+    /// Invokes the pending callback at most once. A later response finds it null and is dropped
+    /// silently.
+    /// </summary>
+    private void CallCallback(GameDataSynchronizationResponse pResponse)
+    {
+        if(m_bCallback != null)
+        {
+            m_bCallback(pResponse);
+            // Cleared after the call, so a callback that starts a new request in turn has that new
+            // callback wiped.
+            m_bCallback = null;
+        }
+    }
+
+    /// <summary>
+    /// Moves local saves from the old id to the new one. Each sid is rebuilt as the new id followed
+    /// by the row key, for example id 42 and item "bomb" give "42bomb". The first bound value "1"
+    /// has no placeholder of its own, so the remaining values bind shifted by one.
+    /// </summary>
+    public void UpdateLocalReferences( long iOldPlayerId, long iNewPlayerId )
+	{
+		
+        m_pDataManager.ExecuteQuery("update inventory set player_id=?, sid=?||item where player_id=?",			new string[] { "1", iNewPlayerId.ToString(), iNewPlayerId.ToString(), iOldPlayerId.ToString() } );
+        m_pDataManager.ExecuteQuery("update worldsave set player_id=?, sid=?||world_id where player_id=?",		new string[] { "1", iNewPlayerId.ToString(), iNewPlayerId.ToString(), iOldPlayerId.ToString() } );
+        m_pDataManager.ExecuteQuery("update missionsave set player_id=?, sid=?||mission_id where player_id=?",	new string[] { "1", iNewPlayerId.ToString(), iNewPlayerId.ToString(), iOldPlayerId.ToString() } );
+        m_pDataManager.ExecuteQuery("update achievementsave set player_id=?, sid=?||achievement_id where player_id=?",	new string[] { "1", iNewPlayerId.ToString(), iNewPlayerId.ToString(), iOldPlayerId.ToString() } );
+	}
+
+	/// <summary>
+	/// Applies server account data locally. If the ids differ and the local data was never synched,
+	/// progress moves to the server id before it is overwritten. Otherwise the local saves are
+	/// discarded.
+	/// </summary>
+	public void SyncAccount( PlayerSaveData pData )
+	{
+		bool bChangeProfile = false;
+        bool bChangedProgress = false;
+
+        if (m_pPlayerData.IsLoaded()) {
+            if (pData.m_pPlayer.id != m_pPlayerData.GetId())
+            {
+                if(!m_pPlayerData.IsSynched())
+                {
+                    // The references must be moved before the old player row is deleted, or the
+                    // moved saves would point at a removed player.
+                    UpdateLocalReferences(m_pPlayerData.GetId(), pData.m_pPlayer.id);
+                    Player mPlayer = new Player();
+                    m_pPlayerData.ToModel(mPlayer);
+                    m_pDataManager.Delete(mPlayer);
+                    bChangedProgress = true;
+                }
+                else
+                {
+                    SingletonClass<GameDataStorageManager>.GetInstance().DeleteAllPlayerSavedData();
+                }
+               
+                bChangeProfile = true;
+            }
+            else if(!m_pPlayerData.IsSynched()){
+               bChangedProgress = true;
+            }
+        }
+        
+        if(bChangedProgress){
+            // Uploads every save, not only the changed ones, and it runs before the server model
+            // replaces the local player below.
+            SyncPlayerProgressWithServer(false);
+        }
+
+        // The hash is taken over the server model before saving, so the stored row matches its own
+        // hash.
+        pData.m_pPlayer.hash = SingletonClass<GameDataStorageManager>.GetInstance().GenerateHash(pData.m_pPlayer.ToDictonaryAlternative());
+		SingletonClass<GameDataStorageManager>.GetInstance().SavePlayerData(pData.m_pPlayer); 
+		m_pPlayerData.FromModel(pData.m_pPlayer);
+		SingletonClass<GameDataStorageManager>.GetInstance().SaveListOfHashedModel(pData.GetSaves(), true);
+
+		if (bChangeProfile)
+        {
+            // Reload listeners fire only after all the saves are written, so they read the final
+            // data.
+            SingletonClass<TriggerManager>.GetInstance().TriggerOnPlayerDataReloaded(true);
+		}
+	}
+
+    /// <summary>
+    /// Replaces the whole friends table with the list. Every entry must be an integer string, or
+    /// int.Parse throws partway through with the table already cleared.
+    /// </summary>
+    protected void UpdateLocalFriends(ArrayList pList)
+    {
+        m_pModelFactoryUtility.ClearFriendsTable();   
+        int iFriendsCount = 0;
+        foreach (string rBlock in pList)
+        {
+            iFriendsCount++;
+
+            Friends friends     = new Friends();
+            friends.player_id   = m_pPlayerData.GetId();
+            friends.friend_id   = int.Parse(rBlock);
+            m_pDataManager.Insert(friends);
+        }
+        m_pPlayerData.PlayerStats.SetFriends(iFriendsCount);
+    }
+
+
+    /// <summary>
+    /// Up to date: only the json is refreshed. Mandatory: the server data overwrites local data.
+    /// Otherwise the UI is told to ask the user. iExisting is not used here.
+    /// </summary>
+    protected void ProcessAccountSynchronizationResponse( int iExisting, bool bUptodate, bool bMandatory, Hashtable pPlayer, Hashtable pPlayerProgress, Hashtable pSyncData )
+	{
+		GameDataSynchronizationManager.GameDataSynchronizationResponse pResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
+		pResponse.m_bSuccess = true;
+
+		if (!bUptodate)
+		{
+			if (bMandatory)
+			{
+				Player mPlayer = new Player();
+				mPlayer.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>(pPlayer));
+                PlayerSaveData pData = new PlayerSaveData(mPlayer, pPlayerProgress);
+				SyncAccount(pData);
+				pResponse.m_sMessage = WS_MESSAGES.LocalDataUpdated.ToString();
+            } 
+            else
+			{
+				pResponse.m_sMessage = WS_MESSAGES.ShowSyncAccountDialog.ToString();
+			}
+		}
+		else
+		{
+			pResponse.m_sMessage = WS_MESSAGES.NoActionNeeded.ToString();
+			// Throws if pPlayer is null or has no "json" key.
+			m_pPlayerData.Json = pPlayer["json"].ToString();
+		}
+    
+        if(pSyncData != null){
+            JsonObjectHelper pJson = new JsonObjectHelper(pSyncData);
+            ArrayList list = pJson.ToArray("friend_list");
+            if(list != null){
+                UpdateLocalFriends(list);
+            }
+
+            if(pJson != null && pJson.IsInitialized())
+                SingletonClass<TriggerManager>.GetInstance().TriggerOnDataToSyncReceived(pJson);
+        }
+    
+
+		CallCallback(pResponse);
+	}
+
+	protected void OnAccountSynchronizationResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	{
+		GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
+
+        // A passed response with no parsable json still reports a default response, where success
+        // is false and the message is empty.
+        if (pResponse.Passed())
+        {
+			JsonObjectHelper pJson = GameWebService.GetJsonObjectResult(pResponse);
+			if (pJson != null && pJson.IsInitialized())
+			{
+                int iExisting               = pJson.GetInt("existing", -1);
+                bool bUptodate              = pJson.GetBool("uptodate");
+                bool bMandatory             = pJson.GetBool("mandatory");
+
+                Hashtable pPlayer           = pJson.GetHastable("player");
+                Hashtable pPlayerProgress   = pJson.GetHastable("progress");
+
+                Hashtable pSyncData         = pJson.GetHastable("syncdata");
+
+                PlayerDataManager.SetPlayerCustomData(pJson.GetString("segment_extra_data", null));
+
+				ProcessAccountSynchronizationResponse( iExisting, bUptodate, bMandatory, pPlayer, pPlayerProgress, pSyncData);
+			}
+		}
+		else
+		{
+            Debug.LogWarning("Sync Failed");
+            pSyncResponse.m_bSuccess 	= false;
+            pSyncResponse.m_sMessage 	= WS_MESSAGES.HandleResponseError.ToString();
+
+		}
+
+
+        // After a successful response, CallCallback has already run and cleared the callback, so
+        // this second call does nothing.
+        CallCallback(pSyncResponse);
+	}
+
+    public bool VerifyAccount(PlayerData pPlayerData, GameDataSynchronizationCallback pCallback = null)
+    {
+        // Unlike RequestPlayerProgress, this skips the connection check and leaves that to the web
+        // service.
+        if(!IsBusy()){
+            m_bCallback = pCallback;
+		    GameWebService.GetInstance().CallProcessVerifyAccountSynchronization(pPlayerData, OnAccountSynchronizationResponse);
+            return true;
+        }
+
+        return false;
+	}
+
+	protected void OnRequestPlayerProgressResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	{
+		GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
+        if (pResponse.Passed())
+		{
+			JsonObjectHelper pJson = GameWebService.GetJsonObjectResult(pResponse);
+			if (pJson != null && pJson.IsInitialized())
+			{
+				Hashtable pPlayer           = pJson.GetHastable("player");
+				Hashtable pPlayerProgress   = pJson.GetHastable("progress");
+                Hashtable pSyncData         = pJson.GetHastable("syncdata");
+				// The server-sent progress is treated as out of date and mandatory, so it always
+				// overwrites local data.
+				ProcessAccountSynchronizationResponse(1, false, true, pPlayer, pPlayerProgress, pSyncData);
+			}
+		}
+		else
+		{
+            Debug.LogWarning("Sync Failed");
+            pSyncResponse.m_bSuccess 	= false;
+            pSyncResponse.m_sMessage 	= WS_MESSAGES.HandleResponseError.ToString();
+		}
+
+        CallCallback(pSyncResponse);
+    }
+
+    public bool RequestPlayerProgress(PlayerData pPlayerData, GameDataSynchronizationCallback pCallback = null)
+    {
+        // HasConnection comes first, so an offline call reports through whatever callback is
+        // already pending.
+        if(HasConnection(pCallback) &&!IsBusy()){
+            m_bCallback = pCallback;
+		    GameWebService.GetInstance().CallRequestPlayerProgress(pPlayerData, OnRequestPlayerProgressResponse);
+            return true;
+        }
+
+        return false;
+	}
+
+	protected void OnSyncPlayerProgressWithServerResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	{
+		if (pResponse.Passed())
+		{
+			// pCustomData must be the model list sent by CallSavePlayerProgress. Only rows still
+			// flagged changed are cleared and saved.
+			List<RenrenorModelBase> pModelList = (List<RenrenorModelBase>)pRequest.pCustomData;
+			
+			foreach (RenrenorModelBase pModel in pModelList)
+			{
+				if (pModel.GetInt("changed") == 1)
+				{
+				 	pModel.SetData("changed", "0");
+					m_pDataManager.Save(pModel);
+				}
+			}
+		}
+
+
+		SingletonClass<TriggerManager>.GetInstance().TriggerOnSyncPlayerProgressWithServerResponse(); 
+	}
+
+
+    public void SyncPlayerProgressWithServer( bool bOnlyChanged)
+    {
+        if(HasConnection(null)){
+		    List<RenrenorModelBase> pModelInitialModelList = new List<RenrenorModelBase>();
+		
+
+		    List<Missionsave> pMissionsaveList = 	m_pModelFactoryUtility.GetPlayerMissionSaveList( m_pPlayerData.GetId(), bOnlyChanged);
+		    foreach ( RenrenorModelBase pModelBase in 	pMissionsaveList)
+			    pModelInitialModelList.Add( pModelBase );
+		
+
+		    List<Worldsave> 	pWorldsaveList = 	m_pModelFactoryUtility.GetPlayerWorldSaveList( m_pPlayerData.GetId(), bOnlyChanged );	
+		    foreach ( RenrenorModelBase pModelBase in  pWorldsaveList)
+			    pModelInitialModelList.Add( pModelBase );
+		
+		    
+		    // Inventory takes no bOnlyChanged flag, so it is always sent in full.
+		    List<Inventory> 	pInventoryList =  	m_pModelFactoryUtility.GetInventoryFromPlayer( m_pPlayerData.GetId() );
+		    foreach ( RenrenorModelBase pModelBase in  pInventoryList)
+			    pModelInitialModelList.Add( pModelBase );
+            
+
+		     List<Achievementsave> 	pAchievementSaveList = 		m_pModelFactoryUtility.GetAchievementFromPlayer( m_pPlayerData.GetId(), bOnlyChanged);
+		    foreach ( RenrenorModelBase pModelBase in  pAchievementSaveList)
+			    pModelInitialModelList.Add( pModelBase );
+		    
+
+		    GameWebService.GetInstance().CallSavePlayerProgress( m_pPlayerData, pModelInitialModelList, OnSyncPlayerProgressWithServerResponse );
+        }
+	}
+
+    /// <summary>
+    /// sId removes duplicates: an action whose sid already exists is not queued again.
+    /// </summary>
+    public void AddPendingAction( PEDING_ACTION_TYPE eType, string sRaw, string sId)
+	{
+        
+        Pendingaction pPendingaction = m_pModelFactoryUtility.GetPendingActionBySid(sId);
+        if(pPendingaction == null){
+		    Pendingaction pModel    = new Pendingaction();
+            pModel.player_id        = m_pPlayerData.GetId();
+            pModel.category         = eType.ToString();
+            pModel.raw              = sRaw;
+            pModel.sid              = sId;
+            m_pDataManager.Insert(pModel);
+        }
+	}
+    
+    protected void OnSyncPendingActionsResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	{
+		if (pResponse.Passed())
+		{
+            // Finds the queued action by the request signature, which SyncPendingActions writes
+            // back as the sid after sending.
+            Pendingaction pModel = m_pModelFactoryUtility.GetPendingActionBySid(pRequest.sSignature);
+		    if(pModel != null){
+                m_pDataManager.Delete(pModel);
+            }
+		}
+	}
+
+
+    public void SyncPendingActions()
+    {
+        if(HasConnection(null)){
+            List<Pendingaction> pList = m_pModelFactoryUtility.GetPendingActions(m_pPlayerData.GetId());
+            for(int i =0; i < pList.Count; i++){
+                Pendingaction pAction = pList[i];
+                RenrenorWebRequest pRequest = new RenrenorWebRequest();
+                pRequest.FromJson(pAction.raw);
+                // The request is sent again from its stored raw json. The returned request carries
+                // the signature the response will be matched on.
+                pRequest = GameWebService.GetInstance().CallWebServer(pRequest.RequestData, OnSyncPendingActionsResponse);
+
+                pAction.sid = pRequest.RequestData.sSignature;
+                // Saved after sending, so a quick response could look up the sid before it is
+                // updated.
+                m_pDataManager.Save(pAction);
+            }
+        }
+    }
+
+    public void OnFacebookLogin()
+    {
+        PlayerPrefs.SetString("FacebookConnectionStatus", "logged");
+    }
+
+    public void OnFacebookLogout()
+    {
+        PlayerPrefs.DeleteKey("FacebookConnectionStatus");
+    }
+
+    public bool MayTryReconnectFb()
+    {
+        if(PlayerPrefs.HasKey("FacebookConnectionStatus"))
+        {
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Always true, so SyncFBFriends only depends on the Facebook login.
+    /// </summary>
+    public bool MayGetFriends()
+    {
+        return true;
+    }
+
+    public void UpdateGetFriendsDate()
+    {
+        DateTime next = DateTime.UtcNow;
+        PlayerPrefsX.SetLong("FacebookLastGetFriendsKey", next.Ticks);
+    }
+
+
+    private void OnProcessFacebookFriendsResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    {
+        GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
+
+
+        if(pResponse.Passed()){
+            GameDataSynchronizationManager pMrg = SingletonClass<PlayerDataManager>.GetInstance().GetDataSyncManager();
+            pMrg.UpdateGetFriendsDate();
+
+            JsonObjectHelper pJson = GameWebService.GetJsonObjectResponse(pResponse);
+            if (pJson != null && pJson.IsInitialized())
+            {
+                PlayerDataManager.Data.PlayerStats.SetFriends(pJson.GetInt("result", -1));
+            }
+            pSyncResponse.m_bSuccess 	= true;
+        }
+        else
+        {
+            pSyncResponse.m_bSuccess 	= false;
+        }
+
+  
+        // The message is NoActionNeeded whether the call passed or failed. Only m_bSuccess tells
+        // the two apart.
+        pSyncResponse.m_sMessage 	= WS_MESSAGES.NoActionNeeded.ToString();
+
+		CallCallback(pSyncResponse);
+
+    }
+
+
+    protected void OnRequestFbFriends(FBUserData[] vUserData)
+	{
+        GameWebService.GetInstance().CallProcessFacebookFriends(vUserData, OnProcessFacebookFriendsResponse);
+    }
+
+
+    public bool SyncFBFriends(GameDataSynchronizationCallback pCallback = null)
+    {
+        if (MayGetFriends()){
+            if(RenrenorDirect.Facebook.IsLogged())
+            {
+                // Overwrites any pending callback without the IsBusy check the other entry points
+                // use.
+                m_bCallback = pCallback;
+			    RenrenorDirect.Facebook.GetFriendsModule().GetFriends(OnRequestFbFriends, true);
+                return true;
+            }
+            return false;
+        }
+        return false;
+
+
+    }
+
+    public bool VerifyAccountFacebookSync(GameDataSynchronizationCallback pCallback = null)
+    {
+        if(!IsBusy()){
+            m_bCallback = pCallback;
+		    GameWebService.GetInstance().CallProcessVerifyPlayerSyncFacebook(PlayerDataManager.Data, OnAccountSynchronizationResponse);
+            return true;
+        }
+
+        return false;
+	}
+
+    /// <summary>
+    /// Handles only responses for an existing account (existing &gt; 0). Failures and new accounts
+    /// never call the callback.
+    /// </summary>
+    private void OnVerifyAccountFacebookSync(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    {
+        if (pResponse.Passed())
+        {
+			JsonObjectHelper pJson = GameWebService.GetJsonObjectResult(pResponse);
+			if (pJson != null && pJson.IsInitialized())
+			{
+
+                int iExisting               = pJson.GetInt("existing", -1);
+                if(iExisting > 0)
+                {
+                    bool bUptodate              = pJson.GetBool("uptodate");
+                    bool bMandatory             = pJson.GetBool("mandatory");
+
+                    Hashtable pPlayer           = pJson.GetHastable("player");
+                    Hashtable pPlayerProgress   = pJson.GetHastable("progress");
+
+
+                    Hashtable pSyncData         = pJson.GetHastable("syncdata");
+
+                    ProcessAccountSynchronizationResponse(iExisting, bUptodate, bMandatory, pPlayer, pPlayerProgress, pSyncData);
+                }
+			}
+		}
+    }
+}

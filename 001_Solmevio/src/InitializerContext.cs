@@ -1,0 +1,9 @@
+using IoC;
+using UnityEngine;
+
+public class InitializerContext : UnityContext<InitializerContextMain> 
+{
+	public InitializerContext ()
+	{
+	}
+}

@@ -1,0 +1,25 @@
+using System;
+using UnityEngine;
+
+#region Spline
+
+[Serializable]
+public class Knot
+{
+    public Vector3      position;
+
+    /// <summary>
+    /// -1 marks the distance as not yet computed. Invalidate sets it back to -1.
+    /// </summary>
+    public float        distanceFromStart = -1.0f;
+
+    public CatmullRomSpline.SubKnot[]   subKnots = new CatmullRomSpline.SubKnot[11];
+
+    public Knot(Vector3 position)
+    {
+        this.position = position;
+    }
+
+    public void Invalidate() { distanceFromStart = -1.0f; }
+}
+#endregion

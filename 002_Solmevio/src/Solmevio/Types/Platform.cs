@@ -1,0 +1,11 @@
+namespace Solmevio.Types {
+    /// <summary>
+    /// Mobile targets supported.
+    /// </summary>
+    public enum Platform {
+
+        Android,
+
+        iOS
+    }
+}
