@@ -84,7 +84,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             sEvent += ":Failure";
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
 
         // The event id takes the form "InitializationFlow:<nodeName>:Failure". For a node named
@@ -95,7 +95,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
         sEvent2 += ":Failure";
         var pDictionary2 = new Dictionary<string, object>();
         pDictionary2.Add("eventId", sEvent2);
-        RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary2);
+        OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary2);
     }
 
     /// <summary>
@@ -127,7 +127,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             sEvent += ":Finish";
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
 
         if (hasSuccessConfirmed == false)
@@ -138,7 +138,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             sEvent2 += ":Finish";
             var pDictionary2 = new Dictionary<string, object>();
             pDictionary2.Add("eventId", sEvent2);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary2);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary2);
         }
     }
 
@@ -169,7 +169,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             sEvent += ":Start";
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
 
         if (hasStartConfirmed == false)
@@ -180,7 +180,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             sEvent2 += ":Start";
             var pDictionary2 = new Dictionary<string, object>();
             pDictionary2.Add("eventId", sEvent2);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary2);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary2);
         }
     }
 
@@ -206,7 +206,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
     {
         var pDictionary = new Dictionary<string, object>();
         pDictionary.Add("eventId", "StartFlow:Organic:AppOpen");
-        RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+        OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
     }
 
 
@@ -247,7 +247,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                             dict.Add("amount", pShopItemData.GetQuantity());
                             dict.Add("itemType", "IAP");
                             dict.Add("itemId", productId);
-                            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+                            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
                         }
                     }
                 }
@@ -265,7 +265,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                             dict.Add("amount", pShopItemData.GetQuantity());
                             dict.Add("itemType", "IAP");
                             dict.Add("itemId", productId);
-                            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+                            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
                         }
                     }
                 }
@@ -300,7 +300,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             dict.Add("itemType", "StartMission");
             // The item id has the form "Mission - <index>". Mission index 7 gives "Mission - 7".
             dict.Add("itemId", "Mission - "+missionIndex);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
         }
     }
 
@@ -323,7 +323,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             dict.Add("amount", spentValue);
             dict.Add("itemType", itemType);
             dict.Add("itemId", itemId);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
         }
     }
 
@@ -352,7 +352,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                 dict.Add("amount", spentValue);
                 dict.Add("itemType", "Reward");
                 dict.Add("itemId", itemId);
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
             } 
         }
     }
@@ -382,7 +382,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                 else
                     dict.Add("itemId", missionData.GetMissionType().ToString()+missionData.GetIndex());
 
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Business, dict);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Business, dict);
             } 
         }
     }
@@ -408,7 +408,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                 dict.Add("progression03", "Mission - " + missionData.GetIndex().ToString());
                 dict.Add("score", 1);
 
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Progression, dict);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Progression, dict);
 
             } 
         }
@@ -436,7 +436,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                     dict.Add("progression03", "Mission - " + missionData.GetIndex().ToString());
                     dict.Add("score", 1);
 
-                    RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Progression, dict);
+                    OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Progression, dict);
                 }
                 else
                 {
@@ -448,7 +448,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                     dict.Add("progression03", "Mission - " + missionData.GetIndex().ToString());
                     dict.Add("score", 0);
 
-                    RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Progression, dict);
+                    OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Progression, dict);
                 }
             } 
         }
@@ -462,7 +462,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", "SocialFlow:GooglePlayLogin:"+status);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -474,7 +474,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", "SocialFlow:FacebookLogin:"+ status);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -496,7 +496,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                 dict.Add("eventId", "SocialFlow:FriendInvite:PreChallenge");
 
 
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -508,7 +508,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", "SocialFlow:AskEnergy:GiftWindow");
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -521,7 +521,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", "SocialFlow:AskForEnergy:EnergyTab");
             dict.Add("value", count);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -535,7 +535,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             {
                 Dictionary<string, object> dict = new Dictionary<string, object>();
                 dict.Add("eventId", "ResourceFlow:WithoutEnergy:MissionMap");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
             }
         }
     }
@@ -555,7 +555,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
 
             if(isAccepted)
             {
@@ -563,7 +563,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
                 Dictionary<string, object> dict2 = new Dictionary<string, object>();
                 dict2.Add("eventId", sEvent2);
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict2);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict2);
             }
         }
     }
@@ -576,7 +576,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             string sEvent = "Ads:BannerAds:" + status;
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -588,7 +588,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             string sEvent = "Ads:InterstitialAds:" + status;
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
@@ -600,12 +600,12 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             string sEvent = "Social:CPNP:Sharing:" + status;
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("eventId", sEvent);
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, dict);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, dict);
         }
     }
 
     /// <summary>
-    /// Parameter 0 is cast to UIRenrenorPanel, so any other type throws even for buttons that are
+    /// Parameter 0 is cast to UIOktPanel, so any other type throws even for buttons that are
     /// not tracked. Button names are compared with the ToString of TRACKED_BUTTONS members, so
     /// renaming a member changes which clicks match.
     /// </summary>
@@ -613,7 +613,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
     {
         if(parameters.Length>1)
         {
-            UIRenrenorPanel panel = (UIRenrenorPanel)parameters[0];
+            UIOktPanel panel = (UIOktPanel)parameters[0];
             string button = parameters[1].ToString();
 
             Hashtable segments = new Hashtable();
@@ -622,13 +622,13 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "GameFlow:Home:SinglePlayer");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.MULTIPLAYER.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "GameFlow:Home:Challenge");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.MORE_ENERGY.ToString())
             {
@@ -636,50 +636,50 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
                 // The event id uses the type name of the window returned by GetPrevious, to show
                 // where the store was opened from.
                 pDictionary.Add("eventId", "UIClicks:EnergyStore:"+UIWindowManager.GetPrevious().GetType().Name);
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.MORE_COIN.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:CrystalStore:" + UIWindowManager.GetPrevious().GetType().Name);
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.SFX_ON.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Settings:SfxOn");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.SFX_OFF.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Settings:SfxOff");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
 
             }
             else if (button == TRACKED_BUTTONS.MUSIC_ON.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Settings:MusicOn");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.MUSIC_OFF.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Settings:MusicOff");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.GLOBAL_RANKING.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Ranking:Country");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
             else if (button == TRACKED_BUTTONS.FRIENDS_RANKING.ToString())
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Ranking:Friends");
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
 
             // This check is separate from the chain above it, so a tab button can send a tab event
@@ -694,7 +694,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             {
                 var pDictionary = new Dictionary<string, object>();
                 pDictionary.Add("eventId", "UIClicks:Tab:" + button);
-                RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+                OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             }
 
             
@@ -717,7 +717,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", "PreferredTheme:{0}:{1}".FormatString(matchType, theme));
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
     }
 
@@ -728,10 +728,10 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             string matchType = parameters[0].ToString();
             // The Facebook login state is read when the event arrives, not when matchmaking was
             // requested.
-            string loginType = RenrenorDirect.Facebook.IsLogged() ? "Logged" : "NotLogged";
+            string loginType = OktDirect.Facebook.IsLogged() ? "Logged" : "NotLogged";
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", "PreferredTheme:{0}:{1}".FormatString(loginType, matchType));
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
     }
 
@@ -743,7 +743,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", "UIClicks:Settings:LanguageChangedTo{0}".FormatString(language));
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
     }
 
@@ -770,7 +770,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
 
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", "Settings:{0}:CountryChangedTo{1}".FormatString(oldCountryName, newCountryName));
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             
         }
     }
@@ -786,7 +786,7 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
             string tag = sTags[i];
             var pDictionary = new Dictionary<string, object>();
             pDictionary.Add("eventId", "Player:Segment:{0}".FormatString(tag));
-            RenrenorDirect.AnalyticsManager.RegisterEvent(RenrenorAnalyticsEventType.Design, pDictionary);
+            OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
         }
     }
 }

@@ -83,7 +83,7 @@ public abstract class BaseSelectOptionPopup : QuizBasePopup
     // === EVENTS ==============================================================
     public void OnClickConfirm()
     {
-        RenrenorAudioList.Play("click-positive1");
+        OktAudioList.Play("click-positive1");
         ConfirmSelection();
     }
 

@@ -172,7 +172,7 @@ public class ChallengeData : IJsonObject, IModelObject
 	}
 
 	// IModelObject
-	public void FromModel(IRenrenorModel pModel)
+	public void FromModel(IOktModel pModel)
 	{
 		Challenge pChallengeModel = (Challenge) pModel;
 		m_iChallengeId = pChallengeModel.id;
@@ -238,7 +238,7 @@ public class ChallengeData : IJsonObject, IModelObject
 	/// The player ids are written twice; the values from the player objects win, so m_pPlayer1 and
 	/// m_pPlayer2 must both be set or this throws.
 	/// </summary>
-	public void ToModel(IRenrenorModel pModel)
+	public void ToModel(IOktModel pModel)
 	{
 		Challenge pChallengeModel = (Challenge) pModel;
 		pChallengeModel.id = m_iChallengeId;

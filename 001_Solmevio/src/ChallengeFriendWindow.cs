@@ -154,13 +154,13 @@ public class ChallengeFriendWindow : UIWindow
 	/// </summary>
 	protected void _RequestInvites()
 	{
-		if(RenrenorDirect.Facebook.IsLogged())
+		if(OktDirect.Facebook.IsLogged())
 		{
 			if(m_lInvites == null)
 			{
 				m_lInvites = new List<PlayerData>();
 				Loading.ShowLoading();
-				RenrenorDirect.Facebook.GetFriendsModule().GetInvitableFriends(OnRequestInvitableFriends);
+				OktDirect.Facebook.GetFriendsModule().GetInvitableFriends(OnRequestInvitableFriends);
 			}
 			else
 			{
@@ -199,7 +199,7 @@ public class ChallengeFriendWindow : UIWindow
     #region BUTTONS EVENTS
     public void OnClickChallenge()
     {
-        RenrenorAudioList.Play("click-select");
+        OktAudioList.Play("click-select");
         m_eTab = TAB.Friends;
         ClearInputField();
         RequestFriends();
@@ -207,7 +207,7 @@ public class ChallengeFriendWindow : UIWindow
 
     public void OnClickInvite()
     {
-        RenrenorAudioList.Play("click-select");
+        OktAudioList.Play("click-select");
         m_eTab = TAB.Invites;
         ClearInputField();
         RequestInvites();
@@ -215,7 +215,7 @@ public class ChallengeFriendWindow : UIWindow
 
     public void OnClickRandom()
     {
-        RenrenorAudioList.Play("click-positive1");
+        OktAudioList.Play("click-positive1");
         SetRandomLoadingVisible(true);
         MultiplayerManager.GetInstance().SelectRandomOpponent(OnFinishSelectRandom);
     }
@@ -227,7 +227,7 @@ public class ChallengeFriendWindow : UIWindow
             PlayerData pPlayer = pPlayerView.GetPlayerData();
             if (pPlayer != null)
             {
-                RenrenorAudioList.Play("click-positive1");
+                OktAudioList.Play("click-positive1");
 
                 switch (m_eTab)
                 {
@@ -277,7 +277,7 @@ public class ChallengeFriendWindow : UIWindow
 
         // The rewarded ad offer only appears when the ad system validates. Otherwise nothing is
         // shown.
-        if (RenrenorDirect.AdSystem.ValidateRenrenorAdSystem())
+        if (OktDirect.AdSystem.ValidateOktAdSystem())
         {
             GenericPopup pPopup = GenericPopup.Spawn();
             pPopup.Hide();
@@ -289,8 +289,8 @@ public class ChallengeFriendWindow : UIWindow
                 null,
                 () =>
                 { 
-                    RenrenorDirect.AdSystem.ShowRewardAd("Out_of_Coins", (string sServiceName, Solmevio.AdSystem.RenrenorAdSystem.AdResult completed, Solmevio.AdSystem.Config.RewardInfo reward) => {
-                        if (completed == Solmevio.AdSystem.RenrenorAdSystem.AdResult.RAN_COMPLETE) {
+                    OktDirect.AdSystem.ShowRewardAd("Out_of_Coins", (string sServiceName, Solmevio.AdSystem.OktAdSystem.AdResult completed, Solmevio.AdSystem.Config.RewardInfo reward) => {
+                        if (completed == Solmevio.AdSystem.OktAdSystem.AdResult.RAN_COMPLETE) {
                             TriggerManager.GetInstance().TriggerOnRewardedAdOffer("Out_of_Coins", true);
                             // With no player given, the out-of-coins retry goes back to a random
                             // opponent search. Otherwise it retries the same friend.
@@ -517,7 +517,7 @@ public class ChallengeFriendWindow : UIWindow
 			{
 				m_labelNoPlayers.gameObject.SetActive(true);
 			}
-            ZendaLia pFBConnect = RenrenorDirect.Facebook;
+            ZendaLia pFBConnect = OktDirect.Facebook;
             // The connect prompt is shown only when the list is empty and the player is not logged
             // in, since logging in is then the way to fill it.
             if (pFBConnect != null && !pFBConnect.IsLogged() && m_pConnectFacebook != null)
@@ -573,7 +573,7 @@ public class ChallengeFriendWindow : UIWindow
     /// The challenge starts only after the server confirms it. m_pSelectedFriend holds the player,
     /// since the callback does not carry it.
     /// </summary>
-    protected void OnVerifyPreChallengeResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse){
+    protected void OnVerifyPreChallengeResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse){
         if(pResponse.Passed()){
             MultiplayerManager.GetInstance().OnOpponentSelected(m_pSelectedFriend);
         }else{
@@ -590,16 +590,16 @@ public class ChallengeFriendWindow : UIWindow
 
 	protected void InvitePlayer(PlayerData pPlayer)
 	{
-        ZendaLia pFBConnect = RenrenorDirect.Facebook;
+        ZendaLia pFBConnect = OktDirect.Facebook;
         if(pFBConnect != null && pFBConnect.IsLogged()){
             string[] to = { pPlayer.GetFacebookData().fbId };
 
             pFBConnect.GetRequestModule().SendRequest(Lokaki.GetText(204), "YOUR_FACEBOOK_INVITE_APP_ID", to);
             TriggerManager.GetInstance().TriggerOnFacebookFriendInvited(PlayerDataManager.Data, pPlayer);
 
-            if(RenrenorDirect.GameCenter != null)
+            if(OktDirect.GameCenter != null)
             {
-                RenrenorDirect.GameCenter.PushAchievement("YOUR_INVITER_ACHIEVEMENT_ID", 1);
+                OktDirect.GameCenter.PushAchievement("YOUR_INVITER_ACHIEVEMENT_ID", 1);
             }
         }else{
             Debug.LogError("Player is not logged");
@@ -625,17 +625,17 @@ public class ChallengeFriendWindow : UIWindow
 
     public void SetRandomLoadingVisible(bool bVisible)
     {
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
             if (bVisible)
             {
                 // Input is locked under this key while the random search runs. The same key must
                 // be used to unlock it.
-                UIRenrenorCamera.GetInstance().LockInput("ChallengeFriendWindow");
+                UIOktCamera.GetInstance().LockInput("ChallengeFriendWindow");
             }
             else
             {
-                UIRenrenorCamera.GetInstance().UnlockInput("ChallengeFriendWindow", true);
+                UIOktCamera.GetInstance().UnlockInput("ChallengeFriendWindow", true);
             }
         }
 

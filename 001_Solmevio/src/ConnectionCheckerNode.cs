@@ -20,6 +20,9 @@ public class ConnectionCheckerNode : BaseCoroutineNode
 	[SerializeField]
 	public int m_iTimeOut = 5;
 
+	[SerializeField]
+	protected string m_sCheckUrl = "http://www.google.com";
+
 	public override string[] OutputContextVariables
 	{
 		get
@@ -120,7 +123,7 @@ public class ConnectionCheckerNode : BaseCoroutineNode
 		}
 		else
 		{
-			WWW www = new WWW("http://www.google.com");
+			WWW www = new WWW(m_sCheckUrl);
 			
 			yield return www;
 			

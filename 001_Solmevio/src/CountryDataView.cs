@@ -19,7 +19,7 @@ public class CountryDataView : AutoReferenceMonoBehaviour, IPoolObject, INamedOb
     [SerializeField]        protected UILabel           m_labelBronzeMedals;
     [SerializeField]        protected UILabel           m_labelRank;
 
-    [SerializeField]        protected UIRenrenorSprite       m_spriteSelected;
+    [SerializeField]        protected UIOktSprite       m_spriteSelected;
     [SerializeField]        protected GameObject       m_pHideContent;
     protected UIWidget          m_pContent;
 

@@ -83,7 +83,7 @@ public class DownloadGameSettingsNode : BaseCoroutineNode
 		}
 	}
 
-	protected void OnRequestSettingsChangedDatesResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+	protected void OnRequestSettingsChangedDatesResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
 	{
 		if(pResponse.Passed())
 		{

@@ -96,11 +96,11 @@ public class FBMessage
 
         OktFBRequestType eType = pData.GetRequestType();
 
-        if (eType == OktFBRequestType.ASKFOR)
+        if (eType == OktFBRequestType.AskFor)
         {
             m_eCategory = MESSAGE_CATEGORY.REQUEST_ENERGY;
         }
-        else if (eType == OktFBRequestType.SENT)
+        else if (eType == OktFBRequestType.Sent)
         {
             m_eCategory = MESSAGE_CATEGORY.ENERGY_SENT;
         }

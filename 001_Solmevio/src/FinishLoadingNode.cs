@@ -46,7 +46,7 @@ public class FinishLoadingNode : BaseCoroutineNode
 
 		string sPlayerId = PlayerDataManager.GetData().GetId().ToString();
 		// The registration result is ignored, so a failure does not stop the load.
-		Singleton<RenrenorRemotePushNotification>.Instance.RegisterToken(30, sPlayerId, Application.systemLanguage.ToString(), sPNAddress, (bool bHasError, string sError) => { });
+		Singleton<OktRemotePushNotification>.Instance.RegisterToken(30, sPlayerId, Application.systemLanguage.ToString(), sPNAddress, (bool bHasError, string sError) => { });
 
 		// The scene load takes effect after this frame, so the code below still runs first.
 		Application.LoadLevel(ScenePreload.SCENE_MAIN_SCENE);

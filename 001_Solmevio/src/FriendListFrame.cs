@@ -157,7 +157,7 @@ public class FriendListFrame : UIFrame
         GameManager pGameManager = GameManager.GetInstance();
         // Rankings need both a connection and a Facebook login; otherwise only the offline message
         // shows.
-        if (!pGameManager.IsOnline() || !RenrenorDirect.Facebook.IsLogged())
+        if (!pGameManager.IsOnline() || !OktDirect.Facebook.IsLogged())
         {
             SetOfflineVisible(true);
             SetOfflineDescription(Solmevio.Localization.Lokaki.GetText(116)); //Facebook friend only for online users
@@ -311,7 +311,7 @@ public class FriendListFrame : UIFrame
 
 
     // === ANIMATION AND POSITION ==============================================
-    public void Show(bool bWithAnimation)
+    public void Show(bool bWithAnimation = true)
     {
         GetPanel().alpha = 1;
         if (bWithAnimation)

@@ -199,26 +199,26 @@ public abstract class GameDataReaderUtility
 		return xmlDoc;
 	}
 
-	public static List<RenrenorStoreProduct> GetIAPInfo()
+	public static List<OktStoreProduct> GetIAPInfo()
 	{
 		// cached?
 		string sKey = "IAPInfo";
 		object pValue = null;
 		if (m_dCache.TryGetValue(sKey, out pValue))
 		{
-			return (List<RenrenorStoreProduct>)pValue;
+			return (List<OktStoreProduct>)pValue;
 		}
 
 		XmlDocument xmlDoc = GetXMLDoc("IAPInfo", true);
 
 		if (xmlDoc != null)
 		{
-			List<RenrenorStoreProduct> productData = new List<RenrenorStoreProduct>();
+			List<OktStoreProduct> productData = new List<OktStoreProduct>();
 			XmlNodeList products = xmlDoc.GetElementsByTagName("Product");
 
 			for(int i = 0; i < products.Count; i++)
 			{
-				RenrenorStoreProduct productStorage = new RenrenorStoreProduct();
+				OktStoreProduct productStorage = new OktStoreProduct();
 				// name, type and identifier must be present on every Product, or reading Value
 				// throws.
 				productStorage.SetProductHeader(products[i].Attributes["name"].Value, 

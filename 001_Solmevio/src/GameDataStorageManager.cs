@@ -26,7 +26,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     }
 
     [Inject]
-    public IRenrenorDataManager              m_pDataManager { private get; set; }
+    public IOktDataManager              m_pDataManager { private get; set; }
     [Inject]
     public ModelFactoryUtility          m_pModelFactoryUtility { private get; set; }
     [Inject]
@@ -121,12 +121,12 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         }
     }
 
-    public void DeleteModel(IRenrenorModel pData)
+    public void DeleteModel(IOktModel pData)
     {
         m_pDataManager.Delete(pData);
     }
 
-    public void CacheIt(RenrenorModelBase pData)
+    public void CacheIt(OktModelBase pData)
     {
         if (GameManager.GetSettings().IsLocalCacheEnabled())
         {
@@ -147,7 +147,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         }
     }
 
-    public RenrenorModelBase InsertOrSave(RenrenorModelBase pData)
+    public OktModelBase InsertOrSave(OktModelBase pData)
     {
         if (pData.GetLong("id") <= 0)
         {
@@ -168,9 +168,9 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
 
         return pData;
     }
-    public RenrenorModelBase InsertOrSaveUsingSid(RenrenorModelBase pData)
+    public OktModelBase InsertOrSaveUsingSid(OktModelBase pData)
     {
-        RenrenorModelBase pLocalData = null;
+        OktModelBase pLocalData = null;
 
         //  DATA MODEL VALUES
         if (pData.GetTableName() == "worldsave")
@@ -202,7 +202,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         return pData;
     }
 
-    protected void OnRequestPlayerDataResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    protected void OnRequestPlayerDataResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         if (pResponse.Passed())
         {
@@ -221,7 +221,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                     {
                         //  DATA MODEL VALUES
                         Player pPlayer = new Player();
-                        pPlayer.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>((Hashtable)pHashTable));
+                        pPlayer.Load(OktGeneralUtility.HashtabletoDictionary<string, string>((Hashtable)pHashTable));
                         CacheIt(pPlayer);
 
                         PlayerData pFriendData = new PlayerData(null);
@@ -241,7 +241,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     {
         if (GameManager.GetInstance().IsOnline() == true)
         {
-            RenrenorWebRequest pRequest = GameWebService.GetInstance().CallRequestPlayerData(vId, OnRequestPlayerDataResponse);
+            OktWebRequest pRequest = GameWebService.GetInstance().CallRequestPlayerData(vId, OnRequestPlayerDataResponse);
             if (pCallback != null)
             {
                 m_dPlayerDataRequestCallbacks.Add(pRequest.RequestData.sSignature, pCallback);
@@ -299,7 +299,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         return pContainer;
     }
 
-    protected void OnRequestMissionRankResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    protected void OnRequestMissionRankResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         if (pResponse.Passed())
         {
@@ -324,12 +324,12 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                         //  DATA MODEL VALUES
                         Player pPlayer = new Player();
                         Hashtable pHash = (Hashtable)pHashTable["player"];
-                        pPlayer.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>(pHash));
+                        pPlayer.Load(OktGeneralUtility.HashtabletoDictionary<string, string>(pHash));
                         CacheIt(pPlayer);
 
                         Sprank pSpRank = new Sprank();
                         pHashTable.Remove("player");
-                        pSpRank.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>(pHashTable));
+                        pSpRank.Load(OktGeneralUtility.HashtabletoDictionary<string, string>(pHashTable));
                         CacheIt(pSpRank);
 
                         PlayerData pFriendData = new PlayerData(null);
@@ -385,7 +385,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     {
         if (GameManager.GetInstance().IsOnline() == true)
         {
-            RenrenorWebRequest pRequest = GameWebService.GetInstance().CallRequestMissionRank(iMissionId, true, OnRequestMissionRankResponse);
+            OktWebRequest pRequest = GameWebService.GetInstance().CallRequestMissionRank(iMissionId, true, OnRequestMissionRankResponse);
             if (pCallback != null)
             {
                 m_dPlayerDataRequestCallbacks.Add(pRequest.RequestData.sSignature, pCallback);
@@ -399,7 +399,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         }
     }
 
-    protected void OnLoadFriendsListResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    protected void OnLoadFriendsListResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         PlayerDataRequestResponse pData;
         m_dPlayerDataRequestCallbacks.TryGetValue(pRequest.sSignature, out pData);
@@ -419,7 +419,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                         foreach (Hashtable pHashTable in pPlayerList)
                         {
                             Player pFriend = new Player();
-                            pFriend.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>((Hashtable)pHashTable));
+                            pFriend.Load(OktGeneralUtility.HashtabletoDictionary<string, string>((Hashtable)pHashTable));
                             CacheIt(pFriend);
 
                             PlayerData pFriendData = new PlayerData(pFriend);
@@ -443,11 +443,11 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         }
     }
 
-    public void LoadWorldFriends(PlayerDataRequestResponse pCallback, long iWorldId)
+    public void LoadWorldFriends(PlayerDataRequestResponse pCallback, long iWorldId = 1)
     {
         if (GameManager.GetInstance().IsOnline() == true)
         {
-            RenrenorWebRequest pRequest = GameWebService.GetInstance().CallRequestWorldFriends(iWorldId, OnLoadFriendsListResponse);
+            OktWebRequest pRequest = GameWebService.GetInstance().CallRequestWorldFriends(iWorldId, OnLoadFriendsListResponse);
             if (pCallback != null)
             {
                 if (m_dPlayerDataRequestCallbacks.ContainsKey(pRequest.RequestData.sSignature) == false)
@@ -468,7 +468,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     {
         if (GameManager.GetInstance().IsOnline() == true)
         {
-            RenrenorWebRequest pRequest = GameWebService.GetInstance().CallRequestPlayerFriends(OnLoadFriendsListResponse);
+            OktWebRequest pRequest = GameWebService.GetInstance().CallRequestPlayerFriends(OnLoadFriendsListResponse);
             if (pCallback != null)
             {
                 if (m_dPlayerDataRequestCallbacks.ContainsKey(pRequest.RequestData.sSignature) == false)
@@ -489,7 +489,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     {
         if (GameManager.GetInstance().IsOnline() == true)
         {
-            RenrenorWebRequest pRequest = GameWebService.GetInstance().CallRequestMissionFriends(iWorldId, iMissionId, OnLoadFriendsListResponse);
+            OktWebRequest pRequest = GameWebService.GetInstance().CallRequestMissionFriends(iWorldId, iMissionId, OnLoadFriendsListResponse);
             if (pCallback != null)
             {
                 if (m_dPlayerDataRequestCallbacks.ContainsKey(pRequest.RequestData.sSignature) == false)
@@ -671,7 +671,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         return pData;
     }
 
-    public RenrenorModelBase SaveHashedModel(RenrenorModelBase pData, bool bGenerateHash = true)
+    public OktModelBase SaveHashedModel(OktModelBase pData, bool bGenerateHash = true)
     {
         if (bGenerateHash)
         {
@@ -683,11 +683,11 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         return pData;
     }
 
-    public void SaveListOfHashedModel(List<RenrenorModelBase> pList, bool bGenerateHash = true)
+    public void SaveListOfHashedModel(List<OktModelBase> pList, bool bGenerateHash = true)
     {
         if (pList != null)
         {
-            foreach (RenrenorModelBase pNext in pList)
+            foreach (OktModelBase pNext in pList)
             {
                 SaveHashedModel(pNext, bGenerateHash);
             }

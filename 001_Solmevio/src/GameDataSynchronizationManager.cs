@@ -32,7 +32,7 @@ public class GameDataSynchronizationManager {
     public delegate void GameDataSynchronizationCallback( GameDataSynchronizationResponse pResponse );
 
     private PlayerData m_pPlayerData;
-    private IRenrenorDataManager m_pDataManager;
+    private IOktDataManager m_pDataManager;
     /// <summary>
     /// Holds the caller's callback for the request in flight. A non-null value means busy, and
     /// CallCallback clears it after one call.
@@ -40,7 +40,7 @@ public class GameDataSynchronizationManager {
     private GameDataSynchronizationCallback m_bCallback;
     private ModelFactoryUtility m_pModelFactoryUtility;
 
-    public GameDataSynchronizationManager(PlayerData pPlayerData, IRenrenorDataManager pDataManager, ModelFactoryUtility pModelFactoryUtility){
+    public GameDataSynchronizationManager(PlayerData pPlayerData, IOktDataManager pDataManager, ModelFactoryUtility pModelFactoryUtility){
         m_pPlayerData = pPlayerData;
         m_pDataManager = pDataManager;
         m_pModelFactoryUtility = pModelFactoryUtility;
@@ -201,7 +201,7 @@ public class GameDataSynchronizationManager {
 			if (bMandatory)
 			{
 				Player mPlayer = new Player();
-				mPlayer.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>(pPlayer));
+				mPlayer.Load(OktGeneralUtility.HashtabletoDictionary<string, string>(pPlayer));
                 PlayerSaveData pData = new PlayerSaveData(mPlayer, pPlayerProgress);
 				SyncAccount(pData);
 				pResponse.m_sMessage = WS_MESSAGES.LocalDataUpdated.ToString();
@@ -233,7 +233,7 @@ public class GameDataSynchronizationManager {
 		CallCallback(pResponse);
 	}
 
-	protected void OnAccountSynchronizationResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	protected void OnAccountSynchronizationResponse( OktWebRequestData pRequest, OktWebRequestResponse pResponse )
 	{
 		GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
 
@@ -285,7 +285,7 @@ public class GameDataSynchronizationManager {
         return false;
 	}
 
-	protected void OnRequestPlayerProgressResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	protected void OnRequestPlayerProgressResponse( OktWebRequestData pRequest, OktWebRequestResponse pResponse )
 	{
 		GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
         if (pResponse.Passed())
@@ -324,15 +324,15 @@ public class GameDataSynchronizationManager {
         return false;
 	}
 
-	protected void OnSyncPlayerProgressWithServerResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+	protected void OnSyncPlayerProgressWithServerResponse( OktWebRequestData pRequest, OktWebRequestResponse pResponse )
 	{
 		if (pResponse.Passed())
 		{
 			// pCustomData must be the model list sent by CallSavePlayerProgress. Only rows still
 			// flagged changed are cleared and saved.
-			List<RenrenorModelBase> pModelList = (List<RenrenorModelBase>)pRequest.pCustomData;
+			List<OktModelBase> pModelList = (List<OktModelBase>)pRequest.pCustomData;
 			
-			foreach (RenrenorModelBase pModel in pModelList)
+			foreach (OktModelBase pModel in pModelList)
 			{
 				if (pModel.GetInt("changed") == 1)
 				{
@@ -350,27 +350,27 @@ public class GameDataSynchronizationManager {
     public void SyncPlayerProgressWithServer( bool bOnlyChanged)
     {
         if(HasConnection(null)){
-		    List<RenrenorModelBase> pModelInitialModelList = new List<RenrenorModelBase>();
+		    List<OktModelBase> pModelInitialModelList = new List<OktModelBase>();
 		
 
 		    List<Missionsave> pMissionsaveList = 	m_pModelFactoryUtility.GetPlayerMissionSaveList( m_pPlayerData.GetId(), bOnlyChanged);
-		    foreach ( RenrenorModelBase pModelBase in 	pMissionsaveList)
+		    foreach ( OktModelBase pModelBase in 	pMissionsaveList)
 			    pModelInitialModelList.Add( pModelBase );
 		
 
 		    List<Worldsave> 	pWorldsaveList = 	m_pModelFactoryUtility.GetPlayerWorldSaveList( m_pPlayerData.GetId(), bOnlyChanged );	
-		    foreach ( RenrenorModelBase pModelBase in  pWorldsaveList)
+		    foreach ( OktModelBase pModelBase in  pWorldsaveList)
 			    pModelInitialModelList.Add( pModelBase );
 		
 		    
 		    // Inventory takes no bOnlyChanged flag, so it is always sent in full.
 		    List<Inventory> 	pInventoryList =  	m_pModelFactoryUtility.GetInventoryFromPlayer( m_pPlayerData.GetId() );
-		    foreach ( RenrenorModelBase pModelBase in  pInventoryList)
+		    foreach ( OktModelBase pModelBase in  pInventoryList)
 			    pModelInitialModelList.Add( pModelBase );
             
 
 		     List<Achievementsave> 	pAchievementSaveList = 		m_pModelFactoryUtility.GetAchievementFromPlayer( m_pPlayerData.GetId(), bOnlyChanged);
-		    foreach ( RenrenorModelBase pModelBase in  pAchievementSaveList)
+		    foreach ( OktModelBase pModelBase in  pAchievementSaveList)
 			    pModelInitialModelList.Add( pModelBase );
 		    
 
@@ -395,7 +395,7 @@ public class GameDataSynchronizationManager {
         }
 	}
     
-    protected void OnSyncPendingActionsResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+    protected void OnSyncPendingActionsResponse( OktWebRequestData pRequest, OktWebRequestResponse pResponse )
 	{
 		if (pResponse.Passed())
 		{
@@ -415,7 +415,7 @@ public class GameDataSynchronizationManager {
             List<Pendingaction> pList = m_pModelFactoryUtility.GetPendingActions(m_pPlayerData.GetId());
             for(int i =0; i < pList.Count; i++){
                 Pendingaction pAction = pList[i];
-                RenrenorWebRequest pRequest = new RenrenorWebRequest();
+                OktWebRequest pRequest = new OktWebRequest();
                 pRequest.FromJson(pAction.raw);
                 // The request is sent again from its stored raw json. The returned request carries
                 // the signature the response will be matched on.
@@ -463,7 +463,7 @@ public class GameDataSynchronizationManager {
     }
 
 
-    private void OnProcessFacebookFriendsResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    private void OnProcessFacebookFriendsResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         GameDataSynchronizationManager.GameDataSynchronizationResponse pSyncResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
 
@@ -503,12 +503,12 @@ public class GameDataSynchronizationManager {
     public bool SyncFBFriends(GameDataSynchronizationCallback pCallback = null)
     {
         if (MayGetFriends()){
-            if(RenrenorDirect.Facebook.IsLogged())
+            if(OktDirect.Facebook.IsLogged())
             {
                 // Overwrites any pending callback without the IsBusy check the other entry points
                 // use.
                 m_bCallback = pCallback;
-			    RenrenorDirect.Facebook.GetFriendsModule().GetFriends(OnRequestFbFriends, true);
+			    OktDirect.Facebook.GetFriendsModule().GetFriends(OnRequestFbFriends, true);
                 return true;
             }
             return false;
@@ -533,7 +533,7 @@ public class GameDataSynchronizationManager {
     /// Handles only responses for an existing account (existing &gt; 0). Failures and new accounts
     /// never call the callback.
     /// </summary>
-    private void OnVerifyAccountFacebookSync(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    private void OnVerifyAccountFacebookSync(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         if (pResponse.Passed())
         {

@@ -26,12 +26,12 @@ public class GameRateMeController : AutoReferenceMonoBehaviour
 
 	protected void Start()
 	{
-		RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelAfterWake.ToString(), OnPanelAfterWake);
+		OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelAfterWake.ToString(), OnPanelAfterWake);
 		// Kept across scenes so the event listener stays active for the whole session.
 		DontDestroyOnLoad(this.gameObject);
 	}
 
-	protected void OnPanelAfterWake(RenrenorTriggerEvent pEvent)
+	protected void OnPanelAfterWake(OktTriggerEvent pEvent)
 	{
 		if (pEvent.HasParam<SummaryPopup>(0))
 		{

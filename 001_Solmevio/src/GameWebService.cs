@@ -71,7 +71,7 @@ public class GameWebService : OktWebServiceBase
 		return GenerateSignature(sRaw);
 	}
 	
-	public void CheckConnection(bool bShowLoading, bool bRestartIfNecessary)
+	public void CheckConnection(bool bShowLoading = true, bool bRestartIfNecessary = true)
 	{
 		if( m_pCheckConnectionRoutine != null )
 		{
@@ -257,7 +257,7 @@ public class GameWebService : OktWebServiceBase
 	{
 		if( pCallback != null )
 		{
-			pCallback(new OktWebRequestData(), new OktWebRequestResponse(string.Empty, string.Empty, OktWebRequestResponseCode.Success));
+			pCallback(new OktWebRequestData(), new OktWebRequestResponse(string.Empty, string.Empty, OktWebRequestResponseCode.Passed));
 		}
 	}
 
@@ -347,7 +347,7 @@ public class GameWebService : OktWebServiceBase
 				if ( iPassed == 0  )
 				{
 					// Set EC to NO ERROR only because it's not important!
-					pRequestResponse.ResultCode = pRequestResponse.ResultCode.Remove(OktWebRequestResponseCode.OpFailed);
+					pRequestResponse.ResultCode = pRequestResponse.ResultCode.Remove(OktWebRequestResponseCode.NotPassed);
 				}
 				else if ( pJson.ContainsKey ( "sig" ) )
 				{
@@ -361,7 +361,7 @@ public class GameWebService : OktWebServiceBase
 						Debug.LogWarning("Signed Response is invalid");
 						
 						// A response whose signature does not match is treated as failed
-						pRequestResponse.ResultCode = OktWebRequestResponseCode.OpFailed;
+						pRequestResponse.ResultCode = OktWebRequestResponseCode.NotPassed;
 					}
 				}
 			}
@@ -953,7 +953,7 @@ public class GameWebService : OktWebServiceBase
 	
 	public void CallTestPrototype(string sResultJson, OktWebRequestCallback pCallback )
 	{
-		OktWebRequestResponse par = new OktWebRequestResponse("test",sResultJson,OktWebRequestResponseCode.Success);
+		OktWebRequestResponse par = new OktWebRequestResponse("test",sResultJson,OktWebRequestResponseCode.Passed);
 		Scheduler.Execute(delegate{ pCallback(new OktWebRequestData(), par );  }, 0.3f );
 
 	}

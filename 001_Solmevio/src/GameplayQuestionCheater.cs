@@ -262,31 +262,31 @@ public class GameplayQuestionCheater : AutoReferenceMonoBehaviour
         {
             case CHEAT_TYPE.PowerupAdd:
             {
-                cColor = new RenrenorColor("ffb910");
+                cColor = new OktColor("ffb910");
                 sStatus = "+5 All Powerups";
             }
             break;
             case CHEAT_TYPE.PowerupConsume:
             {
-                cColor = new RenrenorColor("ff7010");
+                cColor = new OktColor("ff7010");
                 sStatus = "-5 All Powerups";
             }
             break;
             case CHEAT_TYPE.Lose:
             {
-                cColor = new RenrenorColor("e44c4c");
+                cColor = new OktColor("e44c4c");
                 sStatus = "Lose";
             }
             break;
             case CHEAT_TYPE.Win:
             {
-                cColor = new RenrenorColor("d7f284");
+                cColor = new OktColor("d7f284");
                 sStatus = "Win";
             }
             break;
             case CHEAT_TYPE.WinFull:
             {
-                cColor = new RenrenorColor("48ff00");
+                cColor = new OktColor("48ff00");
                 sStatus = "3 STAR Winner";
             }
             break;

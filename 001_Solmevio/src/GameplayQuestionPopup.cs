@@ -26,7 +26,7 @@ public class GameplayQuestionPopup : UIPopup
 	[SerializeField] protected UIWidget m_pTimerBar;
 	[SerializeField] protected UIProgressBar m_barRemainingTime;
 	[SerializeField] protected UIProgressBar m_barPrepareTime;
-	[SerializeField] protected UIRenrenorButton[] m_vButtonAnswers;
+	[SerializeField] protected UIOktButton[] m_vButtonAnswers;
 	[SerializeField] protected PowerupSprite[] m_vButtonHelps;
 	[SerializeField] protected UIWidget m_pFeedbackContainer;
 	[SerializeField] protected UISprite m_spriteCorrect;
@@ -69,7 +69,7 @@ public class GameplayQuestionPopup : UIPopup
 		{
 			for (int a = 0; a < m_vButtonAnswers.Length; a++)
 			{
-				UIRenrenorButton pButton = m_vButtonAnswers[a];
+				UIOktButton pButton = m_vButtonAnswers[a];
 				if (pButton != null)
 				{
 					int iAnswer = a;
@@ -158,8 +158,8 @@ public class GameplayQuestionPopup : UIPopup
 	{
 		base.OnSleep();
 
-		if (UIRenrenorCamera.HasInstance())
-			UIRenrenorCamera.GetInstance().UnlockInput("MissionManager", true);
+		if (UIOktCamera.HasInstance())
+			UIOktCamera.GetInstance().UnlockInput("MissionManager", true);
 	}
 
 	protected override void DoShowAnimation()
@@ -181,7 +181,7 @@ public class GameplayQuestionPopup : UIPopup
 
 	protected override void OnClickCloseButton()
 	{
-		RenrenorAudioList.Play("click-negative3");
+		OktAudioList.Play("click-negative3");
 
 		AskGiveUp();
 	}
@@ -316,15 +316,15 @@ public class GameplayQuestionPopup : UIPopup
 			{
 				TutorialMisc.Finish("PowerUpSkip_WaitTap", "PowerUpBonusTime_WaitTap", "PowerUpEliminate_WaitTap", "PowerUpTip_WaitTap");
 
-				if (UIRenrenorCamera.HasInstance())
+				if (UIOktCamera.HasInstance())
 				{
-					UIRenrenorCamera.GetInstance().LockInput(LOCK_INPUT_KEY);
+					UIOktCamera.GetInstance().LockInput(LOCK_INPUT_KEY);
 				}
 
 				Tutorial.AddOnFinishDelegate(delegate(){
-					if (UIRenrenorCamera.HasInstance())
+					if (UIOktCamera.HasInstance())
 					{
-						UIRenrenorCamera.GetInstance().UnlockInput(LOCK_INPUT_KEY, false);
+						UIOktCamera.GetInstance().UnlockInput(LOCK_INPUT_KEY, false);
 					}
 
 					// Any power-up tap during this tutorial step finishes all four wait steps at
@@ -566,7 +566,7 @@ public class GameplayQuestionPopup : UIPopup
 		}
 	}
 
-	protected IEnumerator AnimateAnswers(bool bShow, UIRenrenorButton[] vButtonAnswers = null, float fDelay = 0f, float fInterval = 0.01f)
+	protected IEnumerator AnimateAnswers(bool bShow, UIOktButton[] vButtonAnswers = null, float fDelay = 0f, float fInterval = 0.01f)
 	{
 		float fDuration = 0.6f;
 
@@ -582,7 +582,7 @@ public class GameplayQuestionPopup : UIPopup
 
 		if (bShow)
 		{
-			RenrenorAudioList.Play("cards-enter");
+			OktAudioList.Play("cards-enter");
 		}
 
 		// The fly-in branch runs only when the first card is hidden, which ResetToInit guarantees;
@@ -619,7 +619,7 @@ public class GameplayQuestionPopup : UIPopup
 
 			for (int a = 0; a < vButtonAnswers.Length; a++)
 			{
-				UIRenrenorButton pButton = vButtonAnswers[a];
+				UIOktButton pButton = vButtonAnswers[a];
 
 				if (pButton != null)
 				{
@@ -648,7 +648,7 @@ public class GameplayQuestionPopup : UIPopup
 					}
 
 					AnimatePosition.Do(pButton.gameObject, EZAnimation.ANIM_MODE.FromTo, vPosStart, vPosFinal, pInterpolator, fDuration, 0);
-					RenrenorAudioList.Play("item_cut_02");
+					OktAudioList.Play("item_cut_02");
 
 					// Clear any Feedback from this button 
 					if (m_pFeedbackContainer != null && m_pFeedbackContainer.gameObject.activeSelf && m_pFeedbackContainer.cachedTransform.parent == pButton.transform)
@@ -892,7 +892,7 @@ public class GameplayQuestionPopup : UIPopup
 			return;
 		}
 
-		UIRenrenorButton pButton = m_vButtonAnswers[iIndex];
+		UIOktButton pButton = m_vButtonAnswers[iIndex];
 		string sStyle;
 		bool bEnable = true;
 		if (eState == BUTTON_STATE.Normal)
@@ -1219,7 +1219,7 @@ public class GameplayQuestionPopup : UIPopup
 	{
 		// Eliminated cards are sorted by index so they leave top to bottom, 0.2 s apart, after a
 		// one-second pause timed with the cut sound.
-		UIRenrenorButton[] vNewAnswers = new UIRenrenorButton[vIndices.Length];
+		UIOktButton[] vNewAnswers = new UIOktButton[vIndices.Length];
 
 		System.Collections.Generic.List<int> vOrderedIndices = new System.Collections.Generic.List<int>(vIndices);
 		vOrderedIndices.Sort();
@@ -1234,7 +1234,7 @@ public class GameplayQuestionPopup : UIPopup
 		float fDelay = 1f;
 
 		StartCoroutine(AnimateAnswers(false, vNewAnswers, fDelay, 0.2f));
-		RenrenorAudioList.Play("item_cut_02", fDelay);
+		OktAudioList.Play("item_cut_02", fDelay);
 	}
 	#endregion actions
 }

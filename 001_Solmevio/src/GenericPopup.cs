@@ -28,9 +28,9 @@ public class GenericPopup : QuizBasePopup
     [SerializeField]
     protected UILabel m_labelDescription = null;
     [SerializeField]
-    protected UIRenrenorButton m_buttonConfirm = null;
+    protected UIOktButton m_buttonConfirm = null;
     [SerializeField]
-    protected UIRenrenorButton m_buttonCancel = null;
+    protected UIOktButton m_buttonCancel = null;
     [SerializeField]
     protected UIGrid m_gridButtons = null;
 
@@ -226,13 +226,13 @@ public class GenericPopup : QuizBasePopup
     {
         m_inputType = INPUT_TYPE.Confirmed;
         Close();
-        RenrenorAudioList.Play("click-positive1", 0);
+        OktAudioList.Play("click-positive1", 0);
     }
     protected void OnClickCancel()
     {
         m_inputType = INPUT_TYPE.Canceled;
         Close();
-        RenrenorAudioList.Play("click-negative3", 0);
+        OktAudioList.Play("click-negative3", 0);
     }
     /// <summary>
     /// Unlike confirm and cancel, the close delegate runs immediately on click, and then again

@@ -21,7 +21,7 @@ public class GiftData : IOktHashObject, IRewardItem {
         FromHashtable(pHash);
     }
 
-    public GiftData(ITEM_TYPE eType, string sRewardName, int iQuantity, bool bSilent) {
+    public GiftData(ITEM_TYPE eType, string sRewardName, int iQuantity, bool bSilent = false) {
         // The id comes from the current UTC tick count, so two gifts created within the same tick
         // share an id.
         this.m_iGiftId = (long)System.DateTime.UtcNow.Ticks;

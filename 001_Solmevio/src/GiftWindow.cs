@@ -30,7 +30,7 @@ public class GiftWindow : UIWindow
 	protected SpawnPool m_poolMessageDataView;
 
     [SerializeField, NoLokalize]
-    protected UIRenrenorButton m_buttonSendEnergy;
+    protected UIOktButton m_buttonSendEnergy;
 
     protected Transform m_tTitle;
     /// <summary>
@@ -103,7 +103,7 @@ public class GiftWindow : UIWindow
             UpdateCooldown();
         }
         // This registration is not removed in OnSleep.
-        RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnFacebookEnergyAccepted.ToString(), OnFacebookEnergyAccepted);
+        OktTriggerManager.AddEvent(TriggerManager.EVENT.OnFacebookEnergyAccepted.ToString(), OnFacebookEnergyAccepted);
     }
 
     protected override void AfterWake()
@@ -136,13 +136,13 @@ public class GiftWindow : UIWindow
     public void OnClickSendEnergy()
     {
         //// Temporary fake Send Gift
-        RenrenorAudioList.Play("click-positive1");
+        OktAudioList.Play("click-positive1");
         OnRequestSent("0123810293812038", new string[] { "100000000000000", "353535" });
-        if (RenrenorDirect.Facebook.IsLogged())
+        if (OktDirect.Facebook.IsLogged())
         {
             string [] to= null;
-            ZendaLia pFBConnect = RenrenorDirect.Facebook;
-            pFBConnect.GetRequestModule().SendRequest(Solmevio.Types.RenrenorFBRequestType.SEND, Lokaki.GetText(235).Replace("name", PlayerDataManager.Data.Name), "YOUR_FACEBOOK_GIFT_APP_ID", to, OnRequestSent);
+            ZendaLia pFBConnect = OktDirect.Facebook;
+            pFBConnect.GetRequestModule().SendRequest(Solmevio.Types.OktFBRequestType.Sent, Lokaki.GetText(235).Replace("name", PlayerDataManager.Data.Name), "YOUR_FACEBOOK_GIFT_APP_ID", to, OnRequestSent);
         }
     }
 
@@ -177,7 +177,7 @@ public class GiftWindow : UIWindow
             // energy is full. Only ENERGY_SENT is blocked by full energy.
             if (!m_bIsLifeFull && pMessageDataView.GetMessageData().GetData().category == MESSAGE_CATEGORY.ENERGY_SENT || pMessageDataView.GetMessageData().GetData().category == MESSAGE_CATEGORY.REQUEST_ENERGY)
             {
-                RenrenorAudioList.Play("reward-collect");
+                OktAudioList.Play("reward-collect");
                 pMessageDataView.RequestConsume();
             }else{
                 pMessageDataView.SetButtonEnabled(false);
@@ -312,7 +312,7 @@ public class GiftWindow : UIWindow
 
         if (GameManager.GetInstance().IsOnline())
         {
-            bAvailable = RenrenorDirect.Facebook.IsLogged();
+            bAvailable = OktDirect.Facebook.IsLogged();
         }
 
         return bAvailable;
@@ -414,7 +414,7 @@ public class GiftWindow : UIWindow
     /// Accepting energy from one sender consumes and deletes every other pending message from that
     /// same sender, whatever its category.
     /// </summary>
-    protected void OnFacebookEnergyAccepted(Solmevio.Trigger.RenrenorTriggerEvent pEvent)
+    protected void OnFacebookEnergyAccepted(Solmevio.Trigger.OktTriggerEvent pEvent)
     {
         MessageData messageData = pEvent.GetParam<MessageData>(0);
         if(messageData != null)
@@ -433,7 +433,7 @@ public class GiftWindow : UIWindow
                     if (message.GetSenderID() == senderID)
                     {
                         message.Consume();
-                        RenrenorDirect.Facebook.GetRequestModule().DeleteRequest(message.GetId(), null);
+                        OktDirect.Facebook.GetRequestModule().DeleteRequest(message.GetId(), null);
                     }
                 }
             }

@@ -61,7 +61,7 @@ public class HeaderFrame : UIFrame
         base.OnWake();
 
         // Every handler added here is removed in OnClose so a closed header gets no callbacks.
-        RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnWake.ToString(), OnPanelOnWake);
+        OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnWake.ToString(), OnPanelOnWake);
         TriggerManager.OnPlayerDataReloaded += OnPlayerDataReloaded;
         TriggerManager.OnApplicationPause += OnTriggerApplicationPause;
 
@@ -100,7 +100,7 @@ public class HeaderFrame : UIFrame
     protected override void OnClose()
     {
         base.OnClose();
-        RenrenorTriggerManager.RemoveEvent(this);
+        OktTriggerManager.RemoveEvent(this);
         TriggerManager.OnPlayerDataReloaded -= OnPlayerDataReloaded;
         TriggerManager.OnApplicationPause -= OnTriggerApplicationPause;
     }
@@ -108,7 +108,7 @@ public class HeaderFrame : UIFrame
     // === EVENTS ==============================================================
     public void OnClickMoreEnergy()
     {
-        RenrenorAudioList.Play("click-positive2");
+        OktAudioList.Play("click-positive2");
         ShopWindow pShop = UIWindowManager.GetWindow<ShopWindow>();
         if (pShop != null)
         {
@@ -120,7 +120,7 @@ public class HeaderFrame : UIFrame
 
     public void OnClickMoreCoin()
     {
-        RenrenorAudioList.Play("click-positive2");
+        OktAudioList.Play("click-positive2");
         ShopWindow pShop = UIWindowManager.GetWindow<ShopWindow>();
         if (pShop != null)
         {
@@ -132,7 +132,7 @@ public class HeaderFrame : UIFrame
 
     public void OnClickAccessButton(UIButton pButton)
     {
-        RenrenorAudioList.Play("click-positive2");
+        OktAudioList.Play("click-positive2");
         SetFocusedButton(pButton);
     }
 
@@ -271,7 +271,7 @@ public class HeaderFrame : UIFrame
         m_gridAccessButtons.cellWidth = fCellWidth;
     }
 
-    protected void OnPanelOnWake(RenrenorTriggerEvent pEvent)
+    protected void OnPanelOnWake(OktTriggerEvent pEvent)
     {
         UIWindow pCurrentFrame = pEvent.GetParam<UIWindow>(0);
         if (pCurrentFrame != null)

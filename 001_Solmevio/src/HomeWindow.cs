@@ -21,7 +21,7 @@ public class HomeWindow : UIWindow
 	protected UIBadge		m_pBadgeDailyQuestion;
 	
 	[SerializeField]
-	protected UIRenrenorButton	m_pBtnDailyQuestion;
+	protected UIOktButton	m_pBtnDailyQuestion;
 
 	protected Transform		m_tTitle;
 	
@@ -68,9 +68,9 @@ public class HomeWindow : UIWindow
 		{
 			SingletonClass<PlayerDataManager>.GetInstance().CheckSeasonRewards();
 
-			if(RenrenorDirect.Store != null && RenrenorDirect.Store.IsStoreAvailable())
+			if(OktDirect.Store != null && OktDirect.Store.IsStoreAvailable())
 			{
-				RenrenorDirect.Store.ValidateAllPurchases();
+				OktDirect.Store.ValidateAllPurchases();
 			}
 		}
 
@@ -107,9 +107,9 @@ public class HomeWindow : UIWindow
 			pNetwork.InitializeGameDependencies(pPopup, pBanner, null);
 		}
 
-		RenrenorDirect.AdSystem.ShowAd("WelcomeEvent", (sServiceName, eResult) => {}); 
+		OktDirect.AdSystem.ShowAd("WelcomeEvent", (sServiceName, eResult) => {}); 
 		
-		RenrenorDirect.AdSystem.ShowBanner("HomeBannerEvent");
+		OktDirect.AdSystem.ShowBanner("HomeBannerEvent");
 	}
 
 	override protected void AfterWake()
@@ -126,7 +126,7 @@ public class HomeWindow : UIWindow
 	{
 		base.OnSleep();
 		// Pairs with ShowBanner in OnWake so the home banner does not stay over the next window.
-		RenrenorDirect.AdSystem.HideBanner();
+		OktDirect.AdSystem.HideBanner();
 	}
 	
 	#endregion
@@ -135,7 +135,7 @@ public class HomeWindow : UIWindow
 
 	public void OnClickSinglePlayer()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		
 		// Loading is shown first and the window opens on a later scheduler tick, so the overlay
 		// gets drawn before the heavier open.
@@ -149,13 +149,13 @@ public class HomeWindow : UIWindow
 		}, null); 
 		
 		// The ads the single-player flow may need are preloaded here so they are ready when shown.
-		if(RenrenorDirect.AdSystem != null)
+		if(OktDirect.AdSystem != null)
 		{
-			RenrenorDirect.AdSystem.PreloadAd("Pre_Question");
-			RenrenorDirect.AdSystem.PreloadAd("Defeat_Powerup");
-			RenrenorDirect.AdSystem.PreloadBanner("Not_On_Facebook_Banner");
-            RenrenorDirect.AdSystem.PreloadAd("No_More_Lives");
-            RenrenorDirect.AdSystem.PreloadAd("Time_Over");
+			OktDirect.AdSystem.PreloadAd("Pre_Question");
+			OktDirect.AdSystem.PreloadAd("Defeat_Powerup");
+			OktDirect.AdSystem.PreloadBanner("Not_On_Facebook_Banner");
+            OktDirect.AdSystem.PreloadAd("No_More_Lives");
+            OktDirect.AdSystem.PreloadAd("Time_Over");
 		}
 
 		SingletonClass<TriggerManager>.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.SINGLE_PLAYER.ToString());
@@ -165,7 +165,7 @@ public class HomeWindow : UIWindow
 	{
 		UIWindowManager.OpenWindow<PreChallengeFriendWindow>();
 
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		SingletonClass<TriggerManager>.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.MULTIPLAYER.ToString());
 	}
@@ -174,7 +174,7 @@ public class HomeWindow : UIWindow
 	{
 		if(SingletonClass<PlayerDataManager>.GetInstance().CanOfferDailyQuestion())
 		{
-			RenrenorAudioList.Play("click-positive1");
+			OktAudioList.Play("click-positive1");
 
 			MissionManager.StartDailyQuestion();
 
@@ -208,7 +208,7 @@ public class HomeWindow : UIWindow
 		bool bOnline	= (bool)parameters[0];
 		bool bGood		= (bool)parameters[1];
 		
-		ZendaLia pFb = RenrenorDirect.Facebook;
+		ZendaLia pFb = OktDirect.Facebook;
 
 		// Reconnecting only on a good connection and when the sync manager allows it keeps every
 		// status change from starting a new Facebook login.

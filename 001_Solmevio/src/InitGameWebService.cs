@@ -44,12 +44,12 @@ public class InitGameWebService : BaseCoroutineNode
 		
 		string sClientInfo = GetCi();
 		lDefaultParams.Add("ci", sClientInfo);
-		RenrenorWebServerConfig pWebConfig = new RenrenorWebServerConfig(SceneInitializer.GetInstance().m_sSecret, 5f, 1.0f, lDefaultParams, true, "md5", false, 30f);
+		OktWebServerConfig pWebConfig = new OktWebServerConfig(SceneInitializer.GetInstance().m_sSecret, 5f, 1.0f, lDefaultParams, true, "md5", false, 30f);
 
 
 		// The file system stores files zlib-compressed with Murmur3 hashes under meta/, keyed by
 		// the same secret.
-		RenrenorDirect.FileSystem.Initialize(new Solmevio.FileSystem.RenrenorFileSystemConfig(true, SceneInitializer.GetInstance().m_sSecret, Solmevio.FileSystem.CompressionType.COMPRESSION_ZLIB, Solmevio.FileSystem.HashType.HASH_MURMUR3, "meta/"));
+		OktDirect.FileSystem.Initialize(new Solmevio.FileSystem.OktFileSystemConfig(true, SceneInitializer.GetInstance().m_sSecret, Solmevio.FileSystem.CompressionType.COMPRESSION_ZLIB, Solmevio.FileSystem.HashType.HASH_MURMUR3, "meta/"));
 
 		SingletonClass<ServiceLocator>.GetInstance().GetEncryptionUtility().SetPassword(SceneInitializer.GetInstance().m_sSecret);
 

@@ -20,9 +20,9 @@ public class InitializerContextMain : IContextRoot
 		container.Bind <IContainer>().AsSingle();
 		container.Bind <IEncryption>().AsSingle<DESEncryptionUtility>();
 		container.Bind <ModelFactoryUtility>().AsSingle<ModelFactoryUtility>();
-		container.Bind <IRenrenorModelFactory>().AsSingle<GameModelFactory>();
+		container.Bind <IOktModelFactory>().AsSingle<GameModelFactory>();
 	
-		container.Bind <IRenrenorDataManager>().AsSingle<SqliteDataManager>();
+		container.Bind <IOktDataManager>().AsSingle<SqliteDataManager>();
 		container.Bind <PlayerDataManager>().AsSingle<PlayerDataManager>();
 		PlayerDataManager _profileData = (PlayerDataManager) container.Build< PlayerDataManager>();
 

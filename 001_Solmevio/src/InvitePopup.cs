@@ -11,11 +11,11 @@ public class InvitePopup : BaseSelectOptionPopup
     protected const string FB_OBJECT_ID_INVITE = "YOUR_FB_OBJECT_ID";
 
     [SerializeField]
-    protected UIRenrenorSprite m_pFacebookButton = null;
+    protected UIOktSprite m_pFacebookButton = null;
     [SerializeField]
-    protected UIRenrenorSprite m_pWhatsAppButton = null;
+    protected UIOktSprite m_pWhatsAppButton = null;
     [SerializeField]
-    protected UIRenrenorSprite m_pTwitterButton = null;
+    protected UIOktSprite m_pTwitterButton = null;
 
     [SerializeField]
     protected UISprite m_pFacebookSelected = null;
@@ -39,7 +39,7 @@ public class InvitePopup : BaseSelectOptionPopup
 
         // Facebook is offered only when logged in, since the invite goes through the Facebook
         // invite module.
-        if (RenrenorDirect.Facebook.IsLogged())
+        if (OktDirect.Facebook.IsLogged())
         {
             m_pFacebookButton.gameObject.SetActive(true);
             OnClickFBButton();
@@ -48,7 +48,7 @@ public class InvitePopup : BaseSelectOptionPopup
         {
             m_pFacebookButton.gameObject.SetActive(false);
         }
-        if (RenrenorDirect.SharingService.IsWhatsAppAvailable())
+        if (OktDirect.SharingService.IsWhatsAppAvailable())
         {
             m_pWhatsAppButton.gameObject.SetActive(true);
         }
@@ -57,7 +57,7 @@ public class InvitePopup : BaseSelectOptionPopup
             m_pWhatsAppButton.gameObject.SetActive(false);
         }
 
-        if (RenrenorDirect.SharingService.IsTwitterAvailable())
+        if (OktDirect.SharingService.IsTwitterAvailable())
         {
             m_pTwitterButton.gameObject.SetActive(true);
         }
@@ -150,14 +150,14 @@ public class InvitePopup : BaseSelectOptionPopup
             case InviteOptions.Facebook:
                 // The Facebook invite reports no result, so it always counts as shared and the
                 // popup closes.
-                RenrenorDirect.Facebook.GetInviteModule().Invite("Default Share Message", FB_OBJECT_ID_INVITE, new string[0]);
+                OktDirect.Facebook.GetInviteModule().Invite("Default Share Message", FB_OBJECT_ID_INVITE, new string[0]);
                 bWasShared = true;
                 break;
             case InviteOptions.Twitter:
-                bWasShared = RenrenorDirect.SharingService.ShareByTwitter("Default Share Message");
+                bWasShared = OktDirect.SharingService.ShareByTwitter("Default Share Message");
                 break;
             case InviteOptions.WhatsApp:
-                bWasShared = RenrenorDirect.SharingService.ShareByWhatsApp("Default Share Message");
+                bWasShared = OktDirect.SharingService.ShareByWhatsApp("Default Share Message");
                 break;
             default:
                 break;

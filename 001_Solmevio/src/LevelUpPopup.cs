@@ -5,9 +5,9 @@ public class LevelUpPopup : QuizBasePopup
     public const float ANIM_SIZE_SCALE = 1.25f;
 
     [SerializeField]
-    protected UIRenrenorLabel m_labelLevel = null;
+    protected UIOktLabel m_labelLevel = null;
     [SerializeField]
-    protected UIRenrenorLabel m_labelReward = null;
+    protected UIOktLabel m_labelReward = null;
     [SerializeField]
     protected PlayerDataView m_pPlayerDataView = null;
     [SerializeField]

@@ -10,15 +10,15 @@ using Solmevio.Localization;
 public class LoadingScreenFrame : UIFrame
 {
     [SerializeField]
-    private UIRenrenorButton m_buttonClose = null;
+    private UIOktButton m_buttonClose = null;
     [SerializeField]
-    private UIRenrenorLabel m_labelInfo = null;
+    private UIOktLabel m_labelInfo = null;
     [SerializeField]
-    private UIRenrenorLabel m_labelTitle = null;// Title, if any.
+    private UIOktLabel m_labelTitle = null;// Title, if any.
     [SerializeField]
     private UISprite m_imgBackground = null;
     [SerializeField]
-    private UIRenrenorButton m_buttonConfirm = null;
+    private UIOktButton m_buttonConfirm = null;
     [SerializeField]
     private Transform m_tLoadingSprite = null;
 

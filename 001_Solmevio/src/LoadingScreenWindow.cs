@@ -1,5 +1,6 @@
 using UnityEngine;
 using Solmevio.Localization;
+using Solmevio.Utils;
 
 
 public class LoadingScreenWindow : UIWindow 

@@ -34,7 +34,7 @@ public class LoginWindow : UIWindow
 
 		m_buttonFacebook.isEnabled = false;
 		
-		ZendaLia pFb = RenrenorDirect.Facebook;
+		ZendaLia pFb = OktDirect.Facebook;
 		
 		if(pFb != null && pFb.IsAvailable())
 		{
@@ -90,7 +90,7 @@ public class LoginWindow : UIWindow
 
 	public void OnClickFacebook()
 	{
-		ZendaLia pFb = RenrenorDirect.Facebook;
+		ZendaLia pFb = OktDirect.Facebook;
 
 		if(pFb != null)
 		{
@@ -105,7 +105,7 @@ public class LoginWindow : UIWindow
 
 	void OnLoginSuccess (int result, string msg)
 	{
-		if(result > 0 && RenrenorDirect.Facebook.IsLogged())
+		if(result > 0 && OktDirect.Facebook.IsLogged())
 		{
 			SingletonClass<TriggerManager>.GetInstance().TriggerOnFacebookLogin("LoginWindow");
 
@@ -130,7 +130,7 @@ public class LoginWindow : UIWindow
 			Handheld.StartActivityIndicator();		
 		#endif
 		//wait for facebook LoginStatus.
-		while(!RenrenorDirect.Facebook.IsLogged())
+		while(!OktDirect.Facebook.IsLogged())
 		{
 			yield return null;
 		}
@@ -143,7 +143,7 @@ public class LoginWindow : UIWindow
 
 	IEnumerator _FetchFacebookInfo()
 	{
-		RenrenorDirect.Facebook.GetPlayerFbInfo(OnGetFbUserInfo);
+		OktDirect.Facebook.GetPlayerFbInfo(OnGetFbUserInfo);
 		
 		//waiting for facebook response on GetPlayerFbInfo
 		while(!m_bGotPlayerInfo)
@@ -204,7 +204,7 @@ public class LoginWindow : UIWindow
 	
 	private IEnumerator checkFacebookAvailability()
 	{
-		ZendaLia servFb = RenrenorDirect.Facebook;
+		ZendaLia servFb = OktDirect.Facebook;
 		
 		if(servFb != null)
 		{

@@ -19,9 +19,9 @@ public class Main : IContextRoot
 	#region persistency
 
 
-	IRenrenorDataManager SetupSQLite()
+	IOktDataManager SetupSQLite()
 	{
-		SqliteDataManager pData = (SqliteDataManager)(container.Build <IRenrenorDataManager>() );
+		SqliteDataManager pData = (SqliteDataManager)(container.Build <IOktDataManager>() );
 
 		Dictionary<string,string> vParams = new Dictionary<string, string>();
 
@@ -36,9 +36,9 @@ public class Main : IContextRoot
 
 		container.Bind <IContainer>().AsSingle();
 		container.Bind <IEncryption>().AsSingle<DESEncryptionUtility>();
-		container.Bind <IRenrenorDataManager>().AsSingle<SqliteDataManager>();
+		container.Bind <IOktDataManager>().AsSingle<SqliteDataManager>();
 		container.Bind <ModelFactoryUtility>().AsSingle<ModelFactoryUtility>();
-		container.Bind <IRenrenorModelFactory>().AsSingle<GameModelFactory>();
+		container.Bind <IOktModelFactory>().AsSingle<GameModelFactory>();
 
 		PlayerDataManager.ClearInstance();
 		container.Bind <PlayerDataManager>().AsSingle<PlayerDataManager>();
@@ -48,7 +48,7 @@ public class Main : IContextRoot
 		container.Bind <SinglePlayerModeManager>().AsSingle<SinglePlayerModeManager>();
 		SinglePlayerModeManager _questionsDB  = (SinglePlayerModeManager)container.Build< SinglePlayerModeManager>();
 
-		IRenrenorDataManager pData = SetupSQLite();
+		IOktDataManager pData = SetupSQLite();
 		ModelFactoryUtility pGameModelFactory = container.Build <ModelFactoryUtility>();
 
 		Question pQuestion = pGameModelFactory.GetQuestion(2);

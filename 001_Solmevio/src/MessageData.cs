@@ -82,6 +82,14 @@ public class MessageData
     }
 
     /// <summary>
+    /// States as the manager names them: a pending message is one not read yet.
+    /// </summary>
+    public static class STATE
+    {
+        public const MESSAGE_STATE PANDING = MESSAGE_STATE.NOT_READ;
+    }
+
+    /// <summary>
     /// My own methods.
     /// </summary>
     public void Consume()

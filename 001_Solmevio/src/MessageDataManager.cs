@@ -45,12 +45,12 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
             m_lMessageData = new List<MessageData>();
 
             m_bIsRequesting = true;
-           if(RenrenorDirect.Facebook != null && RenrenorDirect.Facebook.IsLogged())
+           if(OktDirect.Facebook != null && OktDirect.Facebook.IsLogged())
            {
-                RenrenorDirect.Facebook.GetObjectModule().GetObjectsAsked(OnGetAppRequests, true);
+                OktDirect.Facebook.GetObjectModule().GetObjectsAsked(OnGetAppRequests, true);
                 // Two queries share one callback. The first reply clears the busy flag while the
                 // second may still be on its way.
-                RenrenorDirect.Facebook.GetObjectModule().GetObjectsReceived(OnGetAppRequests, true);
+                OktDirect.Facebook.GetObjectModule().GetObjectsReceived(OnGetAppRequests, true);
             }
             else{
                 m_bIsRequesting = false;
@@ -73,7 +73,7 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
         SingletonClass<TriggerManager>.GetInstance().TriggerOnMessageDataReceived(m_lMessageData);
     }
 
-    protected void OnCallRequestEnergyMessagesResponse( RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse )
+    protected void OnCallRequestEnergyMessagesResponse( OktWebRequestData pRequest, OktWebRequestResponse pResponse )
 	{
 		m_bIsRequesting = false;
 		if (pResponse.Passed())

@@ -9,7 +9,7 @@ using Solmevio.Web;
 using Solmevio.Trigger;
 using Solmevio.JSON;
 using System;
-using OktDirect;
+using static OktDirect;
 
 /// <summary>
 /// Debugger shows the wrapped message through DebuggerDisplay.

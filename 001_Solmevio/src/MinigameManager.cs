@@ -8,6 +8,7 @@ using Solmevio.Trigger;
 using Solmevio.Localization;
 using Solmevio.AdSystem;
 using Solmevio.Utils;
+using Config = Solmevio.AdSystem.Config;
 
 public class MinigameManager
 {
@@ -57,7 +58,7 @@ public class MinigameManager
 				popup.ReadyYesCancel(
 					Lokaki.GetText(282),
 					Lokaki.GetText(284),
-					onYes:()=>{
+					delConfirm:()=>{
 						OktDirect.AdSystem.ShowRewardAd("No_More_Lives", (string sServiceName, OktAdSystem.AdResult completed, Config.RewardInfo reward) =>
 						{
 							if (completed == OktAdSystem.AdResult.SUCCESS)
@@ -65,7 +66,7 @@ public class MinigameManager
 								StartMinigame(m_pCurrentMissionData, true);
 							}
 						});},
-					onNo:()=>{
+					delCancel:()=>{
 						TriggerManager.GetInstance().TriggerOnRewardedAdOffer("No_More_Lives");
 
 						UIPopupManager.OpenPopup<NoEnergyPopup>();

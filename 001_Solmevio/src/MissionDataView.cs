@@ -10,10 +10,10 @@ public class MissionDataView : Solmevio.Utils.AutoReferenceMonoBehaviour
 	[SerializeField] protected UISprite		m_spriteStageState		= null;
 	[SerializeField] protected UITexture	m_textureStageIcon = null;
 	[SerializeField] protected UISprite[]	m_vSpriteStars			= null;
-	[SerializeField] protected UIRenrenorLabel	m_labelStageNumber		= null;
+	[SerializeField] protected UIOktLabel	m_labelStageNumber		= null;
 
 	[SerializeField] protected PlayerDataView[] m_vPlayerDataView		= null;
-	[SerializeField] protected UIRenrenorButton		m_buttonFriendDetails	= null;
+	[SerializeField] protected UIOktButton		m_buttonFriendDetails	= null;
 	[SerializeField] protected GameObject		m_pButtonFriendsHidden	= null;
 	[SerializeField] protected GameObject		m_pButtonFriendsShown	= null;
 	[SerializeField] protected UIWidget			m_pFriends				= null;
@@ -379,7 +379,7 @@ public class MissionDataView : Solmevio.Utils.AutoReferenceMonoBehaviour
 	/// Moves a friend marker onto this node (or off it when null) and shifts the friends group up
 	/// or back to fit.
 	/// </summary>
-	public void SetPlayerDataView(PlayerDataView pPlayerDataView, bool bAnimate)
+	public void SetPlayerDataView(PlayerDataView pPlayerDataView, bool bAnimate = false)
 	{
 		if (m_pFriends == null) {
 			return;

@@ -123,22 +123,22 @@ public class MissionManager
         // running multiplayer challenge skip the energy check.
         if (PlayerDataManager.GetData().HasEnergy() == false && bCheckEnergy == true && PlayerDataManager.Instance.DailyQuestion == false)
         {
-            if (RenrenorDirect.AdSystem.CanShowEvent("No_More_Lives", 1f))
+            if (OktDirect.AdSystem.CanShowEvent("No_More_Lives", 1f))
             {
                 popup = GenericPopup.Spawn();
                 popup.Hide();
                 popup.ReadyYesCancel(Lokaki.GetText("str_question_time_title"),
                     Lokaki.GetText("str_watch_ad_to_get_energy_description"),
-                    yesButtonText: null, cancelButtonText: null,
-                    onYes: () =>
+                    sConfirm: null, sCancel: null,
+                    delConfirm: () =>
                     {
                         // The round starts from the callback whatever the ad result is.
-                        RenrenorDirect.AdSystem.ShowRewardAd("No_More_Lives", (sServiceName, completed, reward) =>
+                        OktDirect.AdSystem.ShowRewardAd("No_More_Lives", (sServiceName, completed, reward) =>
                         {
                             InitQuestionPopup();
                         });
                     },
-                    onCancel: () =>
+                    delCancel: () =>
                     {
                         TriggerManager.Instance.TriggerOnRewardedAdOffer("No_More_Lives", false);
                         UIPopupManager.OpenPopup<NoEnergyPopup>();
@@ -153,11 +153,11 @@ public class MissionManager
         }
         else
         {
-            if (RenrenorDirect.AdSystem.CanShowEvent("Pre_Question", 0.35f) && PlayerDataManager.Instance.DailyQuestion == false)
+            if (OktDirect.AdSystem.CanShowEvent("Pre_Question", 0.35f) && PlayerDataManager.Instance.DailyQuestion == false)
             {
                 Action aYes, aCancel;
                 aYes = () => {
-                    RenrenorDirect.AdSystem.ShowRewardAd("Pre_Question", (sServiceName, completed, reward) => { 
+                    OktDirect.AdSystem.ShowRewardAd("Pre_Question", (sServiceName, completed, reward) => { 
                         // Here the popup is queued rather than opened, so it shows after the ad
                         // flow's popups.
                         InitQuestionPopup(true);
@@ -306,9 +306,9 @@ public class MissionManager
                 // WaitAnswer.
                 SetState(STATE.Prepare);
                 TriggerManager.Instance.TriggerOnQuestionStarted(GetCurrentQuestion());
-                if (UIRenrenorCamera.HasInstance())
+                if (UIOktCamera.HasInstance())
                 {
-                    UIRenrenorCamera.GetInstance().LockInput(INPUT_LOCK_KEY);
+                    UIOktCamera.GetInstance().LockInput(INPUT_LOCK_KEY);
                 }
             }
 
@@ -320,9 +320,9 @@ public class MissionManager
             {
                 SetState(STATE.WaitAnswer);
 
-                if (UIRenrenorCamera.HasInstance())
+                if (UIOktCamera.HasInstance())
                 {
-                    UIRenrenorCamera.GetInstance().UnlockInput(INPUT_LOCK_KEY);
+                    UIOktCamera.GetInstance().UnlockInput(INPUT_LOCK_KEY);
                 }
             }
         }
@@ -330,9 +330,9 @@ public class MissionManager
         {
             if (IsFinished())
             {
-                if (UIRenrenorCamera.HasInstance())
+                if (UIOktCamera.HasInstance())
                 {
-                    UIRenrenorCamera.GetInstance().LockInput(INPUT_LOCK_KEY);
+                    UIOktCamera.GetInstance().LockInput(INPUT_LOCK_KEY);
                 }
 
                 // A question that ended with its time running out counts as wrong. A selected
@@ -406,9 +406,9 @@ public class MissionManager
                     m_pPopup = null;
 
                     // Allow user to use the buttons again
-                    if (UIRenrenorCamera.HasInstance())
+                    if (UIOktCamera.HasInstance())
                     {
-                        UIRenrenorCamera.GetInstance().UnlockInput(INPUT_LOCK_KEY);
+                        UIOktCamera.GetInstance().UnlockInput(INPUT_LOCK_KEY);
                     }
 
                     SetState(STATE.Dead);
@@ -531,7 +531,7 @@ public class MissionManager
     /// </summary>
     protected void OnTimeEnd()
     {
-        if(RenrenorDirect.AdSystem.ValidateRenrenorAdSystem() && RenrenorDirect.AdSystem.CanShowEvent("Time_Over", 1f))
+        if(OktDirect.AdSystem.ValidateOktAdSystem() && OktDirect.AdSystem.CanShowEvent("Time_Over", 1f))
         {
             GameplayQuestionPopup pPopup = UIPopupManager.GetPopup<GameplayQuestionPopup>(true);
             GenericPopup.SpawnForQueue(delegate(UIPopup popup)
@@ -539,9 +539,9 @@ public class MissionManager
                 GenericPopup pGenericPopup = (GenericPopup)popup;
                 pGenericPopup.ReadyYesCancel(Lokaki.GetText("str_question_time_title"),
                                                     Lokaki.GetText("str_question_time_description"),
-                                                    yesButtonText: null,cancelButtonText: null,
-                                                    onYes: () => {
-                                                        RenrenorDirect.AdSystem.ShowRewardAd("Time_Over",delegate(string sServiceName, global::Solmevio.AdSystem.RenrenorAdSystem.AdResult pResult, global::Solmevio.AdSystem.Config.RewardInfo pReward) {
+                                                    sConfirm: null,sCancel: null,
+                                                    delConfirm: () => {
+                                                        OktDirect.AdSystem.ShowRewardAd("Time_Over",delegate(string sServiceName, global::Solmevio.AdSystem.OktAdSystem.AdResult pResult, global::Solmevio.AdSystem.Config.RewardInfo pReward) {
                                                             // Time-over counting waits until the ad or cancel
                                                             // choice is made. Until then, the question popup is
                                                             // closed and the state is already PrepareNext.
@@ -550,7 +550,7 @@ public class MissionManager
                                                             TriggerManager.Instance.TriggerOnQuestionAnswered(GetCurrentQuestion());
                                                             pPopup.Open(this);
                                                         });
-                                                    },onCancel:() => {
+                                                    },delCancel:() => {
                                                         m_iWrongAnswer++;
                                                         MarkCorrectAnswer();
                                                         TriggerManager.Instance.TriggerOnQuestionAnswered(GetCurrentQuestion());
@@ -1362,7 +1362,7 @@ public class MissionManager
         }
 
         // Randomize wrongs
-        VelsaniaRandom<int> pVelsaniaRandom = new VelsaniaRandom<int>(vWrong);
+        ClbRandom<int> pVelsaniaRandom = new ClbRandom<int>(vWrong);
         int[] vEliminate = new int[iAmountToEliminate];
         // VelsaniaRandom draws from the wrong-answer indexes, and m_iDefsPowerupEliminateAmount of
         // them are passed to the popup.
@@ -1501,8 +1501,8 @@ public class MissionManager
             MissionManager pManager = new MissionManager();
             pManager.m_lQuestions = new List<QuestionData>(Defs.NUMBER_OF_QUESTIONS_PER_MISSION);
             pManager.m_pMissionData = pMissionData;
-            VelsaniaRandom<ThemeData> themeSource =
-                new VelsaniaRandom<ThemeData>(pMissionData.GetSelectedThemeList());
+            ClbRandom<ThemeData> themeSource =
+                new ClbRandom<ThemeData>(pMissionData.GetSelectedThemeList());
 
             List<long> lQuestionId = new List<long>(Defs.NUMBER_OF_QUESTIONS_PER_MISSION);
             // The loop count comes from the list's capacity, which is

@@ -331,18 +331,18 @@ public class MissionMapWindow : UIWindow, ILineDrawer
       {
         if (pItemView.GetData().IsUnlocked())
         {
-          RenrenorAudioList.Play("click-positive1", 0f);
+          OktAudioList.Play("click-positive1", 0f);
         }
         else
         {
           // locked!
-          RenrenorAudioList.Play("click-negative4", 0f);
+          OktAudioList.Play("click-negative4", 0f);
         }
       }
 
       // The mission opens whatever the ad result is, and locked missions reach StartMission as
       // well, which ignores them.
-      RenrenorDirect.AdSystem.ShowAd("PreMissionEvent", (string sServiceName, RenrenorAdSystem.AdResult eResult) =>
+      OktDirect.AdSystem.ShowAd("PreMissionEvent", (string sServiceName, OktAdSystem.AdResult eResult) =>
       {
         // Only runs after the ad callback fires, so a callback that never arrives means the
         // mission never opens.
@@ -353,7 +353,7 @@ public class MissionMapWindow : UIWindow, ILineDrawer
 
   public void OnClicKBack()
   {
-    RenrenorAudioList.Play("click-negative3", 0f);
+    OktAudioList.Play("click-negative3", 0f);
     Close();
   }
 

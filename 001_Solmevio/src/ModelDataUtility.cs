@@ -12,7 +12,7 @@ public class ModelDataUtility
 	/// Output keeps the order of ids; ids with no matching model are skipped, and the list is
 	/// cleared first.
 	/// </summary>
-	public void FillList<T>(List<T> lItems, List<T> lListToFill, long[] ids) where T : RenrenorModelBase, new()
+	public void FillList<T>(List<T> lItems, List<T> lListToFill, long[] ids) where T : OktModelBase, new()
 	{
 		lListToFill.Clear ();
 		foreach (long id in ids)

@@ -190,10 +190,10 @@ public class MultiplayerTriggerer : Solmevio.Patterns.SingletonComponent<Multipl
 			{
 				// Input stays locked until the random opponent search calls back; the same key
 				// must be used to unlock it.
-				UIRenrenorCamera.GetInstance().LockInput("SelectOpponent");
+				UIOktCamera.GetInstance().LockInput("SelectOpponent");
 				MultiplayerManager.GetInstance().SelectRandomOpponent(()=>
 				{
-					UIRenrenorCamera.GetInstance().UnlockInput("SelectOpponent", true);
+					UIOktCamera.GetInstance().UnlockInput("SelectOpponent", true);
 				});
 			}
 		}

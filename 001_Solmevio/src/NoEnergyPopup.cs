@@ -17,13 +17,13 @@ public class NoEnergyPopup : QuizBasePopup
     [SerializeField]
     protected PlayerDataView m_pPlayerDataView = null;
     [SerializeField]
-    protected UIRenrenorButton m_buttonEnergyRefill;
+    protected UIOktButton m_buttonEnergyRefill;
     [SerializeField]
-    protected UIRenrenorButton m_buttonEnergyAsk;
+    protected UIOktButton m_buttonEnergyAsk;
     [SerializeField]
-    protected UIRenrenorLabel m_labelEnergyRefillPrice = null;
+    protected UIOktLabel m_labelEnergyRefillPrice = null;
     [SerializeField]
-    protected UIRenrenorLabel m_labelDescription = null;
+    protected UIOktLabel m_labelDescription = null;
 
     protected ClbTimingChecker m_pTimer = null;
     #endregion
@@ -97,10 +97,10 @@ public class NoEnergyPopup : QuizBasePopup
         ShopItemData pShopItemData = GameDataReaderUtility.GetShopItemData(ITEM_TYPE.EnergyRefill, SHOP_ITEM_CURRENCY.IAP);
         if (pShopItemData != null)
         {
-            RenrenorStoreManager pRenrenorStoreManager = RenrenorDirect.Store;
+            OktStoreManager pRenrenorStoreManager = OktDirect.Store;
             if (pRenrenorStoreManager != null)
             {
-                RenrenorStoreProduct pItem = pRenrenorStoreManager.GetProductByName(pShopItemData.GetName());
+                OktStoreProduct pItem = pRenrenorStoreManager.GetProductByName(pShopItemData.GetName());
                 if (pItem != null)
                 {
                     SetIapInfo(pItem.GetFormattedPrice());
@@ -206,7 +206,7 @@ public class NoEnergyPopup : QuizBasePopup
 
     public void OnClickBuy()
     {
-        RenrenorAudioList.Play("click-positive1", 0.0f);
+        OktAudioList.Play("click-positive1", 0.0f);
 
         // buy stuff
         ShopItemData pShopItemData = GameDataReaderUtility.GetShopItemData(ITEM_TYPE.EnergyRefill, SHOP_ITEM_CURRENCY.IAP);
@@ -226,16 +226,16 @@ public class NoEnergyPopup : QuizBasePopup
 
     public void OnClickAskFriends()
     {
-        RenrenorAudioList.Play("click-positive1", 0.0f);
+        OktAudioList.Play("click-positive1", 0.0f);
 
         // check if player is facebook logged
-        if (RenrenorDirect.Facebook.IsLogged() == true)
+        if (OktDirect.Facebook.IsLogged() == true)
         {
             // craft facebook message
             string[] list = null;
             // The word "name" in text 237 is replaced with the player's name before sending; a
             // null recipient list is passed.
-            RenrenorDirect.Facebook.GetRequestModule().SendRequest(RenrenorFBRequestType.SEND_ENERGY, Lokaki.GetText(237).Replace("name", PlayerDataManager.Data.Name), "FACEBOOK_OBJECT_ID_PLACEHOLDER", list, OnFBRequestSent);
+            OktDirect.Facebook.GetRequestModule().SendRequest(OktFBRequestType.SEND_ENERGY, Lokaki.GetText(237).Replace("name", PlayerDataManager.Data.Name), "FACEBOOK_OBJECT_ID_PLACEHOLDER", list, OnFBRequestSent);
         }
         else
         {

@@ -36,14 +36,14 @@ public class NodeInitialRequests : BaseCoroutineNode
 		}
 	}
 
-	protected RenrenorLocker m_pRequests;
+	protected OktLocker m_pRequests;
 
 	protected override IEnumerator ExecuteStep(CoroutineTreeContext pContext, System.Action<string> dNotifySuccess, System.Action<string> dNotifyFailure)
 	{		
 		if(GameWebService.GetInstance().IsReady())
 		{
 			// A fresh locker each run; the node waits until every locked request is unlocked.
-			m_pRequests = new RenrenorLocker();
+			m_pRequests = new OktLocker();
 			RequestDailyReward();
 
 			while(m_pRequests.IsLocked())
@@ -64,7 +64,7 @@ public class NodeInitialRequests : BaseCoroutineNode
 		GameWebService.GetInstance().CallRequestGifts(OnReceiveItemsDailyReward);
 	}
 	
-	protected void OnReceiveItemsDailyReward(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+	protected void OnReceiveItemsDailyReward(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
 	{
 		// Unlocked before parsing, so a failed or malformed response cannot hold the node forever.
 		m_pRequests.Unlock("DailyReward", true);

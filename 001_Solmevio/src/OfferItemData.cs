@@ -259,7 +259,7 @@ public class OfferItemData
 
 	public	bool IsIapAvailable()
 	{
-		RenrenorStoreProduct product = ShopManager.GetInstance().GetProductByName(GetData());
+		OktStoreProduct product = ShopManager.GetInstance().GetProductByName(GetData());
 		if(product != null)
 		{
 			return product.IsEnabled();
@@ -410,12 +410,12 @@ public class OfferItemData
 
 	protected void StoreDate( string sKey,  DateTime pDate)
 	{
-		RenrenorPlayerPrefs.StoreDate( GetOfferPrePrefs()+sKey, pDate );
+		OktPlayerPrefs.StoreDate( GetOfferPrePrefs()+sKey, pDate );
 	}
 
 	protected DateTime  LoadDate( string sKey )
 	{
-		return RenrenorPlayerPrefs.LoadDate( GetOfferPrePrefs()+sKey, Today.AddDays(-5) );
+		return OktPlayerPrefs.LoadDate( GetOfferPrePrefs()+sKey, Today.AddDays(-5) );
 	}
 
 	protected void StoreInt( string sKey, int iValue )

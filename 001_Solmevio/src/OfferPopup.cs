@@ -108,7 +108,7 @@ public class OfferPopup : QuizBasePopup
 
 		m_eTrigger = OfferTriggerDefs.None;
 
-		RenrenorStoreProduct product = ShopManager.GetInstance().GetProductByName(m_pOfferData.GetData());
+		OktStoreProduct product = ShopManager.GetInstance().GetProductByName(m_pOfferData.GetData());
 
 		if( product != null )
 		{
@@ -138,7 +138,7 @@ public class OfferPopup : QuizBasePopup
 
 	public void OnClickBuy()
 	{
-		RenrenorStoreProduct product = ShopManager.GetInstance().GetProductByName(m_pOfferData.GetData());
+		OktStoreProduct product = ShopManager.GetInstance().GetProductByName(m_pOfferData.GetData());
 		
 		if( product != null )
 		{

@@ -21,7 +21,7 @@ public static class OfferTriggerEvents
         }
         else
         {
-            RenrenorLog.Log("offer.trigger", "Offer popup was not shown for shop unavailability");
+            OktLog.Log("offer.trigger", "Offer popup was not shown for shop unavailability");
         }
     }
 	
@@ -57,7 +57,7 @@ public static class OfferTriggerEvents
 	{
 		if (!SingletonClass<OffersManager>.GetInstance().IsAvailable())
 		{
-        	RenrenorLog.Log("offer.trigger", "'available' check... offer not shown.");
+        	OktLog.Log("offer.trigger", "'available' check... offer not shown.");
 			return;
 		}
 

@@ -71,7 +71,7 @@ public class PlayerData
     #endregion
     #region Constructors
 
-	public PlayerData(IRenrenorModel pModel = null)
+	public PlayerData(IOktModel pModel = null)
 	{
         m_iEnergy = 0;
         m_iLastLogin = 0;
@@ -319,7 +319,7 @@ public class PlayerData
 		if (m_bIsPlayer)
 		{
 			// Its me
-			if (RenrenorDirect.Facebook != null && RenrenorDirect.Facebook.IsLogged() == false)
+			if (OktDirect.Facebook != null && OktDirect.Facebook.IsLogged() == false)
 			{
 				sName = Lokaki.GetText("label_guest_users_for_account");
 			}
@@ -327,7 +327,7 @@ public class PlayerData
 		else if (IsSamePlayer(PlayerDataManager.Data))
 		{
 			// Its me, from another record
-			if (RenrenorDirect.Facebook != null && RenrenorDirect.Facebook.IsLogged() == false)
+			if (OktDirect.Facebook != null && OktDirect.Facebook.IsLogged() == false)
 			{
 				sName = Lokaki.GetText("label_guest_users_for_account");
 			}
@@ -883,7 +883,7 @@ public class PlayerData
 
         // The build flag is added to the dictionary after the model dump, so it is sent as the
         // string "1" or "0" next to the model fields.
-        if (QuizUtility.IsCyvoriaBuild())
+        if (QuizUtility.IsBemobiBuild())
         {
             pDictionary["Cyvoria"] = "1";
         }
@@ -1011,7 +1011,7 @@ public class PlayerData
 	}
 
 	#region IModelObject
-	public void FromModel(IRenrenorModel pModel)
+	public void FromModel(IOktModel pModel)
 	{
 		// Direct cast: passing a model that is not a Player throws InvalidCastException.
 		Player pPlayer = (Player) pModel;
@@ -1128,7 +1128,7 @@ public class PlayerData
 		m_sSeasonReward = pPlayer.season_reward;
 	}
 	
-	public void ToModel(IRenrenorModel pModel)
+	public void ToModel(IOktModel pModel)
 	{
 		Player pPlayer = (Player) pModel;
 		

@@ -74,7 +74,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
     /// IoC processed data manager.
     /// </summary>
     [Inject]
-    public IRenrenorDataManager m_pDataManager { private get; set; }
+    public IOktDataManager m_pDataManager { private get; set; }
 
     /// <summary>
     /// IoC processed storage manager.
@@ -164,7 +164,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         TriggerManager.OnChallengeFinish += OnChallengeFinish;
         TriggerManager.OnDataToSyncReceived += OnDataToSyncReceived;
         TriggerManager.OnPanelAfterWake += OnPanelAfterWake;
-        RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnMinigameStart.ToString(), OnMinigameStart);
+        OktTriggerManager.AddEvent(TriggerManager.EVENT.OnMinigameStart.ToString(), OnMinigameStart);
     }
 
     protected void InitDefs() {
@@ -418,7 +418,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
             SingletonClass<TriggerManager>.GetInstance().TriggerOnSoftCurrencyChange(iCurrentCoin, iNewValue);
 
             GetData().SetCoin(iNewValue);
-            RenrenorAudioList.Play("button-buy");
+            OktAudioList.Play("button-buy");
         }
     }
 
@@ -942,7 +942,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
             pPlayer.image_url = m_pData.GetFacebookData().url;
             pPlayer.name = m_pData.GetFacebookData().name;
         }
-        RenrenorSocialGameCenter pGameCenter = RenrenorDirect.GameCenter;
+        OktSocialGameCenter pGameCenter = OktDirect.GameCenter;
         if (pGameCenter != null && pGameCenter.IsAuthenticated()) {
             if (pPlayer.name.Contains("Convidado") || m_pData.GetFacebookData() == null) {
                 pPlayer.name = pGameCenter.GetPlayerName();
@@ -1061,8 +1061,8 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
                     pNextMissionData.SetStars(0);
                     SingletonClass<TriggerManager>.GetInstance().TriggerOnMissionUnlocked(pNextMissionData);
                 }
-                if (RenrenorDirect.GameCenter != null) {
-                    RenrenorDirect.GameCenter.PushAchievement("ACHIEVEMENT_ID_PLACEHOLDER", 1);
+                if (OktDirect.GameCenter != null) {
+                    OktDirect.GameCenter.PushAchievement("ACHIEVEMENT_ID_PLACEHOLDER", 1);
                 }
                 if (bShowReward && pNextMissionData == null) {
                     SingletonClass<TriggerManager>.GetInstance().TriggerOnWorldCompleteEvent(pWorldData);
@@ -1199,7 +1199,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         }
     }
 
-    protected void OnMinigameStart(RenrenorTriggerEvent pEvent) {
+    protected void OnMinigameStart(OktTriggerEvent pEvent) {
         ConsumeEnergy(1);
     }
 

@@ -18,7 +18,7 @@ public class PlayerDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, Solmevi
 	[SerializeField] protected UILabel			m_labelEnergyCooldown	= null;
 	[SerializeField] protected GameObject		m_pEnergyCooldownParent	= null;
 	[SerializeField] protected GameObject		m_pFacebook			= null;
-	[SerializeField] protected UIRenrenorSprite		m_spritePlayerBorder	= null;
+	[SerializeField] protected UIOktSprite		m_spritePlayerBorder	= null;
 	protected Transform		m_tTitle			= null;
 	protected UIGrid		m_pGridEnergyCooldown	= null;
 	protected UIWidget		m_pContent	= null;

@@ -16,7 +16,7 @@ public class PlayerSaveData
     public Player m_pPlayer;
     public List<Missionsave> m_lMissionSave;
     public List<Worldsave> m_lWorldSave;
-    public List<RenrenorModelBase> m_lSaves;
+    public List<OktModelBase> m_lSaves;
 
     /// <summary>
     /// Init runs here, so a save built with no progress data leaves m_lSaves null and GetSaves
@@ -31,10 +31,10 @@ public class PlayerSaveData
     /// Each Hashtable in the list becomes one new T, converted to a string dictionary before Load;
     /// every element must be a Hashtable or the foreach cast throws.
     /// </summary>
-    public void LoadModel<T>(ArrayList pList) where T : RenrenorModelBase, new() {
+    public void LoadModel<T>(ArrayList pList) where T : OktModelBase, new() {
         foreach (Hashtable i in pList) {
-            RenrenorModelBase renrenorModel = new T();
-            renrenorModel.Load(RenrenorGeneralUtility.HashtabletoDictionary<string, string>(i));
+            OktModelBase renrenorModel = new T();
+            renrenorModel.Load(OktGeneralUtility.HashtabletoDictionary<string, string>(i));
             m_lSaves.Add(renrenorModel);
         }
     }
@@ -45,7 +45,7 @@ public class PlayerSaveData
         if (pProgressData == null) return;
         // The list is replaced on every non-null call, so earlier saves are dropped and not
         // merged.
-        m_lSaves = new List<RenrenorModelBase>();
+        m_lSaves = new List<OktModelBase>();
 
         JsonObjectHelper oJsonObject = new JsonObjectHelper(pProgressData);
         if (oJsonObject.IsInitialized()) {
@@ -69,7 +69,7 @@ public class PlayerSaveData
     /// <summary>
     /// Returns the live list, not a copy.
     /// </summary>
-    public List<RenrenorModelBase> GetSaves() {
+    public List<OktModelBase> GetSaves() {
         return m_lSaves;
     }
 }

@@ -81,8 +81,8 @@ public class PlayerStatsData : IJsonObject
         jsonObject.Add("m_iWorldDifficult", this.m_iWorldDifficult);
         jsonObject.Add("m_iMissionIndex", this.m_iMissionIndex);
 
-        jsonObject.Add("m_lQuestionAnswered", RenrenorGeneralUtility.DictionarytoHashtable<string, int>(m_lQuestionAnswered));
-        jsonObject.Add("m_lQuestionCorrect", RenrenorGeneralUtility.DictionarytoHashtable<string, int>(m_lQuestionCorrect));
+        jsonObject.Add("m_lQuestionAnswered", OktGeneralUtility.DictionarytoHashtable<string, int>(m_lQuestionAnswered));
+        jsonObject.Add("m_lQuestionCorrect", OktGeneralUtility.DictionarytoHashtable<string, int>(m_lQuestionCorrect));
 
         return MiniJSON.JsonEncode(jsonObject);
     }

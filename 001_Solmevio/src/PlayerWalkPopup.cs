@@ -30,9 +30,9 @@ public class PlayerWalkPopup : UIPopup
 
         // This releases the lock taken during the walk; the key must match the one passed to
         // LockInput.
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
-            UIRenrenorCamera.GetInstance().UnlockInput("PlayerWalkPopup.Animation", true);
+            UIOktCamera.GetInstance().UnlockInput("PlayerWalkPopup.Animation", true);
         }
     }
 
@@ -111,9 +111,9 @@ public class PlayerWalkPopup : UIPopup
                 // Skips the walk if the player view already sits on the target mission.
                 if (pPlayerDataView != null && pPrevious != null && pCurrent != null && pCurrent.GetPlayerDataView() != pPlayerDataView)
                 {
-                    if (UIRenrenorCamera.HasInstance())
+                    if (UIOktCamera.HasInstance())
                     {
-                        UIRenrenorCamera.GetInstance().LockInput("PlayerWalkPopup.Animation");
+                        UIOktCamera.GetInstance().LockInput("PlayerWalkPopup.Animation");
                     }
 
                     pWindow.SnapToMission(pCurrent);                    

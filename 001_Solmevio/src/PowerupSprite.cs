@@ -11,14 +11,14 @@ using UnityEngine;
 public class PowerupSprite : Solmevio.Utils.AutoReferenceMonoBehaviour
 {
 	[SerializeField] protected UISprite		m_spriteIcon		= null;
-	[SerializeField] protected UIRenrenorLabel	m_labelAmount		= null;
-	[SerializeField] protected UIRenrenorLabel	m_labelPrice		= null;
+	[SerializeField] protected UIOktLabel	m_labelAmount		= null;
+	[SerializeField] protected UIOktLabel	m_labelPrice		= null;
 
 	/// <summary>
 	/// Excluded from auto-referencing; EditorOnScan collects every child button instead.
 	/// </summary>
 	[Solmevio.Utils.IgnoreAutoReference]
-	[SerializeField] protected UIRenrenorButton[]	m_vButtons		= null;
+	[SerializeField] protected UIOktButton[]	m_vButtons		= null;
 
 	[SerializeField] protected GameObject		m_pContentInventory	= null;
 	[SerializeField] protected GameObject		m_pContentCoin		= null;
@@ -36,7 +36,7 @@ public class PowerupSprite : Solmevio.Utils.AutoReferenceMonoBehaviour
 		base.EditorOnScan(bInverse);
 
 		//Finding the Sprite Buttons.
-		m_vButtons	= GetComponentsInChildren<UIRenrenorButton>();
+		m_vButtons	= GetComponentsInChildren<UIOktButton>();
 	}
 
 	//----------------------------------------------------
@@ -83,10 +83,10 @@ public class PowerupSprite : Solmevio.Utils.AutoReferenceMonoBehaviour
 			{
 				if(m_vButtons[i] != null)
 				{
-					UIRenrenorButton	pButton	= m_vButtons[i];
+					UIOktButton	pButton	= m_vButtons[i];
 					pButton.SetStyle( sButtonBGStyle);
 
-					UIRenrenorSprite	pButtonSprite	= pButton.GetComponent<UIRenrenorSprite>();
+					UIOktSprite	pButtonSprite	= pButton.GetComponent<UIOktSprite>();
 					if(pButtonSprite != null)
 					{
 						pButtonSprite.spriteName	= sButtonSpriteKey;

@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Solmevio.Spawnpool;
+using Solmevio.Localization;
+using Solmevio.AdSystem;
+using Solmevio.AdSystem.Config;
 
 #region UI
 public class PreChallengeFriendWindow : UIWindow
@@ -47,7 +50,7 @@ public class PreChallengeFriendWindow : UIWindow
   protected UISprite m_spriteEnemyForeground;
 
   [SerializeField]
-  protected UIRenrenorButton m_buttonNewChallenge;
+  protected UIOktButton m_buttonNewChallenge;
 
   protected int m_iTab = 0;
 
@@ -116,9 +119,9 @@ public class PreChallengeFriendWindow : UIWindow
   {
     base.OnClose();
 
-    if (RenrenorDirect.AdSystem != null)
+    if (OktDirect.AdSystem != null)
     {
-      RenrenorDirect.AdSystem.HideBanner();
+      OktDirect.AdSystem.HideBanner();
     }
   }
 
@@ -127,9 +130,9 @@ public class PreChallengeFriendWindow : UIWindow
     base.OnSleep();
     ClearList();
 
-    if (RenrenorDirect.AdSystem != null)
+    if (OktDirect.AdSystem != null)
     {
-      RenrenorDirect.AdSystem.HideBanner();
+      OktDirect.AdSystem.HideBanner();
     }
   }
 
@@ -142,13 +145,13 @@ public class PreChallengeFriendWindow : UIWindow
 
   public void OnClickNewGame()
   {
-    RenrenorAudioList.Play("click-positive2", 0f);
+    OktAudioList.Play("click-positive2", 0f);
     MultiplayerManager.GetInstance().StartChallenge(null);
   }
 
   public void OnClickMyTurn()
   {
-    RenrenorAudioList.Play("click-select", 0f);
+    OktAudioList.Play("click-select", 0f);
     m_iTab = 0;
 
     if (m_bDidRefresh)
@@ -159,7 +162,7 @@ public class PreChallengeFriendWindow : UIWindow
 
   public void OnClickEnemyTurn()
   {
-    RenrenorAudioList.Play("click-select", 0f);
+    OktAudioList.Play("click-select", 0f);
     m_iTab = 1;
 
     if (m_bDidRefresh)
@@ -172,7 +175,7 @@ public class PreChallengeFriendWindow : UIWindow
   {
     if (pView != null)
     {
-      RenrenorAudioList.Play("click-positive1", 0f);
+      OktAudioList.Play("click-positive1", 0f);
       ChallengeData pData = pView.GetChallengeData();
       MultiplayerManager.GetInstance().StartChallenge(pData);
     }
@@ -181,12 +184,12 @@ public class PreChallengeFriendWindow : UIWindow
   private void OnOutOfCoinsForChallenge(ChallengeData pData = null)
   {
     // Returns early when that other no-coin prompt was shown, so only one prompt appears.
-    if (QuizUtility.ShowCyvoriaNoCoin())
+    if (QuizUtility.ShowBemobiNoCoin())
     {
       return;
     }
 
-    if (RenrenorDirect.AdSystem.ValidateRenrenorAdSystem())
+    if (OktDirect.AdSystem.ValidateOktAdSystem())
     {
       GenericPopup pPopup = GenericPopup.Spawn();
       // The popup is hidden and then queued at -5, so it shows through the queue instead of at
@@ -198,11 +201,11 @@ public class PreChallengeFriendWindow : UIWindow
                             null,
                             delegate()
                             {
-                              RenrenorDirect.AdSystem.ShowRewardAd("Out_of_Coins", (string sServiceName, RenrenorAdSystem.AdResult completed, RewardInfo reward) =>
+                              OktDirect.AdSystem.ShowRewardAd("Out_of_Coins", (string sServiceName, OktAdSystem.AdResult completed, RewardInfo reward) =>
                               {
                                 // The challenge starts only when the ad finishes as completed; a
                                 // skipped or failed ad does nothing more.
-                                if (completed == RenrenorAdSystem.AdResult.Completed)
+                                if (completed == OktAdSystem.AdResult.Completed)
                                 {
                                   TriggerManager pTriggerManager = TriggerManager.GetInstance();
                                   pTriggerManager.TriggerOnRewardedAdOffer("Out_of_Coins", true);

@@ -19,13 +19,13 @@ public class PreMissionPopup : QuizBasePopup
     [SerializeField]
     protected PlayerDataView m_pPlayerInfo;
     [SerializeField]
-    protected UIRenrenorLabel m_labelThemeTitle;
+    protected UIOktLabel m_labelThemeTitle;
     [SerializeField]
-    protected UIRenrenorLabel m_labelStarCount;
+    protected UIOktLabel m_labelStarCount;
     [SerializeField]
-    protected UIRenrenorLabel m_labelLifeCount;
+    protected UIOktLabel m_labelLifeCount;
     [SerializeField]
-    protected UIRenrenorLabel m_labelPlayInfo;
+    protected UIOktLabel m_labelPlayInfo;
     [SerializeField]
     protected SpawnPool m_pThemeItemPool;
     [SerializeField]
@@ -35,7 +35,7 @@ public class PreMissionPopup : QuizBasePopup
     [SerializeField]
     protected UIWidget m_spriteThemeSelectBg;
     [SerializeField]
-    protected UIRenrenorButton m_buttonPlay;
+    protected UIOktButton m_buttonPlay;
     [SerializeField]
     protected UISprite[] m_vSpriteStars;
     [SerializeField]
@@ -413,7 +413,7 @@ public class PreMissionPopup : QuizBasePopup
                 pBtn.SetButtonEnabled(false);
                 pBtn.SetSize(m_vImageSizeDefault);
 
-                Solmevio.Utils.RenrenorNGUITools.Reparent(m_gridThemeList.transform, pBtn.transform);
+                Solmevio.Utils.OktNGUITools.Reparent(m_gridThemeList.transform, pBtn.transform);
             }
             m_gridThemeList.Reposition();
             m_scrollThemeList.ResetPosition();
@@ -476,7 +476,7 @@ public class PreMissionPopup : QuizBasePopup
                     }
 
                     pBtn.name = "m_gridThemeList[" + i + "]";
-                    Solmevio.Utils.RenrenorNGUITools.Reparent(m_gridThemeList.transform, pBtn.transform);
+                    Solmevio.Utils.OktNGUITools.Reparent(m_gridThemeList.transform, pBtn.transform);
                 }
             }
 
@@ -527,9 +527,9 @@ public class PreMissionPopup : QuizBasePopup
 
     protected void AutoPlaySelectedTheme()
     {
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
-            UIRenrenorCamera.GetInstance().UnlockInput("PreMissionPopup._StartRandomSelection", false);
+            UIOktCamera.GetInstance().UnlockInput("PreMissionPopup._StartRandomSelection", false);
         }
 
         PlaySelectedTheme();
@@ -633,9 +633,9 @@ public class PreMissionPopup : QuizBasePopup
 
         m_bSorted = true;
 
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
-            UIRenrenorCamera.GetInstance().LockInput("PreMissionPopup._StartRandomSelection");
+            UIOktCamera.GetInstance().LockInput("PreMissionPopup._StartRandomSelection");
         }
 
         #region VIEW ANIMATION
@@ -657,7 +657,7 @@ public class PreMissionPopup : QuizBasePopup
 
         // Range with int bounds excludes the upper bound, so this yields 2 or 3 full passes.
         int iMaxPassCount = UnityEngine.Random.Range(2, 4);
-        RenrenorAudioList.Play("random-scroll", 0.0f, null);
+        OktAudioList.Play("random-scroll", 0.0f, null);
 
         while (iPassCount < iMaxPassCount)
         {
@@ -689,8 +689,8 @@ public class PreMissionPopup : QuizBasePopup
         // starts before the icon has fully settled.
         yield return new WaitForSeconds(m_fSpeedAnim);
 
-        RenrenorAudioList.Stop("random-scroll", 0.0f);
-        RenrenorAudioList.Play("random-select", 0f, null);
+        OktAudioList.Stop("random-scroll", 0.0f);
+        OktAudioList.Play("random-select", 0f, null);
 
         #endregion
 
@@ -711,11 +711,11 @@ public class PreMissionPopup : QuizBasePopup
     IEnumerator _StartRandomSelection()
     {
 
-        RenrenorAudioList.Play("random-scroll", 0.0f, null);
+        OktAudioList.Play("random-scroll", 0.0f, null);
 
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
-            UIRenrenorCamera.GetInstance().LockInput("PreMissionPopup._StartRandomSelection");
+            UIOktCamera.GetInstance().LockInput("PreMissionPopup._StartRandomSelection");
         }
 
         float fSelectedDurations = 0.05f;
@@ -751,8 +751,8 @@ public class PreMissionPopup : QuizBasePopup
                     // spin stops on it only after more than maxSpins+1 sweeps.
                     if (passedCount > (maxSpins + 1))
                     {
-                        RenrenorAudioList.Stop("random-scroll", 0.0f);
-                        RenrenorAudioList.Play("random-select", 0f, null);
+                        OktAudioList.Stop("random-scroll", 0.0f);
+                        OktAudioList.Play("random-select", 0f, null);
 
 
                         bSpin = false;
@@ -783,9 +783,9 @@ public class PreMissionPopup : QuizBasePopup
                 break;
         }
 
-        if (UIRenrenorCamera.HasInstance())
+        if (UIOktCamera.HasInstance())
         {
-            UIRenrenorCamera.GetInstance().UnlockInput("PreMissionPopup._StartRandomSelection", false);
+            UIOktCamera.GetInstance().UnlockInput("PreMissionPopup._StartRandomSelection", false);
         }
     }
 

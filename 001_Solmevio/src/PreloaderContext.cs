@@ -30,7 +30,7 @@ public class PreloaderContext : UnityContext<PreloaderContextMain>
 
             vHeaders.Add("ci", sGameVersion);
 
-            RenrenorWebServerConfig config = new RenrenorWebServerConfig(m_sSecret,
+            OktWebServerConfig config = new OktWebServerConfig(m_sSecret,
 																 5.0f,
 				                                                 1.0f,
 																 vHeaders,

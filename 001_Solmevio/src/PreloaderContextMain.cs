@@ -17,9 +17,9 @@ public class PreloaderContextMain : IContextRoot
 	#region persistency
 
 	
-	IRenrenorDataManager SetupSQLite()
+	IOktDataManager SetupSQLite()
 	{
-		SqliteDataManager pData = (SqliteDataManager)(container.Build <IRenrenorDataManager>() );
+		SqliteDataManager pData = (SqliteDataManager)(container.Build <IOktDataManager>() );
 
 		return pData;
 	}
@@ -32,11 +32,11 @@ public class PreloaderContextMain : IContextRoot
 		
 		container.Bind <IContainer>().AsSingle();
         container.Bind <IEncryption>().AsSingle<DESEncryptionUtility>();
-		container.Bind <IRenrenorDataManager>().AsSingle<SqliteDataManager>();
+		container.Bind <IOktDataManager>().AsSingle<SqliteDataManager>();
 		container.Bind <ModelFactoryUtility>().AsSingle<ModelFactoryUtility>();
-		container.Bind <IRenrenorModelFactory>().AsSingle<GameModelFactory>();
+		container.Bind <IOktModelFactory>().AsSingle<GameModelFactory>();
 		
-		IRenrenorDataManager pData = SetupSQLite();
+		IOktDataManager pData = SetupSQLite();
 
 		GameDataStorageManager.ClearInstance();
 		container.Bind <GameDataStorageManager>().AsSingle<GameDataStorageManager>();

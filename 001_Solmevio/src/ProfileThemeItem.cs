@@ -9,7 +9,7 @@ using Solmevio.Spawnpool;
 public class ProfileThemeItem : AutoReferenceMonoBehaviour, IPoolObject
 {
 	[SerializeField]
-	private UIRenrenorLabel m_labelPercentage = null;
+	private UIOktLabel m_labelPercentage = null;
 
 	[SerializeField]
 	private UIProgressBar m_barPerformance = null;
@@ -60,7 +60,7 @@ public class ProfileThemeItem : AutoReferenceMonoBehaviour, IPoolObject
 	{
 		if(m_barPerformance != null)
 		{
-			UIRenrenorSprite sprite = m_barPerformance.GetComponent<UIRenrenorSprite>();
+			UIOktSprite sprite = m_barPerformance.GetComponent<UIOktSprite>();
 
 			if(sprite != null)
 			{
@@ -73,11 +73,11 @@ public class ProfileThemeItem : AutoReferenceMonoBehaviour, IPoolObject
 	{
 		if(m_barPerformance != null)
 		{
-			// The foreground is styled only when it is a UIRenrenorSprite; any other widget type is
+			// The foreground is styled only when it is a UIOktSprite; any other widget type is
 			// left unchanged.
-			if(m_barPerformance.foregroundWidget is UIRenrenorSprite)
+			if(m_barPerformance.foregroundWidget is UIOktSprite)
 			{
-				UIRenrenorSprite sprite = (UIRenrenorSprite)m_barPerformance.foregroundWidget;
+				UIOktSprite sprite = (UIOktSprite)m_barPerformance.foregroundWidget;
 
 				sprite.SetStyle(sStyleName);
 			}

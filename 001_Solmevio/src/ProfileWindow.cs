@@ -21,40 +21,40 @@ public class ProfileWindow : UIWindow
 	private PlayerDataView    m_pPlayerDataView   = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelStage        = null;
+	private UIOktLabel        m_labelStage        = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelLevelProgress = null;
+	private UIOktLabel        m_labelLevelProgress = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelChallengeCount = null;
+	private UIOktLabel        m_labelChallengeCount = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelDifficult    = null;
+	private UIOktLabel        m_labelDifficult    = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelStarCount    = null;
+	private UIOktLabel        m_labelStarCount    = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelLocation     = null;
+	private UIOktLabel        m_labelLocation     = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelVictories    = null;
+	private UIOktLabel        m_labelVictories    = null;
 	
 	[SerializeField]
 	private UIProgressBar     m_barWinRatio       = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelDefeats      = null;
+	private UIOktLabel        m_labelDefeats      = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelTotalGames   = null;
+	private UIOktLabel        m_labelTotalGames   = null;
 	
 	[SerializeField]
-	private UIRenrenorLabel        m_labelFriendsCount = null;
+	private UIOktLabel        m_labelFriendsCount = null;
 
 	[SerializeField]
-	private UIRenrenorLabel        m_labelCollectionCount = null;
+	private UIOktLabel        m_labelCollectionCount = null;
 	
 	[SerializeField]
 	private Solmevio.Spawnpool.ManagedSpawnPool     m_poolThemeItem = null;
@@ -69,13 +69,13 @@ public class ProfileWindow : UIWindow
 	private UIButton m_buttonChangeCountry = null;
 
 	[SerializeField]
-	private UIRenrenorLabel m_labelMedalBronze = null;
+	private UIOktLabel m_labelMedalBronze = null;
 
 	[SerializeField]
-	private UIRenrenorLabel m_labelMedalSilver = null;
+	private UIOktLabel m_labelMedalSilver = null;
 
 	[SerializeField]
-	private UIRenrenorLabel m_labelMedalGold = null;
+	private UIOktLabel m_labelMedalGold = null;
 
 	[SerializeField]
 	protected string[] m_vBarBackgrounds = null;
@@ -116,7 +116,7 @@ public class ProfileWindow : UIWindow
 				SetLocation(string.Empty);
 			}
 			
-			RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPlayerDataReloaded.ToString(), OnPlayerDataReloaded);
+			OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPlayerDataReloaded.ToString(), OnPlayerDataReloaded);
 		}
 		
 		protected override void OnClose()
@@ -125,7 +125,7 @@ public class ProfileWindow : UIWindow
 			
 			// Removes every event this window registered, including the reload listener added on
 			// wake.
-			RenrenorTriggerManager.RemoveEvent(this);
+			OktTriggerManager.RemoveEvent(this);
 			
 		}
 		
@@ -142,7 +142,7 @@ public class ProfileWindow : UIWindow
 
 		public void OnClickChangeCountry()
 		{
-			RenrenorAudioList.Play("click-positive1", 0);
+			OktAudioList.Play("click-positive1", 0);
 			UIPopupManager.OpenPopup<SelectCountryPopup>();
 		}
 
@@ -364,7 +364,7 @@ public class ProfileWindow : UIWindow
 			}
 		}
 		
-		protected void OnPlayerDataReloaded(RenrenorTriggerEvent pEvent)
+		protected void OnPlayerDataReloaded(OktTriggerEvent pEvent)
 		{
 			if(m_pDatRef != null && m_pDatRef.IsSamePlayer(PlayerDataManager.GetData()))
 			{
@@ -383,7 +383,7 @@ public class ProfileWindow : UIWindow
 			}
 		}
 
-		protected void OnRequestMedalsResponse(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+		protected void OnRequestMedalsResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
 		{
 			if (pResponse.Passed()) {
 				JsonObjectHelper jsonObject = GameWebService.GetJsonObjectResult(pResponse);

@@ -5,10 +5,10 @@ using Solmevio.Localization;
 using Solmevio.Trigger;
 using Solmevio.Utils.Extensions;
 
-public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
+public class QuizAdsNetworkBanner : UIFrame, IOktAdsNetworkBanner
 {
 	[UnityEngine.SerializeField] protected UITexture m_textureBanner;
-	[UnityEngine.SerializeField] protected UIRenrenorLabel m_labelBannerDescription;
+	[UnityEngine.SerializeField] protected UIOktLabel m_labelBannerDescription;
 	[UnityEngine.SerializeField] protected string[] m_vConflictSpriteNames;
 	
 	protected UIWidget[] m_vConflictedWidgets;
@@ -37,8 +37,8 @@ public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
 		
 		// Other panels waking or closing re-hide the conflicting sprites in the newly current
 		// window.
-		RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnWake.ToString(), OnPanelOnWake);
-		RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnClose.ToString(), OnPanelOnClose);
+		OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnWake.ToString(), OnPanelOnWake);
+		OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnClose.ToString(), OnPanelOnClose);
 	}
 	
 	override protected void OnClose()
@@ -49,11 +49,11 @@ public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
 		SetConflictSpritesVisible(true);
 
 		// TriggerManager
-		RenrenorTriggerManager.RemoveEvent(this);
+		OktTriggerManager.RemoveEvent(this);
 		m_pData = null;
 	}
 
-	// IRenrenorAdsNetworkBanner
+	// IOktAdsNetworkBanner
 
 	public void HideBanner()
 	{
@@ -97,7 +97,7 @@ public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
 
 	public void OnClickBanner()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		
 		if(m_pData != null)
 		{
@@ -255,7 +255,7 @@ public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
 	
 	// event handling
 
-	protected void OnPanelOnWake(RenrenorTriggerEvent pEvent)
+	protected void OnPanelOnWake(OktTriggerEvent pEvent)
 	{
 		if(pEvent.HasParam<UIWindow>(0))
 		{
@@ -263,7 +263,7 @@ public class QuizAdsNetworkBanner : UIFrame, IRenrenorAdsNetworkBanner
 		}
 	}
 
-	protected void OnPanelOnClose(RenrenorTriggerEvent pEvent)
+	protected void OnPanelOnClose(OktTriggerEvent pEvent)
 	{
 		if(pEvent.HasParam<UIWindow>(0))
 		{

@@ -1,6 +1,6 @@
 using Solmevio.JSON;
 
-public class QuizAdsNetworkDataProvider : IJsonObject, IRenrenorAdsNetworkDataProvider
+public class QuizAdsNetworkDataProvider : IJsonObject, IOktAdsNetworkDataProvider
 {
 	public string ToJson()
 	{

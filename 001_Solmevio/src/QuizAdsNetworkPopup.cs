@@ -8,25 +8,25 @@ using Solmevio.Patterns;
 using Solmevio.Utils;
 using Solmevio.Utils.Extensions;
 
-public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
+public class QuizAdsNetworkPopup : QuizBasePopup, IOktAdsNetworkAdPopup
 {
 	[UnityEngine.Tooltip("(seconds) after this amount of time, clicking anywhere will close the popup")]
 	[UnityEngine.Range(0, 5)]
 	[UnityEngine.SerializeField] protected float m_fAllowCloseAfter;
 	
 	[UnityEngine.Header("Containers:")]
-	[UnityEngine.SerializeField] protected UIRenrenorSpriteScrollForeground m_pForeground;
+	[UnityEngine.SerializeField] protected UIOktSpriteScrollForeground m_pForeground;
 	[UnityEngine.Tooltip("0: Loading, 1: Success, 2: Error")]
 	[UnityEngine.SerializeField] protected UIWidget[] m_vContainer;
 	[UnityEngine.Header("Success Data")]
 	[UnityEngine.SerializeField] protected UITexture m_textureBanner;
-	[UnityEngine.SerializeField] protected UIRenrenorLabel m_labelDescription;
-	[UnityEngine.SerializeField] protected UIRenrenorLabel m_labelRewardAction;
+	[UnityEngine.SerializeField] protected UIOktLabel m_labelDescription;
+	[UnityEngine.SerializeField] protected UIOktLabel m_labelRewardAction;
 	[UnityEngine.SerializeField] protected RewardItemView m_pRewardItemView;
 	
 	protected AdData m_pData;
-	protected RenrenorAdSystem.AdResult m_eAdResult;
-	protected RenrenorStopwatch m_pTimer;
+	protected OktAdSystem.AdResult m_eAdResult;
+	protected OktStopwatch m_pTimer;
 	
 	
 
@@ -37,7 +37,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 	{
 		base.Awake();
 
-		m_pTimer = new RenrenorStopwatch(true);
+		m_pTimer = new OktStopwatch(true);
 		
 		// The loading container must be index 0; the spinner is moved under it so it shows in that
 		// slot.
@@ -58,7 +58,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 	{
 		base.OnWake();
 		// Closing before any action reports DIDNT_WATCH unless it was changed.
-		m_eAdResult = RenrenorAdSystem.AdResult.DIDNT_WATCH; // Initial result in a case that the popup will just be closed (e.g. clicking anywhere while loading). Shows loading indicator.
+		m_eAdResult = OktAdSystem.AdResult.DIDNT_WATCH; // Initial result in a case that the popup will just be closed (e.g. clicking anywhere while loading). Shows loading indicator.
 		Refresh();
 		m_pTimer.Reset();
 		m_pTimer.Start();
@@ -81,12 +81,12 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 		// AdFinishedCallback
 		if(AdFinishedCallback != null)
 		{
-			RenrenorAdSystem.AdResult eAdResult = m_eAdResult;
+			OktAdSystem.AdResult eAdResult = m_eAdResult;
 			
 			// If there was an error generating the popup, report the failure.
 			if(m_pData != null && m_pData.HasError())
 			{
-				eAdResult = RenrenorAdSystem.AdResult.FAILED;
+				eAdResult = OktAdSystem.AdResult.FAILED;
 			}
 			
 			AdFinishedCallback(eAdResult);
@@ -112,7 +112,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 		}
 	}
 	
-	// IRenrenorAdsNetworkAdPopup
+	// IOktAdsNetworkAdPopup
 
 	public void ClosePopup()
 	{
@@ -138,7 +138,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 	}
 	
 	public System.Collections.Hashtable AdExtraParameters{ get; set; }
-	public Action<RenrenorAdSystem.AdResult> AdFinishedCallback{ get; set; }
+	public Action<OktAdSystem.AdResult> AdFinishedCallback{ get; set; }
 	public string AdLink{ get; set; }
 	public string AdPurpose{ get; set; }
 	public string AdText{ get; set; }
@@ -173,7 +173,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
     
 	public void OnClickBanner()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		if(m_pData != null)
 		{
@@ -184,7 +184,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
 
 	public void OnClickAction()
 	{
-		RenrenorAudioList.Play("reward-collect");
+		OktAudioList.Play("reward-collect");
 
 		DoAction();
 	}
@@ -334,7 +334,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IRenrenorAdsNetworkAdPopup
             {
                 UnityEngine.Debug.LogError(e.Message);
             }
-			m_eAdResult = RenrenorAdSystem.AdResult.WATCHED_COMPLETELLY;
+			m_eAdResult = OktAdSystem.AdResult.WATCHED_COMPLETELLY;
 			Close();
 		}
 	}

@@ -101,7 +101,7 @@ public class QuizBasePopup : UIPopup
 
 	public virtual void OnClickClose()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		Close();
 	}
 }

@@ -150,9 +150,9 @@ public abstract class QuizUtility
         System.Reflection.MemberInfo[] memInfo = type.GetMember(eEnum.ToString());
         object[] attributes = memInfo[0].GetCustomAttributes(typeof(LokakiID), false);
         if (attributes.Length == 0) {
-            attributes = memInfo[0].GetCustomAttributes(typeof(Solmevio.Localization.LokakiID), false);
-            if (attributes.Length > 0 && attributes[0] is Solmevio.Localization.LokakiID) {
-                iId = (attributes[0] as Solmevio.Localization.LokakiID).m_vId[0];
+            attributes = memInfo[0].GetCustomAttributes(typeof(LokakiID), false);
+            if (attributes.Length > 0 && attributes[0] is LokakiID) {
+                iId = (attributes[0] as LokakiID).m_iId;
             }
         } else if (attributes.Length > 0 && attributes[0] is LokakiID) {
             iId = (attributes[0] as LokakiID).m_iId;
@@ -175,7 +175,7 @@ public abstract class QuizUtility
 
     public static void PlayBGM(string sNewBGM)
     {
-        var pNewBGMItem = RenrenorAudioList.GetInstance().GetAudioByName(sNewBGM);
+        var pNewBGMItem = OktAudioList.GetInstance().GetAudioByName(sNewBGM);
         AudioSource pBGMNewAudioSource = null;
         if (pNewBGMItem != null) {
             pBGMNewAudioSource = pNewBGMItem.GetAudioSource();
@@ -417,7 +417,7 @@ public abstract class QuizUtility
     public static bool HasFacebook()
     {
         bool bHasFacebook = false;
-        if (RenrenorDirect.Facebook == null || !RenrenorDirect.Facebook.IsAvailable()) {
+        if (OktDirect.Facebook == null || !OktDirect.Facebook.IsAvailable()) {
 	        bHasFacebook = false;
         } else {
 	        bHasFacebook = true;
@@ -484,7 +484,7 @@ public abstract class QuizUtility
         WebViewPopup pPopup = WebViewPopup.OpenUrl(sURL);
         if (pPopup != null) {
             pPopup.SetSizeFullScreen();
-            RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnSleep.ToString(), OnSleepPopup);
+            OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnSleep.ToString(), OnSleepPopup);
         }
         return pPopup;
     }
@@ -518,7 +518,7 @@ public abstract class QuizUtility
         }
     }
 
-    protected static void OnSleepPopup(RenrenorTriggerEvent pEvent)
+    protected static void OnSleepPopup(OktTriggerEvent pEvent)
     {
         if (pEvent.HasParam<WebViewPopup>(0)) {
             CooldownPrefs.SetCooldown("MoreGames");

@@ -185,7 +185,7 @@ public class RacePlayer : BaseMinigamePlayer
 
 		other.enabled = false;
 
-		GalnoLor.TriggerEvent(TriggerManager.EVENT.OnMinigamePlayerCollide.ToString(), new object[] { this, other });
+		OktTriggerManager.TriggerEvent(TriggerManager.EVENT.OnMinigamePlayerCollide.ToString(), new object[] { this, other });
 	}
 
 	public void ForceCrossTheLineNow()
@@ -226,7 +226,7 @@ public class RacePlayer : BaseMinigamePlayer
 						OnPlayerCrossedFinishLine = null;
 					}
 
-					GalnoLor.TriggerEvent(TriggerManager.EVENT.OnMinigamePlayerActionFinish.ToString(), new object[] {});
+					OktTriggerManager.TriggerEvent(TriggerManager.EVENT.OnMinigamePlayerActionFinish.ToString(), new object[] {});
 				}
 
 			}

@@ -24,7 +24,7 @@ public class RankingDataView : AutoReferenceMonoBehaviour, IPoolObject
 	private UIScrollView		m_scrollReference = null;
 
 	[SerializeField]
-	private UIRenrenorSprite[] 		m_vBackgrounds = null;
+	private UIOktSprite[] 		m_vBackgrounds = null;
 
 	[SerializeField]
 	private string[] 			m_vBackgroundStyles = null;

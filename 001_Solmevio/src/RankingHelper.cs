@@ -149,7 +149,7 @@ public class RankingHelper
 		return null;
 	}
 	
-	public void ParseResult(RenrenorWebRequestResponse pResponse)
+	public void ParseResult(OktWebRequestResponse pResponse)
 	{
 		List<PlayerData> vData = new List<PlayerData>();
 		

@@ -68,8 +68,8 @@ public class RankingWindow : UIWindow
     [SerializeField] private GameObject m_containerOffLine = null;
     [SerializeField] private GameObject m_pPlayerColumnNames = null;
     [SerializeField] private GameObject m_pCountryColumnNames = null;
-    [SerializeField] private UIRenrenorTabManager m_pOnlineTabs = null;
-    [SerializeField] private UIRenrenorLabel m_labelFindMeButton;
+    [SerializeField] private UIOktTabManager m_pOnlineTabs = null;
+    [SerializeField] private UIOktLabel m_labelFindMeButton;
 
     private bool isUpdatingList = false;
 
@@ -225,12 +225,12 @@ public class RankingWindow : UIWindow
             return;
         }
 
-        RenrenorAudioList.Play("click-select", 0.0f);
+        OktAudioList.Play("click-select", 0.0f);
 
         // On web platforms the Facebook login and connection checks are skipped.
         if (!QuizUtility.IsWebPlatform())
         {
-            if (!RenrenorDirect.Facebook.IsLogged() || !GameManager.GetInstance().IsOnline())
+            if (!OktDirect.Facebook.IsLogged() || !GameManager.GetInstance().IsOnline())
             {
                 SetOffLine();
                 return;
@@ -258,7 +258,7 @@ public class RankingWindow : UIWindow
     */
     public void OnClickCountryTab()
     {
-        RenrenorAudioList.Play("click-select", 0.0f);
+        OktAudioList.Play("click-select", 0.0f);
 
         if (!GameManager.GetInstance().IsOnline())
         {
@@ -297,7 +297,7 @@ public class RankingWindow : UIWindow
     {
         if (pRankingDataView != null && pRankingDataView.PlayerData != null)
         {
-            RenrenorAudioList.Play("click-positive1", 0.0f);
+            OktAudioList.Play("click-positive1", 0.0f);
             ProfileWindow pWindow = UIWindowManager.OpenWindow<ProfileWindow>();
             if (pWindow != null)
             {
@@ -425,7 +425,7 @@ public class RankingWindow : UIWindow
     /**
     * @brief Called by Central when ranking data is retrieved
     */
-    void OnGetRankingData(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    void OnGetRankingData(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         // The loading indicator is hidden before checking for errors, so it never stays up after a
         // failed request.
@@ -453,7 +453,7 @@ public class RankingWindow : UIWindow
     /**
     * @brief Called by Central when ranking data about countries are retrieved
     */
-    void OnGetCountriesRank(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    void OnGetCountriesRank(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         if(pResponse.Passed())
         {
@@ -492,7 +492,7 @@ public class RankingWindow : UIWindow
     /**
     * @brief Called by Central when ranking data about is available
     */
-    void OnGetFindMe(RenrenorWebRequestData pRequest, RenrenorWebRequestResponse pResponse)
+    void OnGetFindMe(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
     {
         if (pResponse.IsError())
         {
@@ -838,7 +838,7 @@ public class RankingWindow : UIWindow
 
         // A child named "label title" must exist under the offline container. FindInChildren is
         // followed by GetComponent with no null check on the transform.
-        var lLabel = m_containerOffLine.transform.FindInChildren("label title").GetComponent<UIRenrenorLabel>();
+        var lLabel = m_containerOffLine.transform.FindInChildren("label title").GetComponent<UIOktLabel>();
         if (lLabel != null)
         {
             lLabel.useLokakiText = false;
@@ -859,7 +859,7 @@ public class RankingWindow : UIWindow
         m_containerOnline.SetActive(false);
         m_containerOffLine.SetActive(true);
 
-        var lLabel = m_containerOffLine.transform.FindInChildren("label title").GetComponent<UIRenrenorLabel>();
+        var lLabel = m_containerOffLine.transform.FindInChildren("label title").GetComponent<UIOktLabel>();
         if (lLabel != null)
         {
             lLabel.useLokakiText = false;
@@ -883,7 +883,7 @@ public class RankingWindow : UIWindow
         
         // Unlike the other messages, this one takes the first label in the offline container
         // rather than the one named "label title".
-        var lLabel = m_containerOffLine.GetComponentInChildren<UIRenrenorLabel>();
+        var lLabel = m_containerOffLine.GetComponentInChildren<UIOktLabel>();
         if (lLabel != null)
         {
             lLabel.useLokakiText = false;
@@ -1053,7 +1053,7 @@ public class RankingWindow : UIWindow
                 // sorts the grid by these values, so the grid keeps the order of m_lCountryData.
                 pRankDataView.SetIndex(i);
                 pRankDataView.CountryData = pData;
-                RenrenorNGUITools.Reparent(tParent, pRankDataView.transform);
+                OktNGUITools.Reparent(tParent, pRankDataView.transform);
                 if (pFirst == null)
                 {
                     pFirst = pRankDataView;

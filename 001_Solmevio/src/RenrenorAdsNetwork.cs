@@ -7,13 +7,13 @@ using Solmevio.AdSystem;
 using Solmevio.AdSystem.Config;
 using Solmevio.JSON;
 
-using AdResult = Solmevio.AdSystem.RenrenorAdSystem.AdResult;
+using AdResult = Solmevio.AdSystem.OktAdSystem.AdResult;
 
 /// <summary>
 /// Ad source backed by the studio server; one preloaded server response is cached per event name
 /// and is consumed by the next show of that event.
 /// </summary>
-public class RenrenorAdsNetwork : MonoBehaviour, IRenrenorAdvertisement, IRenrenorBanner
+public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 {
 	private const string DEBUG_TITLE = "[RenrenorAdsNetwork]: ";
 	private const string GAME_ID_KEY = "GameId";
@@ -21,10 +21,10 @@ public class RenrenorAdsNetwork : MonoBehaviour, IRenrenorAdvertisement, IRenren
 	private const string SERVICE_URL_KEY = "ServiceURL";
 	private bool m_bIsPlaying;
 	private AdNetworkConfig m_pAdNetworkConfig;
-	private RenrenorAdSystem m_pAdSystem;
-	private IRenrenorAdsNetworkBanner m_pBanner;
-	private IRenrenorAdsNetworkDataProvider m_pDataProvider;
-	private IRenrenorAdsNetworkAdPopup m_pPopup;
+	private OktAdSystem m_pAdSystem;
+	private IOktAdsNetworkBanner m_pBanner;
+	private IOktAdsNetworkDataProvider m_pDataProvider;
+	private IOktAdsNetworkAdPopup m_pPopup;
 	private RenrenorAdsNetworkServer m_pServer;
 	/// <summary>
 	/// Maps event name to the raw JSON response from the server; an entry exists only after a
@@ -89,7 +89,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IRenrenorAdvertisement, IRenren
 			// ServiceURL and GameId read the config assigned just above, so that assignment must
 			// come first.
 			m_pServer.Initialize(ServiceURL, GameId);			
-			m_pAdSystem = FindObjectOfType<RenrenorAdSystem>();
+			m_pAdSystem = FindObjectOfType<OktAdSystem>();
 			// The cache is created only here, so InitializeBanner alone leaves it null and
 			// AreAdsAvailable or PreloadAd would then throw.
 			m_pPreloadedAdEvents = new Dictionary<string, string>();
@@ -110,7 +110,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IRenrenorAdvertisement, IRenren
 	/// Null arguments keep the dependency already set, so each dependency can be supplied in a
 	/// separate call.
 	/// </summary>
-	public void InitializeGameDependencies(IRenrenorAdsNetworkAdPopup pPopup, IRenrenorAdsNetworkBanner pBanner, IRenrenorAdsNetworkDataProvider pDataProvider)
+	public void InitializeGameDependencies(IOktAdsNetworkAdPopup pPopup, IOktAdsNetworkBanner pBanner, IOktAdsNetworkDataProvider pDataProvider)
 	{
 		if (pPopup != null)
 			m_pPopup = pPopup;

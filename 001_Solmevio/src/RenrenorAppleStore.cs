@@ -5,7 +5,7 @@ using Solmevio.Store;
 /// <summary>
 /// Stub store: IsAvailable is always false, and both validation callbacks do nothing.
 /// </summary>
-public class RenrenorAppleStore : RenrenorBaseStore
+public class RenrenorAppleStore : OktBaseStore
 {
 	
     public const string STORE_TYPE_NAME = "AppleStore";

@@ -7,7 +7,7 @@ using mp;
 using Solmevio.Utils;
 using Solmevio.Localization;
 
-public class RenrenorFortumoStore : RenrenorBaseStore
+public class RenrenorFortumoStore : OktBaseStore
 {
 	/// <summary>
 	/// Per-product state of the price and operator check. Waiting is set when a request starts, and
@@ -88,7 +88,7 @@ public class RenrenorFortumoStore : RenrenorBaseStore
 			
 			m_RequestProductRequest[iIdx] = Availability.Waiting;
 			
-			RenrenorStoreProduct pProd = GetProductByIdentifier(sProduct);
+			OktStoreProduct pProd = GetProductByIdentifier(sProduct);
 
 			// Fetch prices async
 			MpUtils.FetchPaymentData(pProd.ProductIdentifier, pProd[PROD_EXTRA_DATA_KEY_IN_APP_SECRET].ToString());
@@ -159,7 +159,7 @@ public class RenrenorFortumoStore : RenrenorBaseStore
        	}
     }
     
-    private IEnumerator SetPrice(RenrenorStoreProduct pProd, int iIdx)
+    private IEnumerator SetPrice(OktStoreProduct pProd, int iIdx)
     {
 		WaitForSeconds dWaitForNextTry = new WaitForSeconds(TIME_BETWEEN_SET_PRICES);
 
@@ -244,7 +244,7 @@ public class RenrenorFortumoStore : RenrenorBaseStore
         }
     }
 
-    protected override void PurchaseProduct(RenrenorStoreProduct pStoreProduct, int iAmount)
+    protected override void PurchaseProduct(OktStoreProduct pStoreProduct, int iAmount)
     {
         base.PurchaseProduct(pStoreProduct, iAmount);
 

@@ -4,7 +4,7 @@ using Solmevio.AdSystem;
 using Solmevio.AdSystem.Config;
 
 using ResponseResult = Solmevio.JSON.JsonObjectHelper;
-using AdResult = Solmevio.AdSystem.RenrenorAdSystem.AdResult;
+using AdResult = Solmevio.AdSystem.OktAdSystem.AdResult;
 
 using FyberPlugin;
 
@@ -12,7 +12,7 @@ using FyberPlugin;
 /// Holds at most one loaded Fyber ad and one pending callback of each kind; a new request replaces
 /// any pending availability callback.
 /// </summary>
-public class RenrenorFyberAds : UnityEngine.MonoBehaviour, IRenrenorAdvertisement
+public class RenrenorFyberAds : UnityEngine.MonoBehaviour, IOktAdvertisement
 {
 	private const string DEBUG_TITLE = "[RenrenorFyber]: ";
 	private const string ZONE_ID_KEY = "FyberNetwork";
@@ -26,7 +26,7 @@ public class RenrenorFyberAds : UnityEngine.MonoBehaviour, IRenrenorAdvertisemen
 	private bool m_bIsPreloading = false;
 	private AdNetworkConfig m_pAdNetworkConfig;
 	private Action<bool, string> m_pOnAvailabilityResponse;
-	private Action<RenrenorAdSystem.AdResult> m_pOnAdFinished;
+	private Action<OktAdSystem.AdResult> m_pOnAdFinished;
 	private Ad m_pVideoAd;
 	
 	/// <summary>

@@ -7,11 +7,11 @@ using Solmevio.AdSystem;
 using Solmevio.AdSystem.Config;
 
 using ResponseResult = Solmevio.JSON.JsonObjectHelper;
-using AdResult = Solmevio.AdSystem.RenrenorAdSystem.AdResult;
+using AdResult = Solmevio.AdSystem.OktAdSystem.AdResult;
 
 using Random = System.Random;
 
-public class RenrenorUnityAds : MonoBehaviour, IRenrenorAdvertisement
+public class RenrenorUnityAds : MonoBehaviour, IOktAdvertisement
 {
 	private const string DEBUG_TITLE = "[RenrenorUnityAds]: ";
 	private const string ZONE_ID_KEY = "UnityAdsNetwork";

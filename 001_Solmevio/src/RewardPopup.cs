@@ -75,7 +75,7 @@ public class RewardPopup : QuizBasePopup
 
 	public void OnClickCollect()
 	{
-		RenrenorAudioList.Play("reward-collect");
+		OktAudioList.Play("reward-collect");
 
 		// During the collect tutorial step, collecting is deferred until the tutorial finishes.
 		if(Tutorial.IsRunning("CollectionItem_WaitTap", false))
@@ -218,9 +218,9 @@ public class RewardPopup : QuizBasePopup
 	protected IEnumerator _AnimateNextReward(IRewardItem pNewReward)
 	{
 		Vector3 vScreenExtents = GetScreenExtents();
-		if(UIRenrenorCamera.HasInstance())
+		if(UIOktCamera.HasInstance())
 		{
-			UIRenrenorCamera.GetInstance().LockInput("RewardPopup");
+			UIOktCamera.GetInstance().LockInput("RewardPopup");
 		}
 		
 		// Offscreen x is half of the screen width plus the widget width. Screen 1000 and widget
@@ -240,9 +240,9 @@ public class RewardPopup : QuizBasePopup
 		// Input unlocks as soon as the slide-in starts, without waiting for it to finish.
 		AnimatePosition.Do(m_pRewardWidget.gameObject, EZAnimation.ANIM_MODE.FromTo, vPos, m_pRewardWidget.GetStartPosition(), EZAnimation.quadraticOut, fDuration);
 
-		if(UIRenrenorCamera.HasInstance())
+		if(UIOktCamera.HasInstance())
 		{
-			UIRenrenorCamera.GetInstance().UnlockInput("RewardPopup");
+			UIOktCamera.GetInstance().UnlockInput("RewardPopup");
 		}
 	}
 

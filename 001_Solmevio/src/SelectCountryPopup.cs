@@ -7,7 +7,7 @@ using Solmevio.Localization;
 public class SelectCountryPopup : BaseSelectOptionPopup
 {
 	[UnityEngine.SerializeField]
-	protected UIRenrenorSpriteScrollForeground m_spriteScrollForeground;
+	protected UIOktSpriteScrollForeground m_spriteScrollForeground;
 
 	[UnityEngine.SerializeField]
 	protected UIInput m_inputCountryName;
@@ -192,7 +192,7 @@ public class SelectCountryPopup : BaseSelectOptionPopup
 				pOptionView.SetData(vCountryData[i]);
 				pOptionView.SetSelected(false);
 				m_lCountryViews.Add(pOptionView);
-				Solmevio.Utils.RenrenorNGUITools.Reparent(m_gridOptions.transform, pOptionView.transform); 
+				Solmevio.Utils.OktNGUITools.Reparent(m_gridOptions.transform, pOptionView.transform); 
 			}
 		}
 
@@ -279,7 +279,7 @@ public class SelectCountryPopup : BaseSelectOptionPopup
 
 	public void OnClickCountryOption(CountryDataView pCountryDataView)
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		
 		if(pCountryDataView != null)
 		{

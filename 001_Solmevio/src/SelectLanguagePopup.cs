@@ -57,7 +57,7 @@ public class SelectLanguagePopup : BaseSelectOptionPopup
 				pOptionView.SetLanguageType(vLanguages[i]);
 				pOptionView.SetSelected(false);
 				m_lLanguageViews.Add(pOptionView);
-				Solmevio.Utils.RenrenorNGUITools.Reparent(m_gridOptions.transform, pOptionView.transform); 
+				Solmevio.Utils.OktNGUITools.Reparent(m_gridOptions.transform, pOptionView.transform); 
 			}
 		}
 
@@ -110,7 +110,7 @@ public class SelectLanguagePopup : BaseSelectOptionPopup
 
 	public void OnClickLanguageOption(LanguageOptionView pLanguageOptionView)
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		if(pLanguageOptionView != null)
 		{

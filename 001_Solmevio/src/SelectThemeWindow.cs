@@ -15,9 +15,9 @@ public class SelectThemeWindow : UIWindow
     [SerializeField]
     protected UILabel m_labelPricePlay;
     [SerializeField]
-    protected UIRenrenorButton m_buttonNewTheme;
+    protected UIOktButton m_buttonNewTheme;
     [SerializeField]
-    protected UIRenrenorButton m_buttonBack;
+    protected UIOktButton m_buttonBack;
 
     [SerializeField]
     protected UIScrollView m_scrollThemes;
@@ -81,14 +81,14 @@ public class SelectThemeWindow : UIWindow
 
     protected override void OnInputBack()
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-negative3");
+        Solmevio.Audio.OktAudioList.Play("click-negative3");
         MultiplayerManager.GetInstance().CancelStage();
     }
 
     /// on new theme
     public void OnClickNewTheme()
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
 
         int iPrice = GameManager.GetSettings().GetMultiplayerNewThemePrice();
         // Coins are taken here without checking MayBuyTheme again, so this relies on the button
@@ -106,13 +106,13 @@ public class SelectThemeWindow : UIWindow
     public void OnClickBack()
     {
         MultiplayerManager.GetInstance().CancelStage();
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
     }
 
     /// on theme
     public void OnClickTheme(ThemeDataView pThemeView)
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
         if (pThemeView != null)
             SelectTheme(pThemeView.GetThemeData()); 
     }
@@ -120,7 +120,7 @@ public class SelectThemeWindow : UIWindow
     /// on next
     public void OnClickNext()
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
        SelectCurtentTheme();
     }
 
@@ -216,7 +216,7 @@ public class SelectThemeWindow : UIWindow
         // and only continues once at most one popup is still open, so the challenge begins after
         // the ad-related popups have closed. Cancel then stops other handlers from acting on that
         // same event.
-        Solmevio.Trigger.RenrenorTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnSleep.ToString(), delegate(Solmevio.Trigger.RenrenorTriggerEvent pEvent)
+        Solmevio.Trigger.OktTriggerManager.AddEvent(TriggerManager.EVENT.OnPanelOnSleep.ToString(), delegate(Solmevio.Trigger.OktTriggerEvent pEvent)
         {
             if (pEvent.HasParam<UIPopup>(0))
             {
@@ -232,14 +232,14 @@ public class SelectThemeWindow : UIWindow
     /// on out of coins
     protected void OnOutOfCoinsForChallenge()
     {
-        // ShowCyvoriaNoCoin can handle the out-of-coins case itself; if it returns true, no ad
+        // ShowBemobiNoCoin can handle the out-of-coins case itself; if it returns true, no ad
         // offer is made.
-        if (QuizUtility.ShowCyvoriaNoCoin())
+        if (QuizUtility.ShowBemobiNoCoin())
             return;
         
         // If the ad system fails validation, nothing is shown and the selection just stays
         // pending.
-        if (RenrenorDirect.AdSystem.ValidateRenrenorAdSystem())
+        if (OktDirect.AdSystem.ValidateOktAdSystem())
         {
             GenericPopup pPopup = GenericPopup.Spawn();
             // The popup is hidden and then queued with priority -5, so it shows up through the
@@ -249,11 +249,11 @@ public class SelectThemeWindow : UIWindow
                 //watch video ad action
                 delegate
                 {
-                    RenrenorDirect.AdSystem.ShowRewardAd(TRIGGER_CONTEXT.Out_of_Coins.ToString(),
-                    delegate(string sServiceName, Solmevio.AdSystem.RenrenorAdSystem.AdResult completed, Solmevio.AdSystem.Config.RewardInfo reward)
+                    OktDirect.AdSystem.ShowRewardAd(TRIGGER_CONTEXT.Out_of_Coins.ToString(),
+                    delegate(string sServiceName, Solmevio.AdSystem.OktAdSystem.AdResult completed, Solmevio.AdSystem.Config.RewardInfo reward)
                     {
                         // success
-                        if (completed == Solmevio.AdSystem.RenrenorAdSystem.AdResult.FINISHED)
+                        if (completed == Solmevio.AdSystem.OktAdSystem.AdResult.FINISHED)
                         {
                             OnOutOfCoinsForChallengeWatchFinished();
                         }
@@ -279,16 +279,16 @@ public class SelectThemeWindow : UIWindow
 
     protected void AskShowAdAndConfirm()
     {
-        if( QuizUtility.ShowCyvoriaNoCoin()) return;
+        if( QuizUtility.ShowBemobiNoCoin()) return;
         string sAdName = TRIGGER_CONTEXT.Out_of_Coins.ToString();
         GenericPopup.SpawnYesCancel(Lokaki.GetText("lblOutOfCoinsTitle"), Lokaki.GetText("lblOutOfCoinsMsg")
                                     , Lokaki.GetText("lblDialogRewardedAdYes"), Lokaki.GetText("lblWatchAdCancel"),
                                     delegate 
-                                    {RenrenorDirect.AdSystem.ShowRewardAd(sAdName,
+                                    {OktDirect.AdSystem.ShowRewardAd(sAdName,
 
-                delegate(string sServiceName, Solmevio.AdSystem.RenrenorAdSystem.AdResult arg1, Solmevio.AdSystem.Config.RewardInfo arg2)
+                delegate(string sServiceName, Solmevio.AdSystem.OktAdSystem.AdResult arg1, Solmevio.AdSystem.Config.RewardInfo arg2)
                 {
-                    if (arg1 == Solmevio.AdSystem.RenrenorAdSystem.AdResult.FINISHED)
+                    if (arg1 == Solmevio.AdSystem.OktAdSystem.AdResult.FINISHED)
                     {
                        // This calls SelectTheme again, which checks coins again, so if the reward
                        // did not grant enough coins the out-of-coins flow starts over.

@@ -5,6 +5,7 @@ using Solmevio.Localization;
 using Solmevio.Utils;
 using Solmevio.Audio;
 using Solmevio.AdSystem.Config;
+using UnityPrefs = Solmevio.Utils.UnityPrefs;
 
 public class SettingsWindow : UIWindow 
 {
@@ -22,19 +23,19 @@ public class SettingsWindow : UIWindow
     private UIScrollView m_scrollContent;
 
     [SerializeField]
-    private UIRenrenorButton m_buttonMusicToggle;
+    private UIOktButton m_buttonMusicToggle;
 
     [SerializeField]
-    private UIRenrenorButton m_buttonSfxToggle;
+    private UIOktButton m_buttonSfxToggle;
 
     [SerializeField]
-    private UIRenrenorButton m_buttonSharing;
+    private UIOktButton m_buttonSharing;
 
     [SerializeField]
-    private UIRenrenorButton m_buttonFacebook;
+    private UIOktButton m_buttonFacebook;
 
     [SerializeField]
-    private UIRenrenorButton m_buttonGameCenter;
+    private UIOktButton m_buttonGameCenter;
 
     [SerializeField]
     private UILabel m_labelGameCenter;
@@ -61,7 +62,7 @@ public class SettingsWindow : UIWindow
     protected UITexture m_pSpriteGameCenterAchievementsButton;
 
     [SerializeField]
-    protected UIRenrenorButton m_buttonGameCenterAchievements;
+    protected UIOktButton m_buttonGameCenterAchievements;
 
     /// Awake
     protected void Awake()
@@ -118,18 +119,18 @@ public class SettingsWindow : UIWindow
     /// On click share CO-NP
 	public void OnClickShareCPNP()
     {
-        RenrenorDirect.Facebook.AppInvite(GameManager.GetSettings().GetFBAppLink());
+        OktDirect.Facebook.AppInvite(GameManager.GetSettings().GetFBAppLink());
         TriggerManager.GetInstance().TriggerOnFacebookFriendInvited();
     }
 
     //On click toggle sfx
-    public void OnClickToggleSfx(UIRenrenorButton pBtn)
+    public void OnClickToggleSfx(UIOktButton pBtn)
     {
         // The new state is the inverse of the button's current style: the "ButtonSettingsOn" style
         // means on, so a click turns it off, and any other style turns it on.
         bool bEnabled = !(pBtn.GetStyleName() == "ButtonSettingsOn");
         ClbSound.SetSoundGroupEnabled(SOUND_GROUP.Sfx, bEnabled);
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
         ToggleButton(pBtn, bEnabled);
         if(bEnabled)
             TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.SFX_ON.ToString());
@@ -137,11 +138,11 @@ public class SettingsWindow : UIWindow
             TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.SFX_OFF.ToString());
     }
     //On click toggle music
-    public void OnClickToggleMusic(UIRenrenorButton pBtn)
+    public void OnClickToggleMusic(UIOktButton pBtn)
     {
         bool bEnabled = !(pBtn.GetStyleName() == "ButtonSettingsOn");
         ClbSound.SetSoundGroupEnabled(SOUND_GROUP.Music, bEnabled);
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
         ToggleButton(pBtn, bEnabled);
         if (bEnabled)
             TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.MUSIC_ON.ToString());
@@ -150,7 +151,7 @@ public class SettingsWindow : UIWindow
     }
 
     //On click toggle push notification
-    public void OnClickTogglePushNotification(UIRenrenorButton pBtn)
+    public void OnClickTogglePushNotification(UIOktButton pBtn)
     {
         bool bEnabled = !(pBtn.GetStyleName() == "ButtonSettingsOn");
         ToggleButton(pBtn, bEnabled);
@@ -163,18 +164,18 @@ public class SettingsWindow : UIWindow
     }
 
     //On click toggle FB name
-    public void OnClickToggleFbName(UIRenrenorButton pBtn)
+    public void OnClickToggleFbName(UIOktButton pBtn)
     {
         ToggleButton(pBtn, !(pBtn.GetStyleName() == "ButtonSettingsOn"));
     }
 
     //On click toggle FB image
-    public void OnClickToggleFbPicture(UIRenrenorButton pBtn)
+    public void OnClickToggleFbPicture(UIOktButton pBtn)
     {
         ToggleButton(pBtn, !(pBtn.GetStyleName() == "ButtonSettingsOn"));
     }
 
-    private void ToggleButton(UIRenrenorButton pBtn, bool bEnable)
+    private void ToggleButton(UIOktButton pBtn, bool bEnable)
     {
         if (pBtn != null)
         {
@@ -215,9 +216,9 @@ public class SettingsWindow : UIWindow
 
     public void OnClickGameCenter()
     {
-        if (RenrenorDirect.GameCenter != null && RenrenorDirect.GameCenter.IsAuthenticated())
+        if (OktDirect.GameCenter != null && OktDirect.GameCenter.IsAuthenticated())
         {
-            RenrenorDirect.GameCenter.ShowAchievements();
+            OktDirect.GameCenter.ShowAchievements();
         }
     }
 
@@ -264,14 +265,14 @@ public class SettingsWindow : UIWindow
     /// change language
     public void OnClickChangeLanguage()
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
 
         UIPopupManager.OpenPopup<SelectLanguagePopup>();
     }
 
     public void OnClickCredits() 
     {
-        Solmevio.Audio.RenrenorAudioList.Play("click-positive1");
+        Solmevio.Audio.OktAudioList.Play("click-positive1");
 
         UIPopupManager.OpenPopup<CreditsPopup>();
     }
@@ -297,7 +298,7 @@ public class SettingsWindow : UIWindow
         UILabel pLabel = pBar.GetComponentInChildren<UILabel>();
         if (pLabel == null)
         {
-            UIRenrenorButton pButton = pBar.GetComponent<UIRenrenorButton>();
+            UIOktButton pButton = pBar.GetComponent<UIOktButton>();
             if(pButton != null)
             {
                 pLabel = pButton.m_pTextLabel;
@@ -319,7 +320,7 @@ public class SettingsWindow : UIWindow
                 pLabel.text = sTxt;
                 // The click is played only when the label actually changes, so a drag that stays
                 // on one side sounds once. It goes through the scheduler, not played inline.
-                if (IsAnimating() == false) Solmevio.Utils.Scheduler.Execute(delegate() { RenrenorAudioList.Play("click-positive1"); });
+                if (IsAnimating() == false) Solmevio.Utils.Scheduler.Execute(delegate() { OktAudioList.Play("click-positive1"); });
             }
         }
         if (bUpdateValue)
@@ -346,12 +347,12 @@ public class SettingsWindow : UIWindow
     /// check
     private void CheckOnline()
     {
-        Solmevio.Social.GameCenter.RenrenorSocialGameCenter pGameCenter = RenrenorDirect.GameCenter;
+        Solmevio.Social.GameCenter.OktSocialGameCenter pGameCenter = OktDirect.GameCenter;
 
         m_buttonGameCenter.isEnabled = (pGameCenter != null);
         // Sharing needs a Facebook login; the Game Center button needs only the service object to
         // exist, since CheckGameCenter shows sign-in or sign-out.
-        m_buttonSharing.isEnabled = RenrenorDirect.Facebook.IsLogged();
+        m_buttonSharing.isEnabled = OktDirect.Facebook.IsLogged();
     }
 
     /// check game center
@@ -361,7 +362,7 @@ public class SettingsWindow : UIWindow
         bool bAvailable = false;
 
         // game center
-        Solmevio.Social.GameCenter.RenrenorSocialGameCenter pGameCenter = RenrenorDirect.GameCenter;
+        Solmevio.Social.GameCenter.OktSocialGameCenter pGameCenter = OktDirect.GameCenter;
         if (pGameCenter != null)
         {
             // init
@@ -397,7 +398,7 @@ public class SettingsWindow : UIWindow
 
         if (m_buttonGameCenterAchievements != null)
         {
-            if (RenrenorDirect.GameCenter == null || !RenrenorDirect.GameCenter.IsAuthenticated())
+            if (OktDirect.GameCenter == null || !OktDirect.GameCenter.IsAuthenticated())
             {
                 m_buttonGameCenterAchievements.isEnabled = false;
             }
@@ -488,7 +489,7 @@ public class SettingsWindow : UIWindow
     /// Toggle game center
     protected void ToggleGameCenter()
     {
-        Solmevio.Social.GameCenter.RenrenorSocialGameCenter GameCenter = RenrenorDirect.GameCenter;
+        Solmevio.Social.GameCenter.OktSocialGameCenter GameCenter = OktDirect.GameCenter;
         if (GameCenter != null)
         {
             if (!GameCenter.IsAuthenticated())

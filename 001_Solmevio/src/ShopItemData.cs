@@ -201,7 +201,7 @@ public class ShopItemData : IComparable<ShopItemData> {
 
         // A store price wins over the XML price. The XML price is used only when the store has no
         // product with this name, and is formatted as "R$" plus the float.
-        var pProduct = RenrenorDirect.Store.GetProductByName(m_sName);
+        var pProduct = OktDirect.Store.GetProductByName(m_sName);
         if (pProduct != null) {
             this.m_fPrice = pProduct.Price.ToFloat();
             this.m_sFormatedPrice = pProduct.FormattedPrice;

@@ -14,7 +14,7 @@ public class ShopItemDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, IPool
 	[SerializeField] protected UILabel		m_labelAmount		= null;
 	[SerializeField] protected UILabel		m_labelPrice		= null;
 	[SerializeField] protected UIButton		m_buttonBuy			= null;
-	[SerializeField] protected UIRenrenorSprite[]	m_vDynamicViews	= null;
+	[SerializeField] protected UIOktSprite[]	m_vDynamicViews	= null;
 
 	// Data.
 	protected ShopItemData			m_pShopItemData			= null;
@@ -55,7 +55,7 @@ public class ShopItemDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, IPool
 						// Trying to get the reward amount.
 						string	sEventName	= pData.GetData();
 						RewardInfo	pReward	= null;
-						if ( RenrenorDirect.AdSystem.IsEventRewardable(sEventName, out pReward) == true)
+						if ( OktDirect.AdSystem.IsEventRewardable(sEventName, out pReward) == true)
 						{
 							iAmount	= pReward.Value;
 						}
@@ -170,7 +170,7 @@ public class ShopItemDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, IPool
 			string	sAdService		= m_pShopItemData.GetData();
 			bool	bEnableShopItem	= false;
 
-			if(RenrenorDirect.AdSystem.CanShowEvent(sAdService) == true)
+			if(OktDirect.AdSystem.CanShowEvent(sAdService) == true)
 			{
 				bEnableShopItem	= true;
 			}
@@ -191,7 +191,7 @@ public class ShopItemDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, IPool
 	//-----------------------------------------------------
 	public void OnClickBuy()
 	{
-		RenrenorAudioList.Play( "button-buy");
+		OktAudioList.Play( "button-buy");
 
 		if(m_pShopItemData != null)
 		{
@@ -272,11 +272,11 @@ public class ShopItemDataView : Solmevio.Utils.AutoReferenceMonoBehaviour, IPool
 	{
 		// Assumes data is set; the event name is stored in GetData.
 		string sAdService = m_pShopItemData.GetData();
-		RenrenorDirect.AdSystem.ShowRewardAd(sAdService, this.OnWatchAd);
+		OktDirect.AdSystem.ShowRewardAd(sAdService, this.OnWatchAd);
 	}
 
 	//-----------------------------------------------------
-	protected void OnWatchAd(string sServiceName, RenrenorAdSystem.AdResult arg1, RewardInfo arg2)
+	protected void OnWatchAd(string sServiceName, OktAdSystem.AdResult arg1, RewardInfo arg2)
 	{
 		// Refreshes whatever the result, so the button state follows the ad's availability again.
 		this.Refresh();

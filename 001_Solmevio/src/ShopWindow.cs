@@ -65,11 +65,11 @@ public class ShopWindow : UIWindow
 		// none.
 		if (m_eCurrentSection == ITEM_TYPE.Coin)
 		{
-			RenrenorDirect.AdSystem.ShowAd("FreeCoinEvent");
+			OktDirect.AdSystem.ShowAd("FreeCoinEvent");
 		}
 		if (m_eCurrentSection == ITEM_TYPE.EnergyRefill)
 		{
-			RenrenorDirect.AdSystem.ShowAd("FreeEnergyEvent");
+			OktDirect.AdSystem.ShowAd("FreeEnergyEvent");
 		}
 	}
 
@@ -161,7 +161,7 @@ public class ShopWindow : UIWindow
 			if (pShopItemView != null)
 			{
 				pShopItemView.SetShopItemData(pShopItemData);
-				Solmevio.Utils.RenrenorNGUITools.Reparent(pContainer, pShopItemView.transform);
+				Solmevio.Utils.OktNGUITools.Reparent(pContainer, pShopItemView.transform);
 				pShopItemView.name = "m_lShopItems[" + iNew + "]";
 				m_lShopItems.Add(pShopItemView);
 			}

@@ -22,7 +22,7 @@ public class SideMenuPopup : QuizBasePopup
 	[SerializeField]
 	private		UIProgressBar			m_barExperience;
 	[SerializeField]
-	private		UIRenrenorLabel				m_labelLevel;
+	private		UIOktLabel				m_labelLevel;
 	[SerializeField]
 	private		UIBadge					m_pBadgeNotification;
 
@@ -32,9 +32,9 @@ public class SideMenuPopup : QuizBasePopup
 	private 	UISprite				m_spriteSFX;
 
 	[SerializeField]
-	private 	UIRenrenorLabel				m_labelMusicStatus;
+	private 	UIOktLabel				m_labelMusicStatus;
 	[SerializeField]
-	private 	UIRenrenorLabel				m_labelSFXStatus;
+	private 	UIOktLabel				m_labelSFXStatus;
 
 	protected void Start()
 	{
@@ -140,21 +140,21 @@ public class SideMenuPopup : QuizBasePopup
 
 	public	void OnClickPlayerProfiler()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		CloseAndDoSomething(GotoProfile);
 	}
 
 	public	void OnClickHome()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		BringToHome();
 	}
 	
 	public	void OnClickSettings()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.Settings.ToString());
 		UIWindowManager.OpenWindow<SettingsWindow>();
@@ -163,7 +163,7 @@ public class SideMenuPopup : QuizBasePopup
 
 	public	void OnClickRanking()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.Ranking.ToString());
 		CloseAndDoSomething(() => { UIWindowManager.OpenWindow<RankingWindow>(); });
 	}
@@ -176,9 +176,9 @@ public class SideMenuPopup : QuizBasePopup
 
 	public	void OnClickGift()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 		
-		if(RenrenorDirect.Facebook.IsLogged() == true)
+		if(OktDirect.Facebook.IsLogged() == true)
 		{
 			CloseAndDoSomething(() => { UIWindowManager.OpenWindow<GiftWindow>(); });
 		}
@@ -264,7 +264,7 @@ public class SideMenuPopup : QuizBasePopup
 	///////////////////////////////////////////////////////////////////////////
 	public	void OnClickToggleMusic()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		bool bMusic = ClbSound.IsSoundGroupEnabled(SOUND_GROUP.Music);
 
@@ -272,7 +272,7 @@ public class SideMenuPopup : QuizBasePopup
 	}
 	public	void OnClickToggleSFX()
 	{
-		RenrenorAudioList.Play("click-positive1");
+		OktAudioList.Play("click-positive1");
 
 		bool bSfx = ClbSound.IsSoundGroupEnabled(SOUND_GROUP.Sfx);
 

@@ -97,8 +97,8 @@ public class SinglePlayerModeManager : SingletonClass< SinglePlayerModeManager >
 				m_pPlayerDataManager.SaveMissionProgress( pMission.GetMissionId(), pMission.GetStars(), pMission.GetScore() );
 
 				// FIRE GC ACHIEVEMENTS!!
-				if( MelroNia.GameCenter != null && pMission.GetStars() == 3 )
-					MelroNia.GameCenter.PushAchievement ("YOUR_ACHIEVEMENT_ID", 1f);
+				if( OktDirect.GameCenter != null && pMission.GetStars() == 3 )
+					OktDirect.GameCenter.PushAchievement ("YOUR_ACHIEVEMENT_ID", 1f);
 
 				// last_missions_completed
 				if( GameManager.GetInstance().IsOnline() )

@@ -100,7 +100,7 @@ public class StageSelectWindow : UIWindow
 
 	protected void SetLock(Boolean bLock)
 	{
-		if (UIRenrenorCamera.GetInstance() == null)
+		if (UIOktCamera.GetInstance() == null)
 		{
 			return;
 		}
@@ -109,12 +109,12 @@ public class StageSelectWindow : UIWindow
 		{
 			Loading.ShowLoading();
 			// The lock key must match the unlock key for this window's lock to be released.
-			UIRenrenorCamera.GetInstance().LockInput("StageSelectWindow.Load");
+			UIOktCamera.GetInstance().LockInput("StageSelectWindow.Load");
 		}
 		else
 		{
 			Loading.CloseLoading();
-			UIRenrenorCamera.GetInstance().UnlockInput("StageSelectWindow.Load");
+			UIOktCamera.GetInstance().UnlockInput("StageSelectWindow.Load");
 		}
 	}
 
@@ -268,7 +268,7 @@ public class StageSelectWindow : UIWindow
 			}
 			if (pWorldData.IsAccessible())
 			{
-				RenrenorAudioList.Play("click-positive1");
+				OktAudioList.Play("click-positive1");
 				SinglePlayerModeManager.GetInstance().SelectWorld(pWorldData);
 				UIWindowManager.OpenWindow<MissionMapWindow>();
 				TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.WORLD_ITEM.ToString());
@@ -276,7 +276,7 @@ public class StageSelectWindow : UIWindow
 			}
 			else
 			{
-				RenrenorAudioList.Play("click-negative3");
+				OktAudioList.Play("click-negative3");
 			}
 		}
 	}

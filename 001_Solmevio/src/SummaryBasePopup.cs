@@ -20,16 +20,16 @@ public abstract class SummaryBasePopup : QuizBasePopup
 	[SerializeField]
 	protected	GameObject				m_pFxDefeat;
 	[SerializeField]
-	protected	UIRenrenorButton				m_buttonFbShare;
+	protected	UIOktButton				m_buttonFbShare;
 
 	[SerializeField]
 	protected	GameObject				m_pTopVictory;
 	[SerializeField]
 	protected	GameObject				m_pTopDefeat;
 
-	protected	Solmevio.Utils.RenrenorScreenShotUtility	m_pScreenShotUtility			= null;
+	protected	Solmevio.Utils.OktScreenShotUtility	m_pScreenShotUtility			= null;
 
-	protected	UIRenrenorButton[]			m_vShareButtons;
+	protected	UIOktButton[]			m_vShareButtons;
 	protected	GameObject				m_pOriginalFxVictory;
 	protected	GameObject				m_pOriginalFxDefeat;
 
@@ -68,7 +68,7 @@ public abstract class SummaryBasePopup : QuizBasePopup
 	{
 		base.OnWake();
 
-		if(RenrenorDirect.Facebook.IsLogged() == true)
+		if(OktDirect.Facebook.IsLogged() == true)
 		{
 			SetShareEnabled(true);
 		}
@@ -177,11 +177,11 @@ public abstract class SummaryBasePopup : QuizBasePopup
 		return eMode.ToString();
 	}
 
-	protected Solmevio.Utils.RenrenorScreenShotUtility GetScreenShotUtility()
+	protected Solmevio.Utils.OktScreenShotUtility GetScreenShotUtility()
 	{
 		if(m_pScreenShotUtility == null)
 		{
-			m_pScreenShotUtility = new Solmevio.Utils.RenrenorScreenShotUtility();
+			m_pScreenShotUtility = new Solmevio.Utils.OktScreenShotUtility();
 		}
 
 		return m_pScreenShotUtility;
@@ -193,7 +193,7 @@ public abstract class SummaryBasePopup : QuizBasePopup
 		{
 			// The share buttons are collected once from the components on m_buttonFbShare, which
 			// must be assigned before the first call.
-			m_vShareButtons = m_buttonFbShare.GetComponents<UIRenrenorButton>();
+			m_vShareButtons = m_buttonFbShare.GetComponents<UIOktButton>();
 		}
 
 		for(int i = 0; i < m_vShareButtons.Length; ++i)

@@ -115,10 +115,10 @@ public class SummaryPopup : SummaryBasePopup
 		}		
 		
 		bool bRewardAvailable = false;
-		if (RenrenorDirect.AdSystem != null) {
+		if (OktDirect.AdSystem != null) {
 			// The reward button is shown only when the ad system says the "Defeat_Powerup" event
 			// can run. The click flag resets on each wake.
-			bRewardAvailable = RenrenorDirect.AdSystem.CanShowEvent ("Defeat_Powerup", 1f);
+			bRewardAvailable = OktDirect.AdSystem.CanShowEvent ("Defeat_Powerup", 1f);
 		}
 		m_bClickedAds = false;
 		SetAdsVisible(bRewardAvailable);
@@ -145,15 +145,15 @@ public class SummaryPopup : SummaryBasePopup
 		
 		base.OnSleep();	
 		
-		if (RenrenorDirect.AdSystem != null) {
+		if (OktDirect.AdSystem != null) {
 			// Ads for later screens are preloaded as this popup goes to sleep.
-			RenrenorDirect.AdSystem.PreloadAd("Pre_Question", (bool bRes, string sErr) => {
+			OktDirect.AdSystem.PreloadAd("Pre_Question", (bool bRes, string sErr) => {
 				
 			}, null);	
-			RenrenorDirect.AdSystem.PreloadAd("Defeat_Powerup", null, null);
-			RenrenorDirect.AdSystem.PreloadBanner("Not_On_Facebook_Banner", null);
-			RenrenorDirect.AdSystem.PreloadAd("No_More_Lives", null, null);
-			RenrenorDirect.AdSystem.PreloadAd("Time_Over", null, null);
+			OktDirect.AdSystem.PreloadAd("Defeat_Powerup", null, null);
+			OktDirect.AdSystem.PreloadBanner("Not_On_Facebook_Banner", null);
+			OktDirect.AdSystem.PreloadAd("No_More_Lives", null, null);
+			OktDirect.AdSystem.PreloadAd("Time_Over", null, null);
 		}	
 	}
 	
@@ -241,9 +241,9 @@ public class SummaryPopup : SummaryBasePopup
 	
 	private void SendToFacebook()
 	{	
-		if (RenrenorDirect.Facebook.IsLogged ())
+		if (OktDirect.Facebook.IsLogged ())
 		{
-			RenrenorAudioList.Play ("click-positive1", 0f);			
+			OktAudioList.Play ("click-positive1", 0f);			
 			StartCoroutine (_shareToFacebook ());
 		}
 	}
@@ -273,7 +273,7 @@ public class SummaryPopup : SummaryBasePopup
 		// Loading
 		Loading.ShowLoading ();
 		
-		RenrenorDirect.Facebook.ShareScreenshot (sMessage, sScreenFileName, OnShareFinished);
+		OktDirect.Facebook.ShareScreenshot (sMessage, sScreenFileName, OnShareFinished);
 
 		// Sharing is disabled after one share, so a result can be posted only once per popup.
 		SetShareEnabled(false);
@@ -285,7 +285,7 @@ public class SummaryPopup : SummaryBasePopup
 
 	public void OnClickNext()
 	{		
-		RenrenorAudioList.Play ("click-positive1", 0f);
+		OktAudioList.Play ("click-positive1", 0f);
 
 		CloseAndDoSomething(() =>
 		{			
@@ -296,19 +296,19 @@ public class SummaryPopup : SummaryBasePopup
 	
 	public override void OnClickClose()
 	{	
-		RenrenorAudioList.Play ("click-positive1", 0f);
+		OktAudioList.Play ("click-positive1", 0f);
 
 		CloseAndDoSomething(delegate()
 		{
 			// Show Interstitial when exit missio with close button
-			if (RenrenorDirect.AdSystem && !m_bClickedAds) {
+			if (OktDirect.AdSystem && !m_bClickedAds) {
 				// No interstitial is shown on close if the player already clicked the reward ad in
 				// this popup.
 				if (GetViewMode () == MODE.Victory) {
-					RenrenorDirect.AdSystem.ShowAd ("VictoryEvent", null, null);
+					OktDirect.AdSystem.ShowAd ("VictoryEvent", null, null);
 					TriggerManager.GetInstance ().TriggerOnShowInterstitial ("VictoryEvent");
 				} else {
-					RenrenorDirect.AdSystem.ShowAd ("DefeatEvent", null, null);
+					OktDirect.AdSystem.ShowAd ("DefeatEvent", null, null);
 					TriggerManager.GetInstance ().TriggerOnShowInterstitial ("DefeatEvent");
 				}
 			}			
@@ -317,7 +317,7 @@ public class SummaryPopup : SummaryBasePopup
 	
 	public void OnClickRetry()
 	{				
-		RenrenorAudioList.Play ("click-positive1", 0f);
+		OktAudioList.Play ("click-positive1", 0f);
 
 		CloseAndDoSomething(delegate()
 		{			
@@ -329,10 +329,10 @@ public class SummaryPopup : SummaryBasePopup
 	
 	public void OnClickAds()
 	{
-		RenrenorAudioList.Play ("click-positive1", 0f);
+		OktAudioList.Play ("click-positive1", 0f);
 
-		if (RenrenorDirect.AdSystem) {
-			RenrenorDirect.AdSystem.ShowRewardAd ("Defeat_Powerup", null, null);
+		if (OktDirect.AdSystem) {
+			OktDirect.AdSystem.ShowRewardAd ("Defeat_Powerup", null, null);
 		}
 		m_bClickedAds = true;
 		SetAdsVisible(false);
@@ -441,15 +441,15 @@ public class SummaryPopup : SummaryBasePopup
 	{		
 		// Without an ad system the next mission starts at once. Otherwise it starts only from the
 		// ad's completion callback.
-		if (RenrenorDirect.AdSystem == null) {
+		if (OktDirect.AdSystem == null) {
 			_GoToNextMission ();
 		} else if (GetViewMode () == MODE.Victory) {			
-			RenrenorDirect.AdSystem.ShowAd ("VictoryEvent", (string sServiceName, Solmevio.AdSystem.RenrenorAdSystem.AdResult pResult) => {										
+			OktDirect.AdSystem.ShowAd ("VictoryEvent", (string sServiceName, Solmevio.AdSystem.OktAdSystem.AdResult pResult) => {										
 				_GoToNextMission ();
 			}, null);	
 			TriggerManager.GetInstance ().TriggerOnShowInterstitial ("VictoryEvent");
 		} else {
-			RenrenorDirect.AdSystem.ShowAd ("DefeatEvent", (string sServiceName, Solmevio.AdSystem.RenrenorAdSystem.AdResult pResult) => {										
+			OktDirect.AdSystem.ShowAd ("DefeatEvent", (string sServiceName, Solmevio.AdSystem.OktAdSystem.AdResult pResult) => {										
 				_GoToNextMission ();
 			}, null);	
 			TriggerManager.GetInstance ().TriggerOnShowInterstitial ("DefeatEvent");
@@ -939,7 +939,7 @@ public class SummaryPopup : SummaryBasePopup
 				
 				m_vFXVictoryStarGlow[a].gameObject.SetActive(true);			
 				
-				RenrenorAudioList.Play("victory-star-" + (a + 1), 0.0f) ;
+				OktAudioList.Play("victory-star-" + (a + 1), 0.0f) ;
 				
 				yield return new WaitForSeconds(fDelay - fStartFX);
 				

@@ -91,7 +91,7 @@ public class TestMessageDebugComponent : MonoBehaviour
 	/// Turns the accept response into a single gift for the player. A failed response grants
 	/// nothing.
 	/// </summary>
-	private void OnAcceptEnergyResponse(Solmevio.Web.RenrenorWebRequestData pRequest, Solmevio.Web.RenrenorWebRequestResponse pResponse)
+	private void OnAcceptEnergyResponse(Solmevio.Web.OktWebRequestData pRequest, Solmevio.Web.OktWebRequestResponse pResponse)
 	{
 		if (pResponse.Passed())
 		{
@@ -109,7 +109,7 @@ public class TestMessageDebugComponent : MonoBehaviour
 	 * @param pRequest Web request object.
 	 * @param pResponse Web response object.
 	 */
-	private void OnCallRequestEnergyMessagesResponse(Solmevio.Web.RenrenorWebRequestData pRequest, Solmevio.Web.RenrenorWebRequestResponse pResponse)
+	private void OnCallRequestEnergyMessagesResponse(Solmevio.Web.OktWebRequestData pRequest, Solmevio.Web.OktWebRequestResponse pResponse)
 	{
 		//
 		// Passed.

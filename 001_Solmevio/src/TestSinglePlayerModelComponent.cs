@@ -29,10 +29,10 @@ public class TestSinglePlayerModelComponent : MonoBehaviour
 		// Every request sends the game version as the extra client parameter "ci".
 		pExtraParameters.Add("ci", sGameVersion);
         
-        RenrenorWebServerConfig pWebServerConfig = new RenrenorWebServerConfig(m_sSecret, 5, 1, pExtraParameters, true);
+        OktWebServerConfig pWebServerConfig = new OktWebServerConfig(m_sSecret, 5, 1, pExtraParameters, true);
         GameWebService.GetInstance().Init(pWebServerConfig);
         
-        GameWebService.GetInstance().AddServer(new RenrenorServerConfig("http://gameserver.example:8888/app/index.php", "", "http://gameserver.example:8888/app/index.php/"));
+        GameWebService.GetInstance().AddServer(new OktServerConfig("http://gameserver.example:8888/app/index.php", "", "http://gameserver.example:8888/app/index.php/"));
         GameWebService.GetInstance().TestServer();
     }
 

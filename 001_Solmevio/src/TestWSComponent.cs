@@ -25,15 +25,15 @@ public class TestWSComponent : MonoBehaviour {
 		// start-up node sends.
 		string sClientInfo = Defs.GAME_VERSION_NUMBER.ToString();
 		lDefaultParams.Add("ci", sClientInfo);
-		RenrenorWebServerConfig pWebConfig = new RenrenorWebServerConfig(m_sSecret, 5f, 1.0f, lDefaultParams, true, "md5", false, 30f);
+		OktWebServerConfig pWebConfig = new OktWebServerConfig(m_sSecret, 5f, 1.0f, lDefaultParams, true, "md5", false, 30f);
 
 		GameWebService.GetInstance().Init(pWebConfig);
-		GameWebService.GetInstance().AddServer(new RenrenorServerConfig("http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php", string.Empty, "http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php/"));
+		GameWebService.GetInstance().AddServer(new OktServerConfig("http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php", string.Empty, "http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php/"));
 		// END: Initialization
 
 	
 		// Server Service Calls
-		GameWebService.GetInstance().TestServer((RenrenorWebRequestCallback)null);
+		GameWebService.GetInstance().TestServer((OktWebRequestCallback)null);
 		// END: Server Service Calls
 
 	

@@ -100,7 +100,7 @@ public class ThemeSelectButton : Solmevio.Utils.AutoReferenceMonoBehaviour, IPoo
 	public void SetButtonEnabled(bool bEnabled)
 	{
 		// Only buttons on this object are toggled. Child buttons keep their state.
-		UIRenrenorButton[] vRenrenorButton = GetComponents<UIRenrenorButton>();
+		UIOktButton[] vRenrenorButton = GetComponents<UIOktButton>();
 		for(int button = 0; button < vRenrenorButton.Length; ++button)
 		{
 			vRenrenorButton[button].isEnabled = bEnabled;
@@ -184,14 +184,14 @@ public class ThemeSelectButton : Solmevio.Utils.AutoReferenceMonoBehaviour, IPoo
 	/// </summary>
 	public void SetBgStyle(string sTyle, int iIndex = 0)
 	{
-		UIRenrenorSprite[] m_vButtonSprites = m_pBackground.GetComponentsInChildren<UIRenrenorSprite>();
+		UIOktSprite[] m_vButtonSprites = m_pBackground.GetComponentsInChildren<UIOktSprite>();
 		for(int i = 0; i < m_vButtonSprites.Length ; ++i)
 		{
 			m_vButtonSprites[i].SetStyle(sTyle);
 			m_vButtonSprites[i].ApplyStyleIndex(iIndex);
 		}
 		
-		UIRenrenorButton[] m_vUIButtons = GetComponents<UIRenrenorButton>();
+		UIOktButton[] m_vUIButtons = GetComponents<UIOktButton>();
 		for(int b = 0; b < m_vUIButtons.Length ; ++b)
 		{
 			m_vUIButtons[b].SetStyle(sTyle);

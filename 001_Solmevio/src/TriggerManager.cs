@@ -7,7 +7,7 @@ using System.Reflection;
 /// Retained so existing callers keep compiling. Every Trigger method below forwards to the newer
 /// event bus and to the legacy delegates, so either kind of subscriber receives the same events.
 /// </summary>
-[Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager instead!")]
+[Obsolete("Please use Solmevio.Trigger.OktTriggerManager instead!")]
 public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager> 
 {
 	/// <summary>
@@ -121,7 +121,7 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
     /// <summary>
     /// Used to attach a function to the different events
     /// </summary>
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnEventHandler = null;
 
     /// <summary>
@@ -130,229 +130,229 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
     /// these public static fields. A plain assignment replaces every other subscriber of that
     /// event.
     /// </summary>
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnGameContextLoaded = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMissionStarted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMissionComplete = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMissionFail = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMissionFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMissionUnlocked = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnThemeSelected = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnWorldUnlock = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnQuestionStarted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnQuestionAnswered = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnQuestionSelected = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnQuestionPaused = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnTutorialStarted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnTutorialCompleted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnWorldComplete = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPlayerLevelUp = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnEnergyRefill = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnEnergyConsumed = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnCoinConsumed = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnWorldStarChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnApplicationPause = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnApplicationQuit = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnVipTrialStart = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnVipTrialFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnVipStart = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnVipFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnChallengeFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnChallengeStateChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnChallengeDataReceived = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnMatchmakingStarted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnFriendInvited = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnEnergyChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPreLoadStart = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPreLoadFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPreLoadDownloadStart = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPreLoadDownloadFinish = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPlayerDataReloaded = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnNewPlayerDataReceived = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnSyncPlayerProgressWithServerResponse = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnColectionCompleted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnRewardReceived = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnSoftCurrencyChange = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnPowerupUsed = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnGameRestart = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
 	public static TriggerEventHandler OnIapPurchased = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookInitialized = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookLogin = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookLogout = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookFriendInvited = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookSendEnergy = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnFacebookAskForEnergy = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnGameCenterLogin = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnDataToSyncReceived = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnPanelOnWake = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnPanelAfterWake = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnPanelOnClose = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnPanelOnSleep = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnButtonClicked = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnUniqueSessionStarted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnMessageDataReceived = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnGameSettingFileDownloaded = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnConnectionStatusChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnMultiplayerInterrupted = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnCarrierBillingFlowNumberInput = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnCarrierBillingFlowPinInput = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnCarrierBillingFlowSuccessScreen = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnCarrierBillingFlowErrorScreen = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnSoundSettingsChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnNoRepCountry = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnRewardedAdOffer = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnShowBanner = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnShowInterstitial = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnSharingGame = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnCountryChanged = null;
 
-    [Obsolete("Please use Solmevio.Trigger.RenrenorTriggerManager.AddEvent instead!")]
+    [Obsolete("Please use Solmevio.Trigger.OktTriggerManager.AddEvent instead!")]
     public static TriggerEventHandler OnLanguageChange = null;
 
     /// <summary>
@@ -443,7 +443,7 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
     /// <summary>
     /// Listeners receive exactly three parameters: the MissionData, then bChanged, then bFirstTime.
     /// </summary>
-    public void TriggerOnMissionCompleteEvent(MissionData pData, bool bChanged, bool bFirstTime)
+    public void TriggerOnMissionCompleteEvent(MissionData pData, bool bChanged = false, bool bFirstTime = false)
     {
         OnEvent(EVENT.OnMissionComplete,pData,bChanged,bFirstTime);
     }
@@ -660,7 +660,7 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
         OnEvent(EVENT.OnFacebookLogout);
     }
 
-    public void TriggerOnFacebookFriendInvited(PlayerData pSender, PlayerData pInvited)
+    public void TriggerOnFacebookFriendInvited(PlayerData pSender = null, PlayerData pInvited = null)
     {
         OnEvent(EVENT.OnFacebookFriendInvited, pSender, pInvited);
     }
@@ -685,27 +685,27 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
         OnEvent(EVENT.OnDataToSyncReceived, pData);
     }
 
-    public void TriggerOnPanelOnWake(UIRenrenorPanel pPanel)
+    public void TriggerOnPanelOnWake(UIOktPanel pPanel)
     {
         OnEvent(EVENT.OnPanelOnWake, pPanel);
     }
 
-    public void TriggerOnPanelAfterWake(UIRenrenorPanel pPanel)
+    public void TriggerOnPanelAfterWake(UIOktPanel pPanel)
     {
         OnEvent(EVENT.OnPanelAfterWake, pPanel);
     }
 
-    public void TriggerOnPanelOnClose(UIRenrenorPanel pPanel)
+    public void TriggerOnPanelOnClose(UIOktPanel pPanel)
     {
         OnEvent(EVENT.OnPanelOnClose, pPanel);
     }
 
-    public void TriggerOnPanelOnSleep(UIRenrenorPanel pPanel)
+    public void TriggerOnPanelOnSleep(UIOktPanel pPanel)
     {
         OnEvent(EVENT.OnPanelOnSleep, pPanel);
     }
 
-    public void TriggerOnButtonClicked(UIRenrenorPanel pPanel, string sButtonId)
+    public void TriggerOnButtonClicked(UIOktPanel pPanel, string sButtonId)
     {
         OnEvent(EVENT.OnButtonClicked, pPanel, sButtonId);
     }
@@ -793,7 +793,7 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
         // The bus is keyed by the enum name as a string and receives the same array instance as
         // the legacy handlers. A listener that writes into vParameters changes what later
         // listeners see. With no extra arguments, the array is empty, not null.
-        Solmevio.Trigger.RenrenorTriggerManager.TriggerEvent(eEvent.ToString(), vParameters);
+        Solmevio.Trigger.OktTriggerManager.TriggerEvent(eEvent.ToString(), vParameters);
 
         // An event with no subscribers in its field skips this step without error.
         if(dHandler != null)

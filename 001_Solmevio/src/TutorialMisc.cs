@@ -96,7 +96,7 @@ public class TutorialMisc
                 ShopPopup pShopPopup = UIPopupManager.GetPopup<ShopPopup>(false);
                 if(pShopPopup != null)
                 {
-                    UIRenrenorButton pTutorialBtn = pShopPopup.GetTutorialBtn();
+                    UIOktButton pTutorialBtn = pShopPopup.GetTutorialBtn();
                     UIGrid pGrid = pShopPopup.GetShopItems();
 
                     if(pGrid != null)

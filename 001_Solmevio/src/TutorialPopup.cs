@@ -13,7 +13,7 @@ public class TutorialPopup : UIPopup
     public const string POOL_NAME_ARROWS = "TutorialArrowPool";
 
     [SerializeField] protected UISprite m_spriteBackground;
-    [SerializeField] protected UIRenrenorLabel m_labelDescription;
+    [SerializeField] protected UIOktLabel m_labelDescription;
     [SerializeField] protected SpawnPool m_poolSpriteArrow;
 
     protected readonly List<TutorialSettings> m_lTutorialsToShow = new List<TutorialSettings>();

@@ -224,16 +224,16 @@ namespace Solmevio.Replay
 		private ReplaySystemConfig m_pConfig;
 		private ReplayPlaybackDevice m_pPlaybackDevice;
 		private ReplayVCR m_pVCR;
-		private RenrenorFileSystem m_pFileSystem;
+		private OktFileSystem m_pFileSystem;
 
 		/// <summary>
-		/// Requires an initialized RenrenorFileSystem somewhere in the scene. Without one it throws
+		/// Requires an initialized OktFileSystem somewhere in the scene. Without one it throws
 		/// before anything is assigned, and IsInitialized stays false.
 		/// </summary>
 		public void Initialize(ReplaySystemConfig pConfig)
 		{
 
-			RenrenorFileSystem pFileSystem = FindObjectOfType<RenrenorFileSystem>();
+			OktFileSystem pFileSystem = FindObjectOfType<OktFileSystem>();
 			if (pFileSystem == null) {
 				throw new NotInitializedException("No file system detected on scene!");
 			}

@@ -26,7 +26,7 @@ namespace Solmevio.Replay
 		private float m_fEndTime;
 		private float m_fRecordingTime;
 
-		private RenrenorFileSystem m_pFileSystem;
+		private OktFileSystem m_pFileSystem;
 
 
 		private string m_sReplaySystemVersion;
@@ -118,7 +118,7 @@ namespace Solmevio.Replay
 
 		public void Initialize(ReplaySystemConfig pConfig)
 		{
-			RenrenorFileSystem pFileSystem = MonoBehaviour.FindObjectOfType<RenrenorFileSystem>();
+			OktFileSystem pFileSystem = MonoBehaviour.FindObjectOfType<OktFileSystem>();
 			if (pFileSystem == null) {
 				throw new NotInitializedException("No file system detected on scene!");
 			}
@@ -258,7 +258,7 @@ namespace Solmevio.Replay
 		public void StopRecording(float pRecordingEndTime)
 		{
 			if (!IsRecording) {
-				Debug.LogError("Recorder not initialized. Please call StartRecording before attempint to record anything.");
+				UnityEngine.Debug.LogError("Recorder not initialized. Please call StartRecording before attempint to record anything.");
 				return;
 			}
 			if (ReplaySystem.Instance.IsPlaying) {

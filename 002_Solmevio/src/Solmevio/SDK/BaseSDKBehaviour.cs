@@ -6,7 +6,7 @@ namespace Solmevio.SDK
 	/// <summary>
 	/// Base sdk behaviour.
 	/// </summary>
-	public class BaseSDKBehaviour : MonoBehaviour, IRenrenorSDK
+	public class BaseSDKBehaviour : MonoBehaviour, IOktSDK
 	{
 		private bool m_bInitialized = false;
 		

@@ -15,5 +15,7 @@ namespace Solmevio.Store {
         SyvelixIOS,
 
         SyvelixCarrier,
+
+        AmazonIAB,
     }
 }

@@ -13,6 +13,10 @@ namespace Solmevio.Types {
 
         AskFor,
 
-        Invite
+        Invite,
+
+        SEND_ENERGY,
+
+        DIRECT_REQUEST
     }
 }

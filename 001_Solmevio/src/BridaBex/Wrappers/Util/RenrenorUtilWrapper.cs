@@ -19,7 +19,7 @@ namespace BridaBex.Wrappers.Util
         public static void StartUtil()
         {
             // Passes fixed arguments to the native side; its bool result is discarded.
-            Wrapper.CallStatic<bool>( "StartUtil", "Connector", "RenrenorDirect", "Message", false );    
+            Wrapper.CallStatic<bool>( "StartUtil", "Connector", "OktDirect", "Message", false );    
         }
 
         public static void OpenLinkInBrowser(string sLink)

@@ -49,9 +49,9 @@ namespace Solmevio.Social.Facebook
 		/// Gets the type of the object.
 		/// </summary>
 		/// <returns>The request type stored in the wrapper.</returns>
-		public RenrenorFBRequestType GetRequestType ()
+		public OktFBRequestType GetRequestType ()
 		{
-			RenrenorFBRequestType requestType = RenrenorFBRequestType.Default;
+			OktFBRequestType requestType = OktFBRequestType.Default;
 
 			if (Data != null) {
 				JsonObjectHelper sDataJson = new JsonObjectHelper (Data);
@@ -62,7 +62,7 @@ namespace Solmevio.Social.Facebook
 						try {
 							// Enum.Parse here is case-sensitive. It also accepts numeric strings,
 							// even values that match no named member.
-							requestType = (RenrenorFBRequestType)Enum.Parse (typeof(RenrenorFBRequestType), type);
+							requestType = (OktFBRequestType)Enum.Parse (typeof(OktFBRequestType), type);
 						} catch(Exception) {
 
 						}
@@ -117,7 +117,7 @@ namespace Solmevio.Social.Facebook
 
 		public void Dump ()
 		{
-			Debug.Log (ToString ());
+			UnityEngine.Debug.Log (ToString ());
 		}
 	}
 }

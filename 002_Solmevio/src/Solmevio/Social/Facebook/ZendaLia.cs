@@ -235,7 +235,7 @@ namespace Solmevio.Social.Facebook
 		{
 		}
 		//----------------------------------------------------------------------------/
-		public void Login(string sPermissions, Action<int, string> delOnLongin)
+		public void Login(string sPermissions, Action<int, string> delOnLongin = null)
 		{
 				// Throws if the implementation is not set, since m_pFBImpl is not checked here.
 				m_pFBImpl.Login(sPermissions, 
@@ -297,7 +297,7 @@ namespace Solmevio.Social.Facebook
 		//----------------------------------------------------------------------------/
 		private void OnGetPlayerInfo(string result, string error, Action<int, FBUserData> delOnGetPlayer)
 		{
-			Debug.Log("result " + result);
+			UnityEngine.Debug.Log("result " + result);
 			// Parsing failures are turned into a (0, null) result instead of propagating out of
 			// the SDK callback.
 			try
@@ -318,7 +318,7 @@ namespace Solmevio.Social.Facebook
 			}
 			catch(System.Exception e)
 			{
-				Debug.LogError("An exception has occurred while fetching info:" + e.StackTrace);
+				UnityEngine.Debug.LogError("An exception has occurred while fetching info:" + e.StackTrace);
 				if(delOnGetPlayer != null)
 					delOnGetPlayer(0, null);
 			}
@@ -485,14 +485,14 @@ namespace Solmevio.Social.Facebook
 						}
 						else
 						{
-								Debug.LogError("Couldn't load image");
+								UnityEngine.Debug.LogError("Couldn't load image");
 								if(m_delOnShareFinishCallback != null)
 									m_delOnShareFinishCallback(null);		
 						}
 					}
 					catch(Exception e)
 					{
-						Debug.LogError(e.StackTrace);
+						UnityEngine.Debug.LogError(e.StackTrace);
 						if(m_delOnShareFinishCallback != null)
 							m_delOnShareFinishCallback(null);
 					}
@@ -581,7 +581,7 @@ namespace Solmevio.Social.Facebook
 			}
 			else
 			{
-				Debug.LogError("ERROR IN SHARE:" + error);
+				UnityEngine.Debug.LogError("ERROR IN SHARE:" + error);
 				if(m_delOnShareFinishCallback != null)
 				{
 					m_delOnShareFinishCallback(null);

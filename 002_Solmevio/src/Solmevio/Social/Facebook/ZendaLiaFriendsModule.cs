@@ -41,7 +41,7 @@ namespace Solmevio.Social.Facebook
 				string pPath = "/me/friends?fields=id,name,picture.height(128).width(128)";
 				
 				m_pZendaLia.API(pPath,
-				                   RenrenorFBApiMethod.GET,
+				                   OktFBApiMethod.GET,
 				                   (string result, string error)=>
 				                   {
 					OnGetFriendsCallback(result, error,delOnGetFriends);
@@ -121,7 +121,7 @@ namespace Solmevio.Social.Facebook
 		/// <param name="delOnGetFriends">Del on get friends.</param>
 		public void GetInvitableFriends( Action<FBUserData[]> delOnGetFriends)
 		{
-			m_pZendaLia.API("/me/invitable_friends/", RenrenorFBApiMethod.GET, (string result, string error) =>	{	OnGetInvitableFriendsCallBack(result, error, delOnGetFriends);}, null);
+			m_pZendaLia.API("/me/invitable_friends/", OktFBApiMethod.GET, (string result, string error) =>	{	OnGetInvitableFriendsCallBack(result, error, delOnGetFriends);}, null);
 
 		}
 

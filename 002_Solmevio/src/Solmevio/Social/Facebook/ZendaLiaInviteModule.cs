@@ -65,7 +65,7 @@ namespace Solmevio.Social.Facebook
 				m_delOnSendObject = delOnSendObject;
 			}
 
-			m_pZendaLia.GetRequestModule().SendRequest(RenrenorFBRequestType.Invite, sMessage, sObjectId, vFacebookIds, OnInvite);
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId, vFacebookIds, OnInvite);
 		}
 
 		public void Invite(string sMessage, string sObjectId, List<object> lFilters, Action<string, string[]> delOnSendObject = null )
@@ -76,7 +76,7 @@ namespace Solmevio.Social.Facebook
 			}
 
 
-			m_pZendaLia.GetRequestModule().SendRequest(RenrenorFBRequestType.Invite, sMessage, sObjectId , lFilters, OnInvite);
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId , lFilters, OnInvite);
 		}
 
 

@@ -33,7 +33,7 @@ namespace Solmevio.Social.Facebook
 		{
 			// Unlike the invite module, the callback is passed straight through, so concurrent
 			// sends each keep their own callback.
-			m_pZendaLia.GetRequestModule().SendRequest(RenrenorFBRequestType.Sent, sMessage, sObjectId, vFacebookIds, delOnSendObject);
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Sent, sMessage, sObjectId, vFacebookIds, delOnSendObject);
 		}
 
 		/// <summary>
@@ -44,12 +44,12 @@ namespace Solmevio.Social.Facebook
 		/// <param name="sMessage">The message that will be showed in the friend's notification window.</param>
 		public void AskForObject(string sMessage, string sObjectId, string[] vFacebookIds, Action<string, string[]> delOnSendObject = null)
 		{
-			m_pZendaLia.GetRequestModule().SendRequest(RenrenorFBRequestType.AskFor, sMessage, sObjectId, vFacebookIds, delOnSendObject);
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.AskFor, sMessage, sObjectId, vFacebookIds, delOnSendObject);
 		}
 
 		public void AskForObject(string sMessage, string sObjectId, List<object> lFilters, Action<string, string[]> delOnSendObject = null)
 		{
-			m_pZendaLia.GetRequestModule().SendRequest(RenrenorFBRequestType.AskFor, sMessage, sObjectId, lFilters, delOnSendObject);
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.AskFor, sMessage, sObjectId, lFilters, delOnSendObject);
 		}
 
 		/// <summary>
@@ -57,12 +57,12 @@ namespace Solmevio.Social.Facebook
 		/// </summary>
 		public void GetObjectsReceived(Action<FBRequest[]> delGetObjectsReceived, bool bForceReloadRequests = true)
 		{
-			m_pZendaLia.GetRequestModule().GetRequestsOfType (RenrenorFBRequestType.Sent, delGetObjectsReceived, bForceReloadRequests);
+			m_pZendaLia.GetRequestModule().GetRequestsOfType (OktFBRequestType.Sent, delGetObjectsReceived, bForceReloadRequests);
 		}
 
 		public void GetObjectsAsked(Action<FBRequest[]> delGetObjectsAsked, bool bForceReloadRequests = true)
 		{
-			m_pZendaLia.GetRequestModule().GetRequestsOfType (RenrenorFBRequestType.AskFor, delGetObjectsAsked, bForceReloadRequests);
+			m_pZendaLia.GetRequestModule().GetRequestsOfType (OktFBRequestType.AskFor, delGetObjectsAsked, bForceReloadRequests);
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace Solmevio.Social.Facebook
 		{
 			// sId is inserted into the path unescaped.
 			m_pZendaLia.API ("/" + sId, 
-			                        RenrenorFBApiMethod.GET, 
+			                        OktFBApiMethod.GET, 
 			                        (string result, string error) => {	OnGetObjectInfo(result, error, delOnGetObjectInfo); }, 
 			                        null);
 		}

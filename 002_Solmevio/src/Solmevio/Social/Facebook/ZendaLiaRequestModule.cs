@@ -205,7 +205,7 @@ namespace Solmevio.Social.Facebook
 			foreach(FBRequest pRequest in vRequests)
 			{
 				// None acts as a wildcard and keeps every request.
-				if(eType == OktFBRequestType.None || pRequest.GetRequestType() == eType)
+				if(eType == OktFBRequestType.Any || pRequest.GetRequestType() == eType)
 				{
 					vFilteredRequests.Add(pRequest);
 				}

@@ -8,7 +8,7 @@ namespace Solmevio.Patterns
 	/// Lazily found or created singleton; the instance registered in Awake takes precedence over
 	/// lookup.
 	/// </summary>
-	public abstract class SingletonClass<T> : AutoReferenceMonoBehaviour where T : SingletonClass<T>
+	public abstract class SingletonComponent<T> : AutoReferenceMonoBehaviour where T : SingletonComponent<T>
 	{
 		private static T mInstance;
 		
@@ -29,7 +29,7 @@ namespace Solmevio.Patterns
 						mInstance = pObject.AddComponent<T>() as T;
 						if (mInstance == null)
 						{
-							Debug.LogError("Cant add " + typeof(T) + " component to " + pObject + " - new instance is null");
+							UnityEngine.Debug.LogError("Cant add " + typeof(T) + " component to " + pObject + " - new instance is null");
 						}
 						else
 						{
@@ -38,7 +38,7 @@ namespace Solmevio.Patterns
 					}
 					else
 					{
-						Debug.LogError("Found gameobject but no singleton " + strName, pObject);
+						UnityEngine.Debug.LogError("Found gameobject but no singleton " + strName, pObject);
 					}
 				}
 			}
