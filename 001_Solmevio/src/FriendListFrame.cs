@@ -203,7 +203,7 @@ public class FriendListFrame : UIFrame
         PlayerData[] vPlayerData = new PlayerData[UnityEngine.Random.Range(4, 50)];
         for (int i = 0; i < vPlayerData.Length; i++)
         {
-            vPlayerData[i] = new PlayerData(null);
+            vPlayerData[i] = new PlayerData();
             vPlayerData[i].SetFake(-1);
         }
 

@@ -224,7 +224,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                         pPlayer.Load(OktGeneralUtility.HashtabletoDictionary<string, string>((Hashtable)pHashTable));
                         CacheIt(pPlayer);
 
-                        PlayerData pFriendData = new PlayerData(null);
+                        PlayerData pFriendData = new PlayerData();
                         pFriendData.FromModel(pPlayer);
                         lPlayerData.Add(pFriendData);
                     }
@@ -253,7 +253,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
             List<Player> pPlayers = m_pModelFactoryUtility.SearchPlayersById(new long[] { 14, 15, 17, 26 });
             foreach (Player pPlayer in pPlayers)
             {
-                PlayerData pFriendData = new PlayerData(null);
+                PlayerData pFriendData = new PlayerData();
                 pFriendData.FromModel(pPlayer);
                 pLocalContainer.Add(pFriendData);
             }
@@ -277,7 +277,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
 
             if (pPlayer != null)
             {
-                PlayerData pFriendData = new PlayerData(null);
+                PlayerData pFriendData = new PlayerData();
                 pFriendData.FromModel(pPlayer);
                 pFriendData.SetScore(pSpRank.score);
 
@@ -332,7 +332,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                         pSpRank.Load(OktGeneralUtility.HashtabletoDictionary<string, string>(pHashTable));
                         CacheIt(pSpRank);
 
-                        PlayerData pFriendData = new PlayerData(null);
+                        PlayerData pFriendData = new PlayerData();
                         pFriendData.FromModel(pPlayer);
                         pFriendData.SetScore(int.Parse(pHashTable["score"].ToString()));
 

@@ -429,7 +429,7 @@ public class GenericPopup : QuizBasePopup
         ReadyYesCancel(sTitle, sDescription, sConfirm, sCancel, delConfirm, delCancel);
         Open();
     }
-    public void ReadyYesCancel(string sTitle, string sDescription, string sConfirm, string sCancel, Action delConfirm, Action delCancel)
+    public void ReadyYesCancel(string sTitle, string sDescription, string sConfirm = null, string sCancel = null, Action delConfirm = null, Action delCancel = null)
     {
         SetTitle(sTitle);
         SetDescription(sDescription);

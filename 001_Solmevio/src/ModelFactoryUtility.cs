@@ -550,7 +550,7 @@ public class ModelFactoryUtility : IInitialize
         foreach(Player pPlayer in pPlayerList)
         {
             // The PlayerData is created empty and then filled from the player row.
-            PlayerData data = new PlayerData(null);                
+            PlayerData data = new PlayerData();                
             data.FromModel(pPlayer);
             pResult.Add(data);
         }       
@@ -577,7 +577,7 @@ public class ModelFactoryUtility : IInitialize
 
         foreach(Player pPlayer in pPlayerList)
         {
-            PlayerData data = new PlayerData(null);                
+            PlayerData data = new PlayerData();                
             data.FromModel(pPlayer);
             pResult.Add(data);
         }       

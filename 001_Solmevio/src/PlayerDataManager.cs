@@ -115,7 +115,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         if (m_pData == null) {
             // This PlayerData starts unloaded, so IsLoaded stays false until LoadPlayerData fills
             // it from a stored Player model.
-            m_pData = new PlayerData(null);
+            m_pData = new PlayerData();
         }
     }
 

@@ -213,7 +213,7 @@ public class RaceMinigameController : BaseMinigameController
             Stars = 0;
         }
         
-        int questionScoreCorrectMax = GameManager.GetSettings().GetQuestionScoreCorrectMax();
+        int questionScoreCorrectMax = (int)GameManager.GetSettings().GetQuestionScoreCorrectMax();
         // Score grows with time: with gold at 10 s, a max of 100 and 12 s, 12 * 100 * 5 / 10 =
         // 600.
         Score = Mathf.RoundToInt(m_fFinalTime * questionScoreCorrectMax * 5.0f / m_fGoldMedalValue);

@@ -160,7 +160,7 @@ public class RankingHelper
 			
 			foreach (Hashtable pTable in pArray)
 			{	
-				PlayerData pPlayerData = new PlayerData(null);
+				PlayerData pPlayerData = new PlayerData();
 				pPlayerData.FromJsonObject (new JsonObjectHelper (pTable));
 				vData.Add(pPlayerData);
 				

@@ -489,7 +489,7 @@ public class SinglePlayerModeManager : SingletonClass< SinglePlayerModeManager >
 	public PlayerData GetPlayerMissionRankData( long iMisionId  )
 	{
 		// Player Data
-		PlayerData pData = new PlayerData( null );
+		PlayerData pData = new PlayerData();
 		Player player = new Player();
 		PlayerDataManager.Data.ToModel( player );
 		pData.FromModel( player ); 

@@ -425,7 +425,7 @@ public class TriggerManager : Solmevio.Patterns.SingletonClass<TriggerManager>
         OnEvent(EVENT.OnNoRepCountry);
     }
 
-    public void TriggerOnRewardedAdOffer(string sAdType, bool bAccepted)
+    public void TriggerOnRewardedAdOffer(string sAdType, bool bAccepted = false)
     {
         OnEvent(EVENT.OnRewardedAdOffer, sAdType, bAccepted);
     }

@@ -29,6 +29,12 @@ public class UIPanel : UIRect, IColorable
 		set { m_pColor = value; }
 	}
 
+	/// <summary>The size of the panel's view: with no clipping region, the screen's.</summary>
+	public Vector2 GetViewSize()
+	{
+		return new Vector2(Screen.width, Screen.height);
+	}
+
 	/// <summary>IColorable: sets only the alpha.</summary>
 	public void SetColorAlpha(float fAlpha)
 	{

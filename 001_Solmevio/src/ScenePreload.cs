@@ -1,0 +1,111 @@
+using System;
+using UnityEngine;
+using Solmevio.CoroutineTrees;
+using Solmevio.Patterns;
+
+/// <summary>
+/// Runs the first scene: raises the start of the preload, runs the preload tree (whose last node
+/// loads the main scene), keeps the loading state and whether the game is online, and restarts the
+/// game from the first scene. It lives on across the main scene.
+/// </summary>
+public class ScenePreload : SingletonComponent<ScenePreload>
+{
+	#region Defines
+	public enum LOADING_STATES
+	{
+		NONE,
+		LOADING,
+		READY,
+		FAILED
+	}
+
+	public const string SCENE_PRELOAD = "Preload";
+	public const string SCENE_MAIN_SCENE = "MainScene";
+	#endregion
+
+	#region Fields
+	/// <summary>
+	/// The start-up tree; when none is set, the scene's tree whose name holds "Preload".
+	/// </summary>
+	[SerializeField]
+	protected CoroutineTree m_pPreloadTree = null;
+
+	protected LOADING_STATES m_eState = LOADING_STATES.NONE;
+	protected bool m_bOnline = false;
+	#endregion
+
+	#region Unity
+	protected override void Awake()
+	{
+		base.Awake();
+		DontDestroyOnLoad(gameObject);
+	}
+
+	protected void Start()
+	{
+		m_eState = LOADING_STATES.LOADING;
+		TriggerManager.GetInstance().TriggerOnPreLoadStart();
+
+		if (m_pPreloadTree == null)
+		{
+			foreach (CoroutineTree pTree in FindObjectsOfType<CoroutineTree>())
+			{
+				if (pTree.name.Contains("Preload"))
+				{
+					m_pPreloadTree = pTree;
+					break;
+				}
+			}
+		}
+
+		if (m_pPreloadTree == null)
+		{
+			UnityEngine.Debug.LogError("ScenePreload: no preload tree in the scene.");
+			m_eState = LOADING_STATES.FAILED;
+			return;
+		}
+		m_pPreloadTree.ExecuteTree(new CoroutineTreeContext(), OnPreloadSuccess, OnPreloadFailure);
+	}
+	#endregion
+
+	#region Public
+	public LOADING_STATES GetState()
+	{
+		return m_eState;
+	}
+
+	public bool IsOnline()
+	{
+		return m_bOnline;
+	}
+
+	public void SetOnlineStatus(bool bOnline)
+	{
+		m_bOnline = bOnline;
+	}
+
+	/// <summary>
+	/// Tells every listener that the game restarts, then loads the first scene again, whose set-up
+	/// brings a new ScenePreload.
+	/// </summary>
+	public void Restart()
+	{
+		TriggerManager.GetInstance().TriggerOnGameRestart();
+		Destroy(gameObject);
+		Application.LoadLevel(SCENE_PRELOAD);
+	}
+	#endregion
+
+	#region Tree
+	protected void OnPreloadSuccess()
+	{
+		m_eState = LOADING_STATES.READY;
+	}
+
+	protected void OnPreloadFailure()
+	{
+		m_eState = LOADING_STATES.FAILED;
+		UnityEngine.Debug.LogError("ScenePreload: the preload tree failed.");
+	}
+	#endregion
+}
