@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Solmevio.CoroutineTrees;
 using Solmevio.Patterns;
+using Solmevio.Utils.UnityPrefs;
 
 /// <summary>
 /// Runs the first scene: raises the start of the preload, runs the preload tree (whose last node
@@ -44,6 +45,9 @@ public class ScenePreload : SingletonComponent<ScenePreload>
 	protected void Start()
 	{
 		m_eState = LOADING_STATES.LOADING;
+		// The last node loads the main scene, which ends the tree with the first scene; its finish
+		// event marks the game ready.
+		TriggerManager.OnPreLoadFinish += OnPreLoadFinish;
 		TriggerManager.GetInstance().TriggerOnPreLoadStart();
 
 		if (m_pPreloadTree == null)
@@ -100,6 +104,22 @@ public class ScenePreload : SingletonComponent<ScenePreload>
 	protected void OnPreloadSuccess()
 	{
 		m_eState = LOADING_STATES.READY;
+	}
+
+	/// <summary>
+	/// The game is ready; the device has its data and an account, so later starts are no longer
+	/// first logins (ConnectionCheckerNode lets them go on offline).
+	/// </summary>
+	protected void OnPreLoadFinish(TriggerManager.EVENT eEvent, params object[] vParameters)
+	{
+		m_eState = LOADING_STATES.READY;
+		PlayerPrefsX.SetBool(ConnectionCheckerNode.CONTEXT_KEY_FIRST_LOGIN, false);
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		TriggerManager.OnPreLoadFinish -= OnPreLoadFinish;
 	}
 
 	protected void OnPreloadFailure()

@@ -1,6 +1,6 @@
 // Stand-in for the "IoC" container library (namespace IoC), written from the game's calls:
 // bindings of a type to one instance each, built on first Build<T>(), with [Inject] properties
-// filled from the bindings (an IContainer property gets the container) and then OnInject().
+// filled from the bindings (an IContainer property gets the container; an unbound class a new instance) and then OnInject().
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -96,7 +96,13 @@ namespace IoC
 			Binding pBinding;
 			if (m_vBindings.TryGetValue(pType, out pBinding) == false)
 			{
-				return null;
+				// An unbound class is built anew for each request, with its injections (Main injects
+				// GameDataStorageManager into PlayerDataManager without binding it).
+				if (pType.IsInterface || pType.IsAbstract)
+				{
+					return null;
+				}
+				pBinding = new Binding { m_pType = pType };
 			}
 
 			if (pBinding.m_pInstance == null)

@@ -73,6 +73,7 @@ namespace UnityEngine
 
 		public byte[] bytes => m_vBytes;
 		public string text => Encoding.UTF8.GetString(m_vBytes);
+		public override string ToString() => text;
 	}
 
 	public class AudioClip : Object

@@ -213,7 +213,7 @@ namespace UnityStandIn
 			foreach (Transform t in pObject.transform.m_vChildren.ToArray()) RefreshTree(t.gameObject);
 		}
 
-		internal static Component AddComponent(GameObject pObject, Type type)
+		internal static Component AddComponent(GameObject pObject, Type type, bool bDefaults = true)
 		{
 			if (type == typeof(Transform)) return pObject.transform;
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
@@ -229,6 +229,8 @@ namespace UnityStandIn
 				}
 			}
 			Component c = Attach(pObject, type);
+			// As the engine's serializer does: null serialized strings, arrays, lists and plain classes get their empty values.
+			if (bDefaults && c is MonoBehaviour) Fill(c, null, 0, false);
 			if (c is MonoBehaviour b) Refresh(b);
 			return c;
 		}
@@ -597,14 +599,14 @@ namespace UnityStandIn
 		private static GameObject Placeholder(string sName, Type type)
 		{
 			var pPrefab = new GameObject(sName, true);
-			AddComponent(pPrefab, type);
+			AddComponent(pPrefab, type, false);
 			foreach (Component c in pPrefab.m_vComponents.ToArray().Where(c => !(c is Transform))) Fill(c, pPrefab, 0);
 			return pPrefab;
 		}
 
 		/// <summary>Gives null serialized fields what an empty prefab has: "" strings, empty arrays and lists, blank
 		/// serializable objects and art; with a holder object, blank children for component and game object references.</summary>
-		private static void Fill(object pTarget, GameObject pHolder, int iDepth)
+		private static void Fill(object pTarget, GameObject pHolder, int iDepth, bool bArt = true)
 		{
 			if (iDepth > 5) return;
 			foreach (FieldInfo f in SerializedFields(pTarget.GetType()))
@@ -623,11 +625,15 @@ namespace UnityStandIn
 					v = t == typeof(GameObject) ? pChild : AddComponent(pChild, t);
 					foreach (Component c in pChild.m_vComponents.ToArray().Where(c => !(c is Transform))) Fill(c, null, 0);
 				}
-				else if (typeof(Object).IsAssignableFrom(t)) v = Blank(t, f.Name);
+				else if (typeof(Object).IsAssignableFrom(t))
+				{
+					if (!bArt) continue;
+					v = Blank(t, f.Name);
+				}
 				else
 				{
 					v = NewInstance(t);
-					Fill(v, null, iDepth + 1);
+					Fill(v, null, iDepth + 1, bArt);
 				}
 				f.SetValue(pTarget, v);
 			}

@@ -105,7 +105,7 @@ namespace Solmevio.AdSystem.Config
 		{
 			// Trims the oldest entries from the end before prepending, so the stored list stays
 			// bounded by the cap.
-			while (AdsDisplayedTimes.Count > MaxAdsPerDay)
+			while (AdsDisplayedTimes.Count >= MaxAdsPerDay && AdsDisplayedTimes.Count > 0)
 			{
 				AdsDisplayedTimes.RemoveLast();
 			}

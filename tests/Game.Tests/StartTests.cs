@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.Http;
+using Solmevio.CoroutineTrees;
+using Xunit;
+
+/// <summary>
+/// Issue 15: the whole start, from the host's set-up of the first scene, against the game server
+/// stand-in: the preload tree, a new account on the server and in SQLite, HomeWindow; then a second
+/// start on the same device logs in to that account.
+/// </summary>
+public class StartTests
+{
+	private static readonly string[] FIRST_START =
+	{
+		"PreloadTree", "LoadSplashScreenNode", "ShowLoadingScreenNode", "InitGameWebService", "ConnectionCheckerNode", "SelectServerNodeBranch",
+		"SelectServerNode", "TestServerNodeBranch", "TestServerNode", "DownloadGameSettingsNode", "LoadLokakiNode",
+		"OktDirectInitializationNode", "AttemptLoginNode", "Account", "CreateAccountNode", "DownloadOthersNode",
+		"NodeInitialRequests", "InitSettingsNode", "FinishLoadingNode"
+	};
+
+	private readonly List<string> m_vStarted = new List<string>();
+	private readonly List<string> m_vFailed = new List<string>();
+
+	[Fact]
+	public void TheGameStartsToHomeWithANewAccountAndASecondStartLogsInToIt()
+	{
+		using (var pServer = new GameServer.Server(FreePort(), Path.Combine(AppContext.BaseDirectory, "Resources", "GameSettings")))
+		{
+			pServer.Start();
+			Action<BaseCoroutineNode, CoroutineTreeContext> dStart = (n, c) => m_vStarted.Add(n.Name);
+			Action<BaseCoroutineNode, CoroutineTreeContext, string> dFail = (n, c, s) => m_vFailed.Add(n.Name + ": " + s);
+			BaseCoroutineNode.NodeStart += dStart;
+			BaseCoroutineNode.NodeFailure += dFail;
+			try
+			{
+				string sData = Start(pServer, null);
+				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+				Assert.Equal("tapped LoginWindow.OnClickGuest", PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest"));
+				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+				Assert.Equal(FIRST_START, m_vStarted);
+				Assert.Empty(m_vFailed);
+				Assert.Equal(ScenePreload.LOADING_STATES.READY, ScenePreload.GetInstance().GetState());
+				Assert.StartsWith("window HomeWindow (current)", PlayerHost.Host.Screen());
+
+				long iId = PlayerDataManager.GetData().GetId();
+				Assert.True(iId > 0);
+				Assert.Contains("\"id\":\"" + iId + "\"", ServerPlayers(pServer, iId));
+				var pDb = new SQLiteDB();
+				pDb.Open(Path.Combine(sData, "PlayerData.dat"));
+				var pQuery = new SQLiteQuery(pDb, "select id from player");
+				Assert.True(pQuery.Step());
+				Assert.Equal(iId.ToString(), pQuery.ToDictionary()["id"]);
+				Assert.False(pQuery.Step());
+				pQuery.Release();
+				pDb.Close();
+
+				m_vStarted.Clear();
+				Start(pServer, sData);
+				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+				Assert.DoesNotContain("CreateAccountNode", m_vStarted);
+				Assert.Contains("FinishLoadingNode", m_vStarted);
+				Assert.Empty(m_vFailed);
+				Assert.Equal(iId, PlayerDataManager.GetData().GetId());
+			}
+			finally
+			{
+				BaseCoroutineNode.NodeStart -= dStart;
+				BaseCoroutineNode.NodeFailure -= dFail;
+			}
+		}
+	}
+
+	/// <summary>
+	/// A fresh process on the device sData (a new one when null): the engine and the game's
+	/// static singletons cleared, then the host's boot.
+	/// </summary>
+	private static string Start(GameServer.Server pServer, string sData)
+	{
+		string sFresh = TestEngine.Start();
+		ServiceLocator.ClearInstance();
+		PlayerDataManager.ClearInstance();
+		GameDataStorageManager.ClearInstance();
+		SinglePlayerModeManager.ClearInstance();
+		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
+		return sData ?? sFresh;
+	}
+
+	private static int FreePort()
+	{
+		var pListener = new TcpListener(IPAddress.Loopback, 0);
+		pListener.Start();
+		int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
+		pListener.Stop();
+		return iPort;
+	}
+
+	private static string ServerPlayers(GameServer.Server pServer, long iId)
+	{
+		using (var pClient = new HttpClient())
+		{
+			return pClient.GetStringAsync(pServer.BaseUrl + "/RequestPlayerData?id_list=[" + iId + "]").Result;
+		}
+	}
+}
