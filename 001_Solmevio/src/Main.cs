@@ -63,8 +63,6 @@ public class Main : IContextRoot
 			}
 		}
 
-		MissionManager._testStart(5);
-
 	}
 	
 

@@ -595,7 +595,7 @@ namespace UnityStandIn
 		}
 
 		/// <summary>A prefab asset (outside the scene) carrying the component and those it requires; its serialized
-		/// references are filled with blank children carrying the referenced component (one level deep).</summary>
+		/// references are filled with blank children carrying the referenced component, and theirs in turn (two levels deep).</summary>
 		private static GameObject Placeholder(string sName, Type type)
 		{
 			var pPrefab = new GameObject(sName, true);
@@ -623,7 +623,7 @@ namespace UnityStandIn
 					var pChild = new GameObject(f.Name, true);
 					pChild.transform.SetParent(pHolder.transform, false);
 					v = t == typeof(GameObject) ? pChild : AddComponent(pChild, t);
-					foreach (Component c in pChild.m_vComponents.ToArray().Where(c => !(c is Transform))) Fill(c, null, 0);
+					foreach (Component c in pChild.m_vComponents.ToArray().Where(c => !(c is Transform))) Fill(c, iDepth == 0 ? pChild : null, iDepth + 1);
 				}
 				else if (typeof(Object).IsAssignableFrom(t))
 				{
