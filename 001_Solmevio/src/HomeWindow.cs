@@ -104,7 +104,7 @@ public class HomeWindow : UIWindow
 			QuizAdsNetworkPopup pPopup = UIPopupManager.GetPopup<QuizAdsNetworkPopup>(false);
 			QuizAdsNetworkBanner pBanner = UIFrameManager.GetFrame<QuizAdsNetworkBanner>(false);
 
-			pNetwork.InitializeGameDependencies(pPopup, pBanner, null);
+			pNetwork.InitializeGameDependencies(pPopup, pBanner, new QuizAdsNetworkDataProvider());
 		}
 
 		OktDirect.AdSystem.ShowAd("WelcomeEvent", (sServiceName, eResult) => {}); 

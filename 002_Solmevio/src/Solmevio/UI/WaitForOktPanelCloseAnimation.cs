@@ -1,36 +1,11 @@
-using System.Collections;
-
 /// <summary>
-/// Yielded from a coroutine: waits while the panel plays its close animation.
+/// Yielded from a coroutine: waits while the panel plays its close animation (a wait while the
+/// panel animates, as for the open animation).
 /// </summary>
-public class WaitForOktPanelCloseAnimation : IEnumerator
+public class WaitForOktPanelCloseAnimation : WaitForOktPanelOpenAnimation
 {
-	#region Fields
-	protected UIOktPanel m_pPanel;
-	#endregion
-
 	#region Constructor
-	public WaitForOktPanelCloseAnimation(UIOktPanel pPanel)
-	{
-		m_pPanel = pPanel;
-	}
-	#endregion
-
-	#region IEnumerator
-	public object Current
-	{
-		get { return null; }
-	}
-
-	/// <summary>
-	/// True (wait one more frame) while the panel is animating.
-	/// </summary>
-	public bool MoveNext()
-	{
-		return m_pPanel != null && m_pPanel.IsAnimating();
-	}
-
-	public void Reset()
+	public WaitForOktPanelCloseAnimation(UIOktPanel pPanel) : base(pPanel)
 	{
 	}
 	#endregion
