@@ -11,8 +11,9 @@ public enum MISSION_TYPE
 	RandomMinigame,
 	ChoiceMinigame,
 	Challenge,
-	Single,
-	Multi
+	// One kind under two names: the data and SinglePlayerModeManager say Single, the popup and map view say Standard.
+	Single = Standard,
+	Multi = 7
 }
 
 public enum ITEM_TYPE

@@ -174,9 +174,8 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
     }
 
     /// <summary>
-    /// Detaches the handlers attached in Init. OnMissionComplete, OnChallengeFinish,
-    /// OnDataToSyncReceived, OnPanelAfterWake and the minigame event are not detached here, so they
-    /// remain subscribed after ClearInstance.
+    /// Detaches the handlers attached in Init, but OnPanelAfterWake: the gifts scheduled during the preload
+    /// (NodeInitialRequests) are handed over by that instance when the main scene's Home wakes.
     /// </summary>
     public void Clear() {
         ObscuredInt.onCheatingDetected -= OnCheatDetected;
@@ -185,9 +184,13 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
 
         TriggerManager.OnApplicationPause -= OnApplicationPause;
         TriggerManager.OnMissionStarted -= OnMissionStarted;
+        TriggerManager.OnMissionComplete -= OnMissionComplete;
         TriggerManager.OnMissionFail -= OnMissionFail;
         TriggerManager.OnPlayerDataReloaded -= OnPlayerDataReloaded;
         TriggerManager.OnTutorialCompleted -= OnTutorialCompleted;
+        TriggerManager.OnChallengeFinish -= OnChallengeFinish;
+        TriggerManager.OnDataToSyncReceived -= OnDataToSyncReceived;
+        OktTriggerManager.RemoveEvent(this);
     }
 
     public bool IsLoaded() {

@@ -36,6 +36,22 @@ namespace UnityStandIn
 		/// <summary>Registers the set-up that Application.LoadLevel(<paramref name="sScene"/>) runs after unloading the scene.</summary>
 		public static void RegisterScene(string sScene, Action pSetUp) => s_vScenes[sScene] = pSetUp;
 
+		/// <summary>Registers the component that the prefab at Resources path <paramref name="sPath"/> carries, where its name names none.</summary>
+		public static void RegisterPrefab(string sPath, Type pComponent) => s_vPrefabs[sPath] = pComponent;
+
+		/// <summary>Registers what the prefab at Resources path <paramref name="sPath"/> holds beyond its placeholder (prefab data that
+		/// no code makes, e.g. the items of a serialized array): <paramref name="dBuild"/> gets the placeholder once it is made.</summary>
+		public static void RegisterPrefab(string sPath, Action<GameObject> dBuild) => s_vPrefabBuilds[sPath] = dBuild;
+
+		/// <summary>For a prefab build: a blank child of <paramref name="pParent"/> named <paramref name="sName"/> carrying a T filled as a
+		/// placeholder's (an asset when the parent is one).</summary>
+		public static T AddChild<T>(GameObject pParent, string sName) where T : Component
+		{
+			var pChild = new GameObject(sName, pParent.m_bAsset) { m_bBlank = true };
+			pChild.transform.SetParent(pParent.transform, false);
+			return (T)AddComponent(pChild, typeof(T), true, true);
+		}
+
 		#endregion
 
 		#region State
@@ -46,6 +62,8 @@ namespace UnityStandIn
 		private static readonly List<(Object pObject, float fAt)> s_vDestroyQueue = new List<(Object, float)>();
 		private static readonly List<WWW> s_vRequests = new List<WWW>();
 		private static readonly Dictionary<string, Action> s_vScenes = new Dictionary<string, Action>();
+		private static readonly Dictionary<string, Type> s_vPrefabs = new Dictionary<string, Type>();
+		private static readonly Dictionary<string, Action<GameObject>> s_vPrefabBuilds = new Dictionary<string, Action<GameObject>>();
 		private static readonly Dictionary<(string, Type), Object> s_vAssets = new Dictionary<(string, Type), Object>();
 		private static readonly Dictionary<(Type, string), MethodInfo> s_vMethods = new Dictionary<(Type, string), MethodInfo>();
 		private static string s_sPendingLevel;
@@ -114,7 +132,7 @@ namespace UnityStandIn
 		}
 
 		/// <summary>Destroys every object and clears the runtime state (time, coroutines, timers, cached assets,
-		/// registered scenes, the PlayerPrefs cache). The folders and the frame time stay.</summary>
+		/// registered scenes and prefabs, the PlayerPrefs cache). The folders and the frame time stay.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject pObject in Roots()) DestroyObject(pObject);
@@ -124,6 +142,8 @@ namespace UnityStandIn
 			s_vDestroyQueue.Clear();
 			s_vRequests.Clear();
 			s_vScenes.Clear();
+			s_vPrefabs.Clear();
+			s_vPrefabBuilds.Clear();
 			s_vAssets.Clear();
 			s_sPendingLevel = null;
 			QuitRequested = false;
@@ -213,7 +233,7 @@ namespace UnityStandIn
 			foreach (Transform t in pObject.transform.m_vChildren.ToArray()) RefreshTree(t.gameObject);
 		}
 
-		internal static Component AddComponent(GameObject pObject, Type type, bool bDefaults = true)
+		internal static Component AddComponent(GameObject pObject, Type type, bool bDefaults = true, bool bBlank = false)
 		{
 			if (type == typeof(Transform)) return pObject.transform;
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
@@ -230,10 +250,16 @@ namespace UnityStandIn
 			}
 			Component c = Attach(pObject, type);
 			// As the engine's serializer does: null serialized strings, arrays, lists and plain classes get their empty values.
-			if (bDefaults && c is MonoBehaviour) Fill(c, null, 0, false);
+			if (bBlank) Fill(c, pObject, 0);
+			else if (bDefaults && c is MonoBehaviour) Fill(c, null, 0, false);
 			if (c is MonoBehaviour b) Refresh(b);
 			return c;
 		}
+
+		/// <summary>What a blank placeholder object answers when asked for a component it lacks: a concrete component, filled as a
+		/// placeholder's (the stand-in can't know the real object's make-up, e.g. a pool's item prefab: it has what the code asks of it).</summary>
+		internal static Component Complete(GameObject pObject, Type type) =>
+			typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) ? AddComponent(pObject, type, true, true) : null;
 
 		private static Component Attach(GameObject pObject, Type type)
 		{
@@ -455,6 +481,7 @@ namespace UnityStandIn
 		{
 			var pCopy = new GameObject(pSource.name) { tag = pSource.tag, layer = pSource.layer };
 			pCopy.m_bActiveSelf = pSource.m_bActiveSelf;
+			pCopy.m_bBlank = pSource.m_bBlank;
 			Transform t = pCopy.transform, s = pSource.transform;
 			t.m_pParent = pParent;
 			pParent?.m_vChildren.Add(t);
@@ -553,10 +580,11 @@ namespace UnityStandIn
 			if (sFile != null && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(sName, File.ReadAllBytes(sFile));
 
 			Type pComponent = typeof(Component).IsAssignableFrom(type) ? type
-				: type.IsAssignableFrom(typeof(GameObject)) ? ComponentType(sName) : null;
+				: type.IsAssignableFrom(typeof(GameObject)) ? (s_vPrefabs.TryGetValue(sPath, out Type pRegistered) ? pRegistered : ComponentType(sName)) : null;
 			if (pComponent != null && !pComponent.IsAbstract)
 			{
 				GameObject pPrefab = Placeholder(sName, pComponent);
+				if (s_vPrefabBuilds.TryGetValue(sPath, out Action<GameObject> dBuild)) dBuild(pPrefab);
 				return type.IsInstanceOfType(pPrefab) ? pPrefab : pPrefab.GetComponent(type);
 			}
 
@@ -620,7 +648,7 @@ namespace UnityStandIn
 				else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 				{
 					if (pHolder == null || t.IsAbstract) continue;
-					var pChild = new GameObject(f.Name, true);
+					var pChild = new GameObject(f.Name, pHolder.m_bAsset) { m_bBlank = true };
 					pChild.transform.SetParent(pHolder.transform, false);
 					v = t == typeof(GameObject) ? pChild : AddComponent(pChild, t);
 					foreach (Component c in pChild.m_vComponents.ToArray().Where(c => !(c is Transform))) Fill(c, iDepth == 0 ? pChild : null, iDepth + 1);

@@ -62,6 +62,8 @@ namespace UnityEngine
 		internal bool m_bAsset;
 		internal bool m_bPersistent;
 		internal bool m_bDying;
+		/// <summary>A placeholder's blank child for a reference (or a copy of one): it carries any component asked of it.</summary>
+		internal bool m_bBlank;
 		private readonly Transform m_pTransform;
 
 		public GameObject(string name) : this(name, false) { }
@@ -98,7 +100,8 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType);
 
-		public Component GetComponent(Type type) => m_vComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_bDestroyed);
+		public Component GetComponent(Type type) => m_vComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_bDestroyed)
+			?? (m_bBlank && !m_bDestroyed ? Engine.Complete(this, type) : null);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public T[] GetComponents<T>() => m_vComponents.Where(c => c is T && !c.m_bDestroyed).Cast<T>().ToArray();
 

@@ -28,16 +28,15 @@ public class StartTests
 	[Fact]
 	public void TheGameStartsToHomeWithANewAccountAndASecondStartLogsInToIt()
 	{
-		using (var pServer = new GameServer.Server(FreePort(), Path.Combine(AppContext.BaseDirectory, "Resources", "GameSettings")))
+		using (var pServer = TestEngine.StartServer())
 		{
-			pServer.Start();
 			Action<BaseCoroutineNode, CoroutineTreeContext> dStart = (n, c) => m_vStarted.Add(n.Name);
 			Action<BaseCoroutineNode, CoroutineTreeContext, string> dFail = (n, c, s) => m_vFailed.Add(n.Name + ": " + s);
 			BaseCoroutineNode.NodeStart += dStart;
 			BaseCoroutineNode.NodeFailure += dFail;
 			try
 			{
-				string sData = Start(pServer, null);
+				string sData = TestEngine.StartDevice(pServer);
 				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
 				Assert.Equal("tapped LoginWindow.OnClickGuest", PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest"));
 				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
@@ -59,7 +58,7 @@ public class StartTests
 				pDb.Close();
 
 				m_vStarted.Clear();
-				Start(pServer, sData);
+				TestEngine.StartDevice(pServer, sData);
 				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
 				Assert.DoesNotContain("CreateAccountNode", m_vStarted);
 				Assert.Contains("FinishLoadingNode", m_vStarted);
@@ -74,29 +73,6 @@ public class StartTests
 		}
 	}
 
-	/// <summary>
-	/// A fresh process on the device sData (a new one when null): the engine and the game's
-	/// static singletons cleared, then the host's boot.
-	/// </summary>
-	private static string Start(GameServer.Server pServer, string sData)
-	{
-		string sFresh = TestEngine.Start();
-		ServiceLocator.ClearInstance();
-		PlayerDataManager.ClearInstance();
-		GameDataStorageManager.ClearInstance();
-		SinglePlayerModeManager.ClearInstance();
-		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
-		return sData ?? sFresh;
-	}
-
-	private static int FreePort()
-	{
-		var pListener = new TcpListener(IPAddress.Loopback, 0);
-		pListener.Start();
-		int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
-		pListener.Stop();
-		return iPort;
-	}
 
 	private static string ServerPlayers(GameServer.Server pServer, long iId)
 	{

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityStandIn;
 using Xunit;
 
@@ -8,7 +11,7 @@ using Xunit;
 
 /// <summary>
 /// Sets the engine stand-in up for a test: a clean scene, the shipped Resources, and a persistent
-/// data folder of the test's own.
+/// data folder of the test's own; and starts the game as a new process would, through the host.
 /// </summary>
 public static class TestEngine
 {
@@ -20,5 +23,54 @@ public static class TestEngine
 		Directory.CreateDirectory(sFolder);
 		Engine.PersistentDataPath = sFolder;
 		return sFolder;
+	}
+
+	/// <summary>
+	/// A game server stand-in on a free port, serving a copy of the shipped settings with vDefs'
+	/// replacements made in its ServerDefs.
+	/// </summary>
+	public static GameServer.Server StartServer(params (string sOld, string sNew)[] vDefs)
+	{
+		string sSettings = Path.Combine(Path.GetTempPath(), "solmevio-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(sSettings);
+		foreach (string sFile in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "GameSettings")))
+		{
+			File.Copy(sFile, Path.Combine(sSettings, Path.GetFileName(sFile)));
+		}
+		string sServerDefs = Path.Combine(sSettings, "ServerDefs.xml");
+		foreach (var v in vDefs) File.WriteAllText(sServerDefs, File.ReadAllText(sServerDefs).Replace(v.sOld, v.sNew));
+
+		var pListener = new TcpListener(IPAddress.Loopback, 0);
+		pListener.Start();
+		int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
+		pListener.Stop();
+		var pServer = new GameServer.Server(iPort, sSettings);
+		pServer.Start();
+		return pServer;
+	}
+
+	/// <summary>
+	/// A new process of the game on the device sData (a new device when null): the engine and the
+	/// game's statics cleared, then the host's boot against pServer. Returns the device's folder.
+	/// </summary>
+	public static string StartDevice(GameServer.Server pServer, string sData = null)
+	{
+		string sFresh = Start();
+		ServiceLocator.ClearInstance();
+		PlayerDataManager.ClearInstance();
+		GameDataStorageManager.ClearInstance();
+		SinglePlayerModeManager.ClearInstance();
+		GameDataReaderUtility.ClearCache();
+		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
+		return sData ?? sFresh;
+	}
+
+	/// <summary>Runs the typed commands; returns what the last one prints.</summary>
+	public static string Run(params string[] vLines)
+	{
+		string sOut = null;
+		foreach (string sLine in vLines) sOut = PlayerHost.Host.Execute(sLine);
+		return sOut;
 	}
 }

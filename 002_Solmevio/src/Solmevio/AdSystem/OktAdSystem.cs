@@ -46,6 +46,14 @@ namespace Solmevio.AdSystem
 		/// The network whose banner shows now, if any.
 		/// </summary>
 		protected IOktBanner m_pShownBanner;
+
+		/// <summary>
+		/// The ad and banner network objects given the config so far. A network object met for the
+		/// first time is set up even when its SDK already reports ready: a reloaded scene's new object
+		/// over an SDK set up before (Unity Ads keeps its state for the process).
+		/// </summary>
+		protected readonly HashSet<object> m_vAdsSetUp = new HashSet<object>();
+		protected readonly HashSet<object> m_vBannersSetUp = new HashSet<object>();
 		#endregion
 
 		#region Methods
@@ -236,8 +244,9 @@ namespace Solmevio.AdSystem
 			List<IOktAdvertisement> vNetworks = FindInScene<IOktAdvertisement>();
 			foreach (IOktAdvertisement pNetwork in vNetworks)
 			{
-				if (m_pConfig != null && !pNetwork.IsAdInitialized())
+				if (m_pConfig != null && (!m_vAdsSetUp.Contains(pNetwork) || !pNetwork.IsAdInitialized()))
 				{
+					m_vAdsSetUp.Add(pNetwork);
 					pNetwork.InitializeAd(m_pConfig);
 				}
 			}
@@ -256,8 +265,9 @@ namespace Solmevio.AdSystem
 			List<IOktBanner> vBanners = FindInScene<IOktBanner>();
 			foreach (IOktBanner pBanner in vBanners)
 			{
-				if (m_pConfig != null && !pBanner.IsBannerInitialized())
+				if (m_pConfig != null && (!m_vBannersSetUp.Contains(pBanner) || !pBanner.IsBannerInitialized()))
 				{
+					m_vBannersSetUp.Add(pBanner);
 					pBanner.InitializeBanner(m_pConfig);
 				}
 			}

@@ -7,7 +7,8 @@ using UnityEngine;
 /// them). Queue opens a popup once no other is open. Open activates the popup, runs OnWake and
 /// DoShowAnimation, which calls OnShow when it ends (then AfterWake runs); Close runs OnClose and
 /// DoHideAnimation, which calls OnHide when it ends (then the popup is deactivated and OnSleep
-/// runs). The animations end at once unless a subclass plays one; IsAnimating is true meanwhile.
+/// runs). Unless a subclass plays one, the open animation ends at once and the close one on the next
+/// frame; IsAnimating is true meanwhile.
 /// </summary>
 public abstract class UIPopup : UIOktPanel
 {
@@ -166,11 +167,13 @@ public abstract class UIPopup : UIOktPanel
 	}
 
 	/// <summary>
-	/// Plays the close animation, which must call OnHide when it ends; here it ends at once.
+	/// Plays the close animation, which must call OnHide when it ends; here it ends on the next
+	/// frame, so Close returns before the popup sleeps (QuizBasePopup.CloseAndDoSomething sets its
+	/// sleep callback after Close).
 	/// </summary>
 	protected virtual void DoHideAnimation()
 	{
-		OnHide(null);
+		Solmevio.Utils.Scheduler.Execute(() => OnHide(null));
 	}
 
 	/// <summary>

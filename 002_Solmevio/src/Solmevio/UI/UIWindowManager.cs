@@ -123,11 +123,16 @@ public static class UIWindowManager
 	}
 
 	/// <summary>
-	/// Closes every window and forgets the history.
+	/// Closes every window; the current one goes to the history, so that GoBack opens it again
+	/// (MinigameManager.FinishMinigame walks back to the window the minigame was started from).
 	/// </summary>
 	public static void CloseAllWindows()
 	{
-		m_vHistory.Clear();
+		if (m_pCurrent != null)
+		{
+			m_vHistory.Remove(m_pCurrent);
+			m_vHistory.Add(m_pCurrent);
+		}
 		m_pCurrent = null;
 		foreach (UIWindow pWindow in new List<UIWindow>(m_vWindows.Values))
 		{

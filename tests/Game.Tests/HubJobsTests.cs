@@ -1,0 +1,227 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using Solmevio.Patterns;
+using UnityStandIn;
+using Xunit;
+
+/// <summary>
+/// Jobs J3 and J14 to J23 (the hub, shop, offers, challenges, invites, gifts, rankings, profile, country,
+/// settings), from the host's boot of a device through typed commands.
+/// </summary>
+public class HubJobsTests
+{
+	/// <summary>Starts the device sData (a new one when null) and runs to HomeWindow; a new device signs in as a
+	/// guest and (with bPick) picks Brazil in the country popup of its first Home.</summary>
+	private static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true)
+	{
+		bool bNew = sData == null;
+		sData = TestEngine.StartDevice(pServer, sData);
+		if (bNew)
+		{
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+			Run("tap LoginWindow.OnClickGuest");
+		}
+		Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+		Run("wait 2");
+		if (bNew && bPick)
+		{
+			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1", "tap GenericPopup.OnClickClose", "wait 1");
+		}
+		return sData;
+	}
+
+	private static string Run(params string[] vLines) => TestEngine.Run(vLines);
+
+	private static string Get(GameServer.Server pServer, string sAct)
+	{
+		using (var pClient = new HttpClient()) return pClient.GetStringAsync(pServer.BaseUrl + "/" + sAct).Result;
+	}
+
+	[Fact]
+	public void J22_TheFirstHomeListsTheCountriesAndSavesTheOnePicked()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer, null, false);
+			string sScreen = Run("screen");
+			Assert.Contains("popup SelectCountryPopup", sScreen);
+			Assert.Contains("m_labelName: United States", sScreen);
+
+			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1");
+			Assert.Contains("m_labelDescription: You are now competing for Brazil!", Run("screen"));
+			Run("tap GenericPopup.OnClickClose", "wait 1");
+			Assert.DoesNotContain("popup", Run("screen"));
+			Assert.Equal(27, PlayerDataManager.GetData().RepresentingCountryId);
+			// J15: with no offer in the shipped OfferPopup data the offers manager stays off, so closing popups shows none.
+			Assert.False(SingletonClass<OffersManager>.GetInstance().IsAvailable());
+		}
+	}
+
+	[Fact]
+	public void J3_TheHeaderShowsEnergyAndCoinsAndItsAccessButtonsOpenTheirWindows()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			string sScreen = Run("screen");
+			Assert.Contains("m_labelEnergy: 10", sScreen);
+			Assert.Contains("m_labelCoin: 500", sScreen);
+			foreach (string sWindow in new[] { "RankingWindow", "ProfileWindow", "SettingsWindow", "GiftWindow", "HomeWindow" })
+			{
+				Run("tap HeaderFrame.OnClickAccessButton 1-" + sWindow, "wait 1");
+				Assert.StartsWith("window " + sWindow + " (current)", Run("screen"));
+			}
+		}
+	}
+
+	[Fact]
+	public void J14_AShopCoinPackEndsUnpaidAndGivesNothing()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickMoreCoin", "wait 1");
+			Assert.Contains("m_labelAmount: 1,000", Run("screen"));
+			Run("tap ShopItemDataView.OnClickBuy 1,000", "wait 2");
+			Assert.Contains("m_labelDescription: The purchase failed. Please try again.", Run("screen"));
+			Assert.Equal(500, PlayerDataManager.GetData().GetCoin());
+		}
+	}
+
+	[Fact]
+	public void J16_ARandomChallengeMadeOnOneDeviceIsTheOtherDevicesTurn()
+	{
+		// The quiz times itself by the clock (5 s to read each question, 2 s between questions): this test takes half a minute.
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sDeviceB = Boot(pServer);
+			long iB = PlayerDataManager.GetData().GetId();
+			Boot(pServer);
+			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickNewGame", "wait 2",
+				"tap ChallengeFriendWindow.OnClickRandom", "wait 2", "tap SelectThemeWindow.OnClickTheme Theme1");
+			// Answers at real pace; a power-up tutorial waits for a tap on its power-up.
+			Assert.True(RealTime(() =>
+			{
+				string s = Run("screen");
+				foreach (string sPowerup in new[] { "Skip", "BonusTime", "Eliminate", "Tip" })
+				{
+					if (s.Contains("popup TutorialPopup") && s.Contains("]" + sPowerup + "[")) Run("tap GameplayQuestionPopup.OnClickPowerup " + sPowerup);
+				}
+				Run("press GameplayQuestionPopup Answer1");
+				return s.Contains("popup OpponentsTurnPopup");
+			}, 60));
+			Run("tap OpponentsTurnPopup.OnClickClose", "wait 2");
+			Assert.DoesNotContain("\"challenges\":[]", Get(pServer, "RequestMPData?player_id=" + iB));
+			Assert.Equal(490, PlayerDataManager.GetData().GetCoin());
+
+			Boot(pServer, sDeviceB);
+			Assert.Equal(1, MultiplayerManager.GetInstance().GetNotificationsCount());
+			Run("tap HomeWindow.OnClickChallenge", "wait 2");
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeDataView>(), v => v.GetChallengeData().IsMyTurn());
+		}
+	}
+
+	/// <summary>Runs frames at the pace of real time until pDone holds, checking it twice a second.</summary>
+	private static bool RealTime(Func<bool> pDone, float fSeconds)
+	{
+		for (var pClock = Stopwatch.StartNew(); pClock.Elapsed.TotalSeconds < fSeconds;)
+		{
+			if (pDone()) return true;
+			for (var pStep = Stopwatch.StartNew(); pStep.ElapsedMilliseconds < 500; Thread.Sleep(5)) Engine.Step();
+		}
+		return false;
+	}
+
+	[Fact]
+	public void J17_InvitingWithoutFacebookFindsNobodyAndOffersTheConnectButton()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickNewGame", "wait 2", "tap ChallengeFriendWindow.OnClickInvite", "wait 1");
+			Assert.Contains("m_labelNoPlayers: There is nobody to invite.", Run("screen"));
+			Assert.True(UnityEngine.Object.FindObjectOfType<ChallengeFriendWindow>().GetComponentInChildren<UIConnectFacebook>() != null);
+		}
+	}
+
+	[Fact]
+	public void J18_TheGiftWindowWithoutFacebookHasNoFriendsToSendTo()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickAccessButton 5-GiftWindow", "wait 1");
+			string sScreen = Run("screen");
+			Assert.Contains("m_labelNoFriends: Add friends to send them gifts.", sScreen);
+			Assert.Contains("m_labelCooldown: You can send a gift every 1h.", sScreen);
+		}
+	}
+
+	[Fact]
+	public void J19_AGiftWaitingOnTheServerIsPaidOnceAtTheNextStart()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sData = Boot(pServer);
+			long iId = PlayerDataManager.GetData().GetId();
+			Get(pServer, "ProcessSendEnergyMessage?sender_id=0&player_id=" + iId);
+			Boot(pServer, sData);
+			string sScreen = Run("screen");
+			Assert.Contains("popup RewardPopup", sScreen);
+			Assert.Contains("m_labelRewardName: Energy", sScreen);
+			Assert.Contains("\"result\":[]", Get(pServer, "RequestGifts?player_id=" + iId));
+			Assert.True(UnityEngine.PlayerPrefs.HasKey("QG" + iId + "c1"));
+		}
+	}
+
+	[Fact]
+	public void J20_TheCountryRankingListsTheCountriesAndTheFriendsTabIsOffline()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2");
+			Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<RankingDataView>().Length);
+			Assert.Equal("tapped RankingWindow.OnClickFindMe", Run("tap RankingWindow.OnClickFindMe"));
+			Run("tap RankingWindow.OnClickFriendsTab", "wait 1");
+			Assert.Contains("label title: The ranking is not available offline.", Run("screen"));
+		}
+	}
+
+	[Fact]
+	public void J21_TheOwnProfileShowsTheStatsAndChangesTheCountryOnTheServer()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickAccessButton 3-ProfileWindow", "wait 2");
+			string sScreen = Run("screen");
+			Assert.Contains("m_labelTotalGames: 0", sScreen);
+			Assert.Contains("m_labelMedalGold: 0", sScreen);
+			Run("tap ProfileWindow.OnClickChangeCountry", "wait 2", "tap SelectCountryPopup.OnClickCountryOption Japan", "tap SelectCountryPopup.OnClickConfirm", "wait 2");
+			Assert.Contains("\"rep_country_id\":\"96\"", Get(pServer, "RequestPlayerData?id_list=[" + PlayerDataManager.GetData().GetId() + "]"));
+		}
+	}
+
+	[Fact]
+	public void J23_SettingsSwitchTheMusicOffAndEndInTheUnavailableAccountPaths()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickAccessButton 4-SettingsWindow", "wait 1");
+			// The placeholder's toggle starts with no style: the first tap shows "On", the second turns the music off.
+			Run("tap SettingsWindow.OnClickToggleMusic m_buttonMusicToggle", "tap SettingsWindow.OnClickToggleMusic m_buttonMusicToggle");
+			Assert.False(ClbSound.IsSoundGroupEnabled(SOUND_GROUP.Music));
+			Run("tap SettingsWindow.OnClickConnectGameCenter", "wait 1");
+			Assert.Contains("m_labelDescription: Could not sign in. Please try again.", Run("screen"));
+			Run("tap GenericPopup.OnClickClose", "wait 1", "press SettingsWindow m_buttonToggleConnect", "wait 1");
+			Assert.Contains("m_labelTitle: Connection failed", Run("screen"));
+			Run("tap GenericPopup.OnClickClose", "wait 1", "tap SettingsWindow.OnClickCredits", "wait 1");
+			Assert.Contains("popup CreditsPopup", Run("screen"));
+		}
+	}
+}
