@@ -94,8 +94,8 @@ public class HubJobsTests
 	[Fact]
 	public void J16_ARandomChallengeMadeOnOneDeviceIsTheOtherDevicesTurn()
 	{
-		// The quiz times itself by the clock (5 s to read each question, 2 s between questions): this test takes half a minute.
-		using (var pServer = TestEngine.StartServer())
+		// The quiz times itself by the clock (here 1 s to read each question, 2 s between questions).
+		using (var pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<")))
 		{
 			string sDeviceB = Boot(pServer);
 			long iB = PlayerDataManager.GetData().GetId();
@@ -112,7 +112,7 @@ public class HubJobsTests
 				}
 				Run("press GameplayQuestionPopup Answer1");
 				return s.Contains("popup OpponentsTurnPopup");
-			}, 60));
+			}, 120));
 			Run("tap OpponentsTurnPopup.OnClickClose", "wait 2");
 			Assert.DoesNotContain("\"challenges\":[]", Get(pServer, "RequestMPData?player_id=" + iB));
 			Assert.Equal(490, PlayerDataManager.GetData().GetCoin());

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,9 +12,9 @@ public class UIOktCamera : UICamera
 	private static UIOktCamera m_pInstance;
 
 	/// <summary>
-	/// Locks held, by key: how many times each key was locked.
+	/// Locks held, by key.
 	/// </summary>
-	protected readonly Dictionary<string, int> m_vLocks = new Dictionary<string, int>();
+	protected readonly OktLocker m_pLocker = new OktLocker();
 
 	protected Camera m_pCamera;
 	#endregion
@@ -68,9 +67,7 @@ public class UIOktCamera : UICamera
 	/// </summary>
 	public void LockInput(string sKey)
 	{
-		int iCount;
-		m_vLocks.TryGetValue(sKey, out iCount);
-		m_vLocks[sKey] = iCount + 1;
+		m_pLocker.Lock(sKey);
 		enabled = false;
 	}
 
@@ -79,19 +76,8 @@ public class UIOktCamera : UICamera
 	/// </summary>
 	public void UnlockInput(string sKey, bool bAll = false)
 	{
-		int iCount;
-		if (m_vLocks.TryGetValue(sKey, out iCount))
-		{
-			if (bAll || iCount <= 1)
-			{
-				m_vLocks.Remove(sKey);
-			}
-			else
-			{
-				m_vLocks[sKey] = iCount - 1;
-			}
-		}
-		enabled = m_vLocks.Count == 0;
+		m_pLocker.Unlock(sKey, bAll);
+		enabled = !m_pLocker.IsLocked();
 	}
 	#endregion
 }
