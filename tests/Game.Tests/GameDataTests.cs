@@ -5,7 +5,7 @@ using Solmevio.Patterns;
 using Xunit;
 
 /// <summary>
-/// Issue 13: the shipped content in Resources/GameSettings comes back through the game's readers.
+/// The shipped content in Resources/GameSettings comes back through the game's readers.
 /// </summary>
 public class GameDataTests
 {

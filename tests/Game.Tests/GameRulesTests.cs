@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// Issue 12: the rules behind the calls that were mended where a job rests on them.
+/// The rules behind the calls that were mended where a job rests on them.
 /// </summary>
 public class GameRulesTests
 {

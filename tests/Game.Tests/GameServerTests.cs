@@ -5,7 +5,7 @@ using Solmevio.Patterns;
 using Xunit;
 
 /// <summary>
-/// Issue 14: the game's own GameWebService against the game server stand-in, started here.
+/// The game's own GameWebService against the game server stand-in, started here.
 /// Each persistent folder is a device of its own.
 /// </summary>
 public class GameServerTests : IDisposable

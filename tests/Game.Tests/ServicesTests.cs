@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: the ad rules, a purchase through the shop, and replays.
+/// The ad rules, a purchase through the shop, and replays.
 /// </summary>
 public class ServicesTests
 {

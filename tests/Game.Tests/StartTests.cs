@@ -8,7 +8,7 @@ using Solmevio.CoroutineTrees;
 using Xunit;
 
 /// <summary>
-/// Issue 15: the whole start, from the host's set-up of the first scene, against the game server
+/// The whole start, from the host's set-up of the first scene, against the game server
 /// stand-in: the preload tree, a new account on the server and in SQLite, HomeWindow; then a second
 /// start on the same device logs in to that account.
 /// </summary>

@@ -4,7 +4,7 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// Issue 9: windows, popups and the panel events, with the game's own panels loaded as placeholder
+/// Windows, popups and the panel events, with the game's own panels loaded as placeholder
 /// prefabs.
 /// </summary>
 public class UITests

@@ -12,7 +12,7 @@ using Solmevio.Web;
 using Xunit;
 
 /// <summary>
-/// Issue 10: the game's web layer against a tiny loopback HTTP listener.
+/// The game's web layer against a tiny loopback HTTP listener.
 /// </summary>
 public class WebTests
 {
