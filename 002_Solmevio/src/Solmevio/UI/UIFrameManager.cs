@@ -19,21 +19,7 @@ public static class UIFrameManager
 	/// </summary>
 	public static T GetFrame<T>(bool bExistingOnly = false) where T : UIFrame
 	{
-		UIFrame pFrame;
-		m_vFrames.TryGetValue(typeof(T), out pFrame);
-		if (pFrame == null && !bExistingOnly)
-		{
-			T pPrefab = UIOktPanel.GetPanelPrefab<T>();
-			if (pPrefab == null)
-			{
-				Debug.LogError("[UIFrameManager] No prefab for the frame " + typeof(T).Name);
-				return null;
-			}
-			pFrame = UnityEngine.Object.Instantiate(pPrefab);
-			pFrame.gameObject.SetActive(false);
-			m_vFrames[typeof(T)] = pFrame;
-		}
-		return (pFrame != null) ? (T)pFrame : null;
+		return (T)UIPanelCache.Get(m_vFrames, typeof(T), bExistingOnly);
 	}
 
 	/// <summary>

@@ -44,22 +44,7 @@ public class UIPopupManager : SingletonComponent<UIPopupManager>
 	/// </summary>
 	public static T GetPopup<T>(bool bExistingOnly = false) where T : UIPopup
 	{
-		Dictionary<Type, UIPopup> vPopups = GetInstance().m_vPopups;
-		UIPopup pPopup;
-		vPopups.TryGetValue(typeof(T), out pPopup);
-		if (pPopup == null && !bExistingOnly)
-		{
-			T pPrefab = UIOktPanel.GetPanelPrefab<T>();
-			if (pPrefab == null)
-			{
-				Debug.LogError("[UIPopupManager] No prefab for the popup " + typeof(T).Name);
-				return null;
-			}
-			pPopup = UnityEngine.Object.Instantiate(pPrefab);
-			pPopup.gameObject.SetActive(false);
-			vPopups[typeof(T)] = pPopup;
-		}
-		return (pPopup != null) ? (T)pPopup : null;
+		return (T)UIPanelCache.Get(GetInstance().m_vPopups, typeof(T), bExistingOnly);
 	}
 
 	/// <summary>

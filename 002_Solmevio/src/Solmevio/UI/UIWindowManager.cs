@@ -197,21 +197,7 @@ public static class UIWindowManager
 
 	private static UIWindow GetWindow(Type pType, bool bExistingOnly)
 	{
-		UIWindow pWindow;
-		m_vWindows.TryGetValue(pType, out pWindow);
-		if (pWindow == null && !bExistingOnly)
-		{
-			UIOktPanel pPrefab = UIOktPanel.GetPanelPrefab(pType);
-			if (pPrefab == null)
-			{
-				Debug.LogError("[UIWindowManager] No prefab for the window " + pType.Name);
-				return null;
-			}
-			pWindow = (UIWindow)UnityEngine.Object.Instantiate(pPrefab);
-			pWindow.gameObject.SetActive(false);
-			m_vWindows[pType] = pWindow;
-		}
-		return (pWindow != null) ? pWindow : null;
+		return UIPanelCache.Get(m_vWindows, pType, bExistingOnly);
 	}
 
 	public static bool IsOpen<T>() where T : UIWindow
