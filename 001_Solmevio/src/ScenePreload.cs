@@ -3,6 +3,7 @@ using UnityEngine;
 using Solmevio.CoroutineTrees;
 using Solmevio.Patterns;
 using Solmevio.Utils.UnityPrefs;
+using Solmevio.Localization;
 
 /// <summary>
 /// Runs the first scene: raises the start of the preload, runs the preload tree (whose last node
@@ -122,10 +123,18 @@ public class ScenePreload : SingletonComponent<ScenePreload>
 		TriggerManager.OnPreLoadFinish -= OnPreLoadFinish;
 	}
 
+	/// <summary>
+	/// Tells the player that there is no connection; the popup's button starts the preload again.
+	/// </summary>
 	protected void OnPreloadFailure()
 	{
 		m_eState = LOADING_STATES.FAILED;
 		UnityEngine.Debug.LogError("ScenePreload: the preload tree failed.");
+		GenericPopup pPopup = QuizUtility.GetNoConnectionPopup();
+		if (pPopup != null)
+		{
+			pPopup.SetLabelConfirm(Lokaki.GetText((int)GeneralDefine.eGeneralString.Ok), Restart);
+		}
 	}
 	#endregion
 }

@@ -65,7 +65,7 @@ namespace UnityStandIn
 		private static readonly Dictionary<string, Type> s_vPrefabs = new Dictionary<string, Type>();
 		private static readonly Dictionary<string, Action<GameObject>> s_vPrefabBuilds = new Dictionary<string, Action<GameObject>>();
 		private static readonly Dictionary<(string, Type), Object> s_vAssets = new Dictionary<(string, Type), Object>();
-		private static readonly Dictionary<(Type, string), MethodInfo> s_vMethods = new Dictionary<(Type, string), MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> s_vMethods = new Dictionary<(Type, string, int), MethodInfo>();
 		private static string s_sPendingLevel;
 		private static bool s_bInFrame;
 
@@ -115,14 +115,23 @@ namespace UnityStandIn
 			}
 			RunCoroutines(true);
 
-			foreach (var d in s_vDestroyQueue.Where(d => d.fAt <= Time.time).ToArray())
-			{
-				s_vDestroyQueue.Remove(d);
-				DestroyNow(d.pObject);
-			}
+			RunDestroys();
 			s_bInFrame = false;
 			if (s_sPendingLevel != null) LoadLevel();
 		}
+
+		/// <summary>Sends an application message (OnApplicationPause(bool), OnApplicationQuit) to every awake script of the
+		/// scene, as the player does when the app goes to the background, comes back or closes.</summary>
+		public static void SendApplicationMessage(string sName, params object[] vArgs)
+		{
+			foreach (MonoBehaviour b in Behaviours().Where(b => b.m_bAwoken && !b.m_bDestroyed && b.gameObject.activeInHierarchy))
+			{
+				Call(b, sName, vArgs);
+			}
+		}
+
+		/// <summary>Moves the real-time clock on by <paramref name="fSeconds"/> without frames (the app in the background).</summary>
+		public static void PassRealtime(float fSeconds) => Time.s_fRealtime += fSeconds;
 
 		/// <summary>Runs as many frames as <paramref name="fSeconds"/> of game time take (at least one).</summary>
 		public static void Run(float fSeconds)
@@ -186,24 +195,24 @@ namespace UnityStandIn
 
 		#region Messages
 
-		private static MethodInfo FindMethod(Type type, string sName)
+		private static MethodInfo FindMethod(Type type, string sName, Type[] vParameters)
 		{
-			if (s_vMethods.TryGetValue((type, sName), out MethodInfo m)) return m;
+			if (s_vMethods.TryGetValue((type, sName, vParameters.Length), out MethodInfo m)) return m;
 			for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				m = t.GetMethod(sName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				m = t.GetMethod(sName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, vParameters, null);
 			}
-			return s_vMethods[(type, sName)] = m;
+			return s_vMethods[(type, sName, vParameters.Length)] = m;
 		}
 
-		/// <summary>Calls the script's method of that name (any access, no parameters); an exception is logged.</summary>
-		internal static object Call(MonoBehaviour b, string sName)
+		/// <summary>Calls the script's method of that name (any access) taking these arguments; an exception is logged.</summary>
+		internal static object Call(MonoBehaviour b, string sName, params object[] vArgs)
 		{
-			MethodInfo m = FindMethod(b.GetType(), sName);
+			MethodInfo m = FindMethod(b.GetType(), sName, vArgs.Length == 0 ? Type.EmptyTypes : vArgs.Select(a => a.GetType()).ToArray());
 			if (m == null) return null;
 			try
 			{
-				return m.Invoke(b, null);
+				return m.Invoke(b, vArgs);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -378,6 +387,16 @@ namespace UnityStandIn
 			if (pObject != null) s_vDestroyQueue.Add((pObject, Time.time + fDelay));
 		}
 
+		/// <summary>Destroys the objects whose Destroy is due (at the end of a frame, and before a level loads).</summary>
+		private static void RunDestroys()
+		{
+			foreach (var d in s_vDestroyQueue.Where(d => d.fAt <= Time.time).ToArray())
+			{
+				s_vDestroyQueue.Remove(d);
+				DestroyNow(d.pObject);
+			}
+		}
+
 		internal static void DestroyNow(Object pObject)
 		{
 			if (pObject == null) return;
@@ -444,6 +463,7 @@ namespace UnityStandIn
 				Debug.LogError("Level '" + sName + "' couldn't be loaded because it has not been added to the build settings.");
 				return;
 			}
+			RunDestroys();
 			foreach (GameObject pObject in Roots().Where(o => !o.m_bPersistent)) DestroyObject(pObject);
 			try
 			{

@@ -78,15 +78,19 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J14_AShopCoinPackEndsUnpaidAndGivesNothing()
+	public void J14_TheShopListsTheStoresPricesAndEachPackEndsCancelledAndGivesNothing()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
 			Boot(pServer);
 			Run("tap HeaderFrame.OnClickMoreCoin", "wait 1");
-			Assert.Contains("m_labelAmount: 1,000", Run("screen"));
-			Run("tap ShopItemDataView.OnClickBuy 1,000", "wait 2");
-			Assert.Contains("m_labelDescription: The purchase failed. Please try again.", Run("screen"));
+			Assert.Contains("m_labelAmount: 1,000\n  m_labelPrice: USD 0.99", Run("screen").Replace("\r", ""));
+			foreach (string sPack in new[] { "1,000", "5,500" })
+			{
+				Run("tap ShopItemDataView.OnClickBuy " + sPack, "wait 2");
+				Assert.Contains("m_labelDescription: Purchase cancelled.", Run("screen"));
+				Run("tap GenericPopup.OnClickClose", "wait 1");
+			}
 			Assert.Equal(500, PlayerDataManager.GetData().GetCoin());
 		}
 	}

@@ -158,21 +158,29 @@ public class MissionJobsTests
 	{
 		using (Boot())
 		{
+			// With no coins and none in stock, a power-up's button does nothing.
+			PlayerDataManager.GetData().SetCoin(0);
 			PlayFirstMission();
 			GameplayQuestionPopup pPopup = UIPopupManager.GetPopup<GameplayQuestionPopup>(true);
+			Ready(pPopup.GetMissionManager());
+			Run("press GameplayQuestionPopup Eliminate", "wait 2");
+			Assert.DoesNotContain(pPopup.GetComponentsInChildren<UIOktButton>(), b => b.name.StartsWith("Answer") && !b.isEnabled);
+			PlayerDataManager.GetData().SetCoin(500);
+			Answer(true);
+
 			QuestionData pQuestion = Ready(pPopup.GetMissionManager());
-			Run("tap GameplayQuestionPopup.OnClickPowerup Eliminate", "wait 2");
+			Run("press GameplayQuestionPopup Eliminate", "wait 2");
 			// Two wrong answers are out: pressing them does nothing.
 			UIOktButton[] vOut = pPopup.GetComponentsInChildren<UIOktButton>().Where(b => b.name.StartsWith("Answer") && !b.isEnabled).ToArray();
 			Assert.Equal(2, vOut.Length);
 			Assert.DoesNotContain(vOut, b => b.text == pQuestion.GetCorrectAnswer().answer);
-			Run("tap GameplayQuestionPopup.OnClickPowerup BonusTime", "wait 0.5");
+			Run("press GameplayQuestionPopup BonusTime", "wait 0.5");
 			Assert.Matches("m_labelRemainingTime: 2[0-9]s", Run("screen"));
-			Run("tap GameplayQuestionPopup.OnClickPowerup Tip", "wait 1");
+			Run("press GameplayQuestionPopup Tip", "wait 1");
 			Assert.Contains("m_labelDescription: " + pQuestion.GetTip(), Run("screen"));
-			Run("tap GenericPopup.OnClickClose", "wait 1", "tap GameplayQuestionPopup.OnClickPowerup Skip", "wait 2");
+			Run("tap GenericPopup.OnClickClose", "wait 1", "press GameplayQuestionPopup Skip", "wait 2");
 			Assert.NotSame(pQuestion, pPopup.GetMissionManager().GetCurrentQuestion());
-			Assert.Contains("m_labelTitle: Question 1/5", Run("screen"));
+			Assert.Contains("m_labelTitle: Question 2/5", Run("screen"));
 			Assert.Equal(300, PlayerDataManager.GetData().GetCoin());
 		}
 	}
@@ -248,8 +256,11 @@ public class MissionJobsTests
 			string sScreen = Run("screen");
 			Assert.Contains("popup NoEnergyPopup", sScreen);
 			Assert.DoesNotContain("GameplayQuestionPopup", sScreen);
+			// The refill reaches the store, whose purchase ends cancelled: no failure, nothing given.
 			Run("tap NoEnergyPopup.OnClickBuy", "wait 2");
-			Assert.Contains("m_labelDescription: The purchase failed. Please try again.", Run("screen"));
+			sScreen = Run("screen");
+			Assert.Contains("popup NoEnergyPopup", sScreen);
+			Assert.DoesNotContain("The purchase failed", sScreen);
 			Assert.Equal(0, PlayerDataManager.GetData().GetEnergy());
 		}
 	}

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The ad rules, a purchase through the shop, and replays.
+/// The ad rules and replays.
 /// </summary>
 public class ServicesTests
 {
@@ -33,25 +33,6 @@ public class ServicesTests
 		// The second ad of the day reaches the limit, also for the event as the next session loads it.
 		Assert.True(pEvent.ExceededAdRequestLimit());
 		Assert.True(new AdEvent("TestEvent", "Interstitial") { MaxAdsPerDay = 2 }.ExceededAdRequestLimit());
-	}
-
-	[Fact]
-	public void APurchaseThroughTheShopEndsUnpaidAndGivesNothing()
-	{
-		PlayerData pPlayer = TestGame.StartPlayer();
-		GameObject pObject = new GameObject("ShopManager");
-		pObject.AddComponent<QuizPurchaseValidator>();
-		ShopManager pShop = pObject.AddComponent<ShopManager>();
-		SingletonClass<TriggerManager>.GetInstance().TriggerOnPreLoadFinishDownload(true);
-		int iCoins = pPlayer.GetCoin();
-		List<string> vEnds = new List<string>();
-
-		pShop.StartStorePurchase("coin.pack1", 1, s => vEnds.Add("paid"), s => vEnds.Add("failed"), s => vEnds.Add("cancelled"));
-		UnityStandIn.Engine.Run(1f);
-
-		Assert.Equal(new[] { "cancelled" }, vEnds);
-		Assert.Equal(iCoins, pPlayer.GetCoin());
-		Assert.False(pShop.IsExecuting());
 	}
 
 	/// <summary>

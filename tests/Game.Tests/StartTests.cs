@@ -73,6 +73,44 @@ public class StartTests
 		}
 	}
 
+	[Fact]
+	public void AFirstStartWithNoServerSaysSoAndItsButtonStartsAgainOnceTheServerIsThere()
+	{
+		using (var pServer = TestEngine.NewServer())
+		{
+			TestEngine.StartDevice(pServer);
+			Assert.True(PlayerHost.Host.RunUntil(() => PlayerHost.Host.Screen().Contains("popup GenericPopup"), 30));
+			Assert.Contains("m_labelDescription: No internet connection. Check your connection and try again.", PlayerHost.Host.Screen());
+
+			pServer.Start();
+			Assert.Equal("pressed GenericPopup OK", PlayerHost.Host.Execute("press GenericPopup OK"));
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+		}
+	}
+
+	[Fact]
+	public void BackFromTheBackgroundTheGameRechecksItsConnectionAndAfterTheRestartTimeRestartsToHome()
+	{
+		using (var pServer = TestEngine.StartServer(("<RestartTime>60<", "<RestartTime>2<")))
+		{
+			TestEngine.StartDevice(pServer);
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+			PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+			ScenePreload pPreload = ScenePreload.GetInstance();
+
+			PlayerHost.Host.Execute("pause 1");
+			Assert.Contains("frame LoadingScreenFrame", PlayerHost.Host.Screen());
+			PlayerHost.Host.Execute("wait 3");
+			Assert.StartsWith("window HomeWindow (current)", PlayerHost.Host.Screen());
+			Assert.Same(pPreload, ScenePreload.GetInstance());
+
+			PlayerHost.Host.Execute("pause 2.5");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoadingScreenWindow>(), 5));
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+			Assert.NotSame(pPreload, ScenePreload.GetInstance());
+		}
+	}
 
 	private static string ServerPlayers(GameServer.Server pServer, long iId)
 	{

@@ -31,6 +31,16 @@ public static class TestEngine
 	/// </summary>
 	public static GameServer.Server StartServer(params (string sOld, string sNew)[] vDefs)
 	{
+		GameServer.Server pServer = NewServer(vDefs);
+		pServer.Start();
+		return pServer;
+	}
+
+	/// <summary>
+	/// The same server, not started yet (nothing listens at its address).
+	/// </summary>
+	public static GameServer.Server NewServer(params (string sOld, string sNew)[] vDefs)
+	{
 		string sSettings = Path.Combine(Path.GetTempPath(), "solmevio-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(sSettings);
 		foreach (string sFile in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "GameSettings")))
@@ -44,9 +54,7 @@ public static class TestEngine
 		pListener.Start();
 		int iPort = ((IPEndPoint)pListener.LocalEndpoint).Port;
 		pListener.Stop();
-		var pServer = new GameServer.Server(iPort, sSettings);
-		pServer.Start();
-		return pServer;
+		return new GameServer.Server(iPort, sSettings);
 	}
 
 	/// <summary>
