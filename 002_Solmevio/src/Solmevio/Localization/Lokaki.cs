@@ -26,7 +26,7 @@ namespace Solmevio.Localization
 			[LokakiID(931)] EN = 0,
 			en = EN,
 			ENGLISH = EN,
-			PT,
+			[LokakiID(932)] PT,
 			ES,
 			FR,
 			DE,
