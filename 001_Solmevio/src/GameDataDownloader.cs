@@ -337,8 +337,8 @@ public class GameDataDownloader
 		}
 
 		float timeStart = Time.time;
-		// There is no time limit here. The coroutine yields every frame until one of the callbacks
-		// marks the database complete.
+		// The coroutine yields every frame until the database is marked complete: downloaded, already
+		// loaded, or (the default language's) failed or not listed.
 		while(m_bQuestionDbDLComplete == false)
 		{
 				yield return null;
@@ -393,6 +393,10 @@ public class GameDataDownloader
 				m_bQuestionDbDLComplete = true;
 				m_iDownloadProgress++;
 			}));
+		}
+		else
+		{
+			m_bQuestionDbDLComplete = true;
 		}
 	}
 
