@@ -457,43 +457,43 @@ public class SelectCountryPopup : BaseSelectOptionPopup
 		int iCountryId = 0;
 		switch(eLanguage.ToString())
 		{
-		case "English":	
+		case "EN":	
 			iCountryId = 198;
 			break;
 			
-		case "Chinese":
+		case "ZH":
 			iCountryId = 145;
 			break;
 			
-		case "Japanese":
+		case "JA":
 			iCountryId = 96;
 			break;
 			
-		case "Korean":
+		case "KO":
 			iCountryId = 153;
 			break;
 			
-		case "French":
+		case "FR":
 			iCountryId = 68;
 			break;
 			
-		case "Italian":
+		case "IT":
 			iCountryId = 93;
 			break;
 
-		case "German":
+		case "DE":
 			iCountryId = 72;
 			break;
 
-		case "Russian":
+		case "RU":
 			iCountryId = 156;
 			break;
 
-		case "Spanish":
+		case "ES":
 			iCountryId = 175;
 			break;
 			
-		case "Portuguese":
+		case "PT":
 			iCountryId = 27;
 			break;
 			
