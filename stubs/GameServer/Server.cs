@@ -61,10 +61,12 @@ namespace GameServer
 		private readonly Dictionary<long, long> m_vMpScores = new Dictionary<long, long>();
 		private readonly Dictionary<long, Dictionary<string, string>> m_vChallenges = new Dictionary<long, Dictionary<string, string>>();
 		private readonly Dictionary<long, List<JsonObject>> m_vGifts = new Dictionary<long, List<JsonObject>>();
+		private readonly Dictionary<long, List<JsonObject>> m_vEnergyRequests = new Dictionary<long, List<JsonObject>>();
 		private readonly Dictionary<string, int> m_vOfferViews = new Dictionary<string, int>();
 		private readonly Dictionary<long, List<string>> m_vLogs = new Dictionary<long, List<string>>();
 		private long m_iLastChallengeId = 0;
 		private long m_iLastGiftId = 0;
+		private long m_iLastMessageId = 0;
 		#endregion
 
 		#region Properties
@@ -321,6 +323,8 @@ namespace GameServer
 				case "RequestGifts": pResult = Gifts(iPlayerId); break;
 				case "ProcessConsumeGift": pResult = ConsumeGift(iPlayerId, ToLong(p["gift_id"])); break;
 				case "ProcessSendEnergyMessage": pResult = SendEnergy(ToLong(p["sender_id"]), p["player_id"]); break;
+				case "RequestEnergyMessages": pResult = EnergyMessages(iPlayerId); break;
+				case "ProcessRequestEnergyMessage": pResult = RequestEnergy(ToLong(p["sender_id"]), p["player_id"]); break;
 				case "ProcessOfferView": pResult = OfferView(iPlayerId, p["offer_id"]); break;
 				case "ProcessCollectPlayerLog": pResult = CollectLog(iPlayerId, p["content"]); break;
 				default: pResult = new JsonObject(); break;
@@ -783,6 +787,41 @@ namespace GameServer
 				GetOrAdd(m_vGifts, ToLong(sId.Trim())).Add(pGift);
 			}
 			return new JsonObject();
+		}
+
+		/// <summary>Top-level array of energy messages to the player: the energy asked of it (AskFor) and its energy gifts (Sent).</summary>
+		private JsonNode EnergyMessages(long iPlayerId)
+		{
+			JsonArray vList = new JsonArray();
+			foreach (JsonObject pAsk in GetOrAdd(m_vEnergyRequests, iPlayerId))
+			{
+				vList.Add(pAsk.DeepClone());
+			}
+			foreach (JsonObject pGift in GetOrAdd(m_vGifts, iPlayerId).Where(g => (string)g["item_type"] == "Energy"))
+			{
+				vList.Add(EnergyMessage((long)pGift["id"], (long)pGift["sender_id"], iPlayerId, "Sent"));
+			}
+			return vList;
+		}
+
+		/// <summary>Asks each listed player id (comma separated) for energy on the sender's behalf.</summary>
+		private JsonNode RequestEnergy(long iSenderId, string sPlayerIds)
+		{
+			foreach (string sId in (sPlayerIds ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+			{
+				GetOrAdd(m_vEnergyRequests, ToLong(sId.Trim())).Add(EnergyMessage(++m_iLastMessageId, iSenderId, ToLong(sId.Trim()), "AskFor"));
+			}
+			return new JsonObject();
+		}
+
+		/// <summary>An energy message in the shape of a Facebook app request, with the sending player.</summary>
+		private JsonObject EnergyMessage(long iId, long iSenderId, long iPlayerId, string sType)
+		{
+			return new JsonObject
+			{
+				["id"] = iId, ["from"] = new JsonObject { ["id"] = iSenderId }, ["to"] = new JsonObject { ["id"] = iPlayerId },
+				["data"] = new JsonObject { ["type"] = sType }, ["created_time"] = DateTime.UtcNow.ToString("s"), ["sender"] = PublicPlayer(iSenderId)
+			};
 		}
 
 		private JsonNode OfferView(long iPlayerId, string sOfferId)

@@ -1,5 +1,5 @@
 // The engine stand-in's own part (not a Unity API): the host sets it up and steps its frames. It keeps the
-// scene's objects, sends the engine messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable,
+// scene's objects, sends the engine messages (Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable,
 // OnDestroy) by reflection, runs coroutines and Invoke timers, clones hierarchies, loads resources and
 // placeholder prefabs, and swaps scenes. Exceptions thrown by a script are logged and the loop goes on.
 using System;
@@ -24,8 +24,10 @@ namespace UnityStandIn
 		/// <summary>Folder behind Application.persistentDataPath (default: "PersistentData" beside the program).</summary>
 		public static string PersistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
-		/// <summary>Seconds of game time per frame (before Time.timeScale).</summary>
-		public static float FrameTime { get; set; } = 1f / 30f;
+		/// <summary>Seconds of game time per frame (before Time.timeScale); 1/Application.targetFrameRate while a script sets one,
+		/// as the player then runs at that rate.</summary>
+		public static float FrameTime { get => Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : s_fFrameTime; set => s_fFrameTime = value; }
+		private static float s_fFrameTime = 1f / 30f;
 
 		/// <summary>Where Debug writes (null: the console's standard output).</summary>
 		public static TextWriter LogWriter { get; set; }
@@ -35,6 +37,19 @@ namespace UnityStandIn
 
 		/// <summary>Registers the set-up that Application.LoadLevel(<paramref name="sScene"/>) runs after unloading the scene.</summary>
 		public static void RegisterScene(string sScene, Action pSetUp) => s_vScenes[sScene] = pSetUp;
+
+		/// <summary>Places a component on a new object in the scene as scene data holds it: its serialized references filled with
+		/// blank children as a placeholder's, then <paramref name="dSet"/> sets its serialized values before it wakes.</summary>
+		public static Component Place(string sType, Action<Component> dSet)
+		{
+			Type type = ComponentType(sType) ?? throw new ArgumentException("no component " + sType);
+			var pObject = new GameObject(sType);
+			pObject.SetActive(false);
+			Component c = AddComponent(pObject, type, true, true);
+			dSet(c);
+			pObject.SetActive(true);
+			return c;
+		}
 
 		/// <summary>Registers the component that the prefab at Resources path <paramref name="sPath"/> carries, where its name names none.</summary>
 		public static void RegisterPrefab(string sPath, Type pComponent) => s_vPrefabs[sPath] = pComponent;
@@ -81,7 +96,7 @@ namespace UnityStandIn
 
 		#region Frame loop
 
-		/// <summary>Runs one frame: Start, Update, Invoke timers, coroutines, LateUpdate, end-of-frame coroutines, destroys, level load.</summary>
+		/// <summary>Runs one frame: Start, Update, Invoke timers, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys, level load.</summary>
 		public static void Step()
 		{
 			s_bInFrame = true;
@@ -113,6 +128,7 @@ namespace UnityStandIn
 			{
 				if (b.m_bLive && b.m_bStarted) Call(b, "LateUpdate");
 			}
+			DebugScreen.OnGUI(vBehaviours.Where(b => b.m_bLive && b.m_bStarted));
 			RunCoroutines(true);
 
 			foreach (var d in s_vDestroyQueue.Where(d => d.fAt <= Time.time).ToArray())
@@ -150,6 +166,8 @@ namespace UnityStandIn
 			Time.s_fTime = Time.s_fDeltaTime = Time.s_fRealtime = 0;
 			Time.s_iFrameCount = 0;
 			Time.timeScale = 1f;
+			Application.targetFrameRate = -1;
+			DebugScreen.Reset();
 			PlayerPrefs.Forget();
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's static services (Application, Time, Debug, PlayerPrefs, Screen,
 // SystemInfo, Input, GUI, Handheld, ...) and its platform plug-in seams, written from the game's calls.
-// The host is a Linux player: no keys are pressed, nothing is drawn, no Android or notification service.
+// The host is a Linux player: the keys are those the host holds, OnGUI's drawing is recorded (not drawn) and a
+// button answers the host's click, no Android or notification service.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -210,20 +211,21 @@ namespace UnityEngine
 		public static int NameToLayer(string sName) => string.IsNullOrEmpty(sName) ? -1 : Array.IndexOf(s_vBuiltIn, sName);
 	}
 
-	/// <summary>No keyboard reaches the player: no key is ever down.</summary>
+	/// <summary>The keys the host holds (<see cref="DebugScreen.SetKey"/>); a key is down in the first frame it is held.</summary>
 	public static class Input
 	{
-		public static bool anyKey => false;
-		public static bool GetKey(KeyCode key) => false;
-		public static bool GetKeyDown(KeyCode key) => false;
+		public static bool anyKey => DebugScreen.s_vKeys.Count > 0;
+		public static bool GetKey(KeyCode key) => DebugScreen.s_vKeys.ContainsKey(key);
+		public static bool GetKeyDown(KeyCode key) => DebugScreen.s_vKeys.TryGetValue(key, out int iFrame) && iFrame == Time.frameCount;
 	}
 
-	/// <summary>Immediate-mode GUI of the debug components: nothing is drawn, no button is ever pressed.</summary>
+	/// <summary>Immediate-mode GUI of the debug components: what is drawn is recorded (<see cref="DebugScreen.Drawn"/>), a button
+	/// is pressed in the frame after the host clicks it.</summary>
 	public static class GUI
 	{
-		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) => false;
-		public static void Label(Rect position, string text) { }
+		public static void Box(Rect position, string text) => DebugScreen.Draw("box", text);
+		public static bool Button(Rect position, string text) => DebugScreen.Draw("button", text);
+		public static void Label(Rect position, string text) => DebugScreen.Draw("label", text);
 	}
 
 	public sealed class GUILayoutOption
@@ -234,7 +236,7 @@ namespace UnityEngine
 	{
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
+		public static bool Button(string text, params GUILayoutOption[] options) => DebugScreen.Draw("button", text);
 		public static void Space(float pixels) { }
 		public static GUILayoutOption Width(float width) => new GUILayoutOption();
 		public static GUILayoutOption Height(float height) => new GUILayoutOption();
@@ -262,6 +264,64 @@ namespace UnityEngine
 		public AndroidJavaClass(string className) { }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) => default;
+	}
+}
+
+namespace UnityStandIn
+{
+	using UnityEngine;
+
+	/// <summary>The host's side of OnGUI and the keyboard (not a Unity API): what the scripts' OnGUI drew in the last frame, a
+	/// click on a drawn button, and the keys held.</summary>
+	public static class DebugScreen
+	{
+		internal static readonly Dictionary<KeyCode, int> s_vKeys = new Dictionary<KeyCode, int>();
+		private static List<(MonoBehaviour, string, string)> s_vDrawn = new List<(MonoBehaviour, string, string)>(), s_vDrawing;
+		private static MonoBehaviour s_pOwner;
+		private static string s_sClick;
+
+		/// <summary>What OnGUI drew in the last frame, in order: the drawing script, the kind (button, label, box) and the text.</summary>
+		public static IReadOnlyList<(MonoBehaviour pOwner, string sKind, string sText)> Drawn => s_vDrawn;
+
+		/// <summary>Clicks the first button showing sText in the next frame's OnGUI (it returns true there once).</summary>
+		public static void Click(string sText) => s_sClick = sText;
+
+		/// <summary>Holds a key down (from the next frame) or lets it go.</summary>
+		public static void SetKey(KeyCode eKey, bool bDown)
+		{
+			if (!bDown) s_vKeys.Remove(eKey);
+			else if (!s_vKeys.ContainsKey(eKey)) s_vKeys[eKey] = Time.frameCount + 1;
+		}
+
+		/// <summary>The frame's OnGUI pass: each live script's OnGUI; a click not answered in it is dropped.</summary>
+		internal static void OnGUI(IEnumerable<MonoBehaviour> vBehaviours)
+		{
+			s_vDrawing = new List<(MonoBehaviour, string, string)>();
+			foreach (MonoBehaviour b in vBehaviours)
+			{
+				s_pOwner = b;
+				Engine.Call(b, "OnGUI");
+			}
+			s_vDrawn = s_vDrawing;
+			s_vDrawing = null;
+			s_pOwner = null;
+			s_sClick = null;
+		}
+
+		internal static bool Draw(string sKind, string sText)
+		{
+			s_vDrawing?.Add((s_pOwner, sKind, sText));
+			if (s_vDrawing == null || sKind != "button" || sText != s_sClick) return false;
+			s_sClick = null;
+			return true;
+		}
+
+		internal static void Reset()
+		{
+			s_vKeys.Clear();
+			s_vDrawn.Clear();
+			s_sClick = null;
+		}
 	}
 }
 
