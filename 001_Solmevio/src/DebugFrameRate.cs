@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Reapplies the target frame rate each frame when anything else changes it; the enable flag is not
-/// read here.
+/// While enabled, reapplies the target frame rate each frame when anything else changes it.
 /// </summary>
 public class DebugFrameRate : MonoBehaviour
 {
@@ -13,7 +12,7 @@ public class DebugFrameRate : MonoBehaviour
 	public static DebugFrameRate m_pInstance = null;
 
 	public void  Update (){
-		if(Application.targetFrameRate != targetFrameRate){
+		if(enable && Application.targetFrameRate != targetFrameRate){
 			Application.targetFrameRate = targetFrameRate;
 		}
 	}

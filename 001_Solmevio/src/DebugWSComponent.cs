@@ -56,7 +56,7 @@ public class DebugWSComponent: MonoBehaviour
 			{
 				// Hard-coded purchase response in the same shape OnPurchaseSuccesss parses,
 				// granting one Coin reward of 500.
-				string sData  = "{\"passed\":1,\"time\":1423562834,\"result\":[{\"id\":\"29\",\"sender_id\":\"15\",\"player_id\":\"125\",\"item_type\":\"Coin\",\"item_name\":\"Coin\",\"quantity\":\"500\",\"date\":\"2015-02-10 08:07:14\",\"consumed\":0,\"silent\":true,\"origin\":1}]}";
+				string sData  = "{\"passed\":1,\"time\":1423562834,\"result\":[{\"id\":\"29\",\"sender_id\":\"15\",\"player_id\":\"125\",\"item_type\":\"Coin\",\"item_name\":\"Coin\",\"quantity\":\"500\",\"date\":\"2015-02-10 08:07:14\",\"consumed\":0,\"silent\":1,\"origin\":1}]}";
 				OnPurchaseSuccesss(sData);
 			}
 			if ( GUI.Button(new Rect(iX, (nIndex++)*iFormer+iSeparation, iWidth, iHeight), "temp")  )

@@ -38,7 +38,7 @@ public class TestAllMinigames : MonoBehaviour
 					currentGame = Instantiate(minigames[i]);
 					currentGame.SetActive(true);
 					var minigame = currentGame.GetComponent<BaseMinigameController>();
-					minigame.StartMinigame();
+					StartCoroutine(minigame.StartMinigame());
 				}
 			}
 		}

@@ -44,10 +44,14 @@ public class TestChallengeComponent : MonoBehaviour
 	//----------------------------------------------------- UNITY METHODS
 	void Awake()
 	{
-		// Subscribed here and never removed in this class, so the handlers stay attached after
-		// this object is destroyed.
+		// Subscribed here and removed in OnDestroy.
 		TriggerManager.OnMissionFinish += OnMissionFinish;
 		TriggerManager.OnChallengeStateChanged += OnChallengeStateChanged;
+	}
+	void OnDestroy()
+	{
+		TriggerManager.OnMissionFinish -= OnMissionFinish;
+		TriggerManager.OnChallengeStateChanged -= OnChallengeStateChanged;
 	}
 	//-----------------------------------------------------
 	void Start()

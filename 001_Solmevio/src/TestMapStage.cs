@@ -57,6 +57,8 @@ public class TestMapStage : MonoBehaviour
 		// The generator's own settings, after the seed is set, are fed back as the JSON for
 		// DrawLine.
 		string sJson = m_pGenerator.ToJson();
+		// The stages show the selected world's missions, as on the mission map.
+		m_pGenerator.SetData(SinglePlayerModeManager.GetInstance().GetSelectedWorld(), true);
         m_pGenerator.DrawLine(vStages, sJson);
 
         //Create background
@@ -110,12 +112,12 @@ public class TestMapStage : MonoBehaviour
             int iBackgroundCount = Mathf.CeilToInt(pMapSize / vRealBackgroundSize.y);
 
             //Create background 
+            m_vBackgrounds = new Transform[iBackgroundCount];
             for (int i = 0; i < iBackgroundCount; i++)
             {
-                // New tiles are not stored in m_vBackgrounds, so ClearBackground does not see
-                // them.
+                // New tiles are kept in m_vBackgrounds, so the next ClearBackground removes them.
                 GameObject instance = GameObject.Instantiate(m_sampleBackground.gameObject) as GameObject;
-                Transform instanceT = instance.transform;
+                Transform instanceT = m_vBackgrounds[i] = instance.transform;
                 // Parenting under the sample's parent puts the tiles in the grid that Reposition
                 // lays out.
                 instanceT.parent = m_sampleBackground.parent;

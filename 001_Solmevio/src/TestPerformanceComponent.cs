@@ -36,7 +36,7 @@ public class TestPerformanceComponent : MonoBehaviour
     /// </summary>
     private void CompleteWorld(int index = -1)
     {
-        List<WorldData> lWorlds = SinglePlayerModeManager.GetInstance().GetAvailableWorlds();
+        List<WorldData> lWorlds = m_lWorlds = SinglePlayerModeManager.GetInstance().GetAvailableWorlds();
         
         foreach (WorldData pWorld in lWorlds)
         {
@@ -45,7 +45,8 @@ public class TestPerformanceComponent : MonoBehaviour
 
             List<MissionData> lMissions;
 
-            lMissions = pWorld.GetMissions();
+            // A copy: completing a mission puts it back into the world's list.
+            lMissions = new List<MissionData>(pWorld.GetMissions());
             // The world and each mission are selected before the result is set, so the completion
             // event refers to the current selection.
             SinglePlayerModeManager.GetInstance().SelectWorld(pWorld);
@@ -63,7 +64,7 @@ public class TestPerformanceComponent : MonoBehaviour
                 pMission.SetScore(Random.Range(100, 300)); // Score always greater than 100, otherwise he get locked in challenges.
                 // Upper bound is exclusive, so stars are 1 or 2, never 3.
                 pMission.SetStars(Random.Range(1, 3));  //Random Stars for Completing the missions.
-				TriggerManager.GetInstance().TriggerOnMissionCompleteEvent(pMission);
+				TriggerManager.GetInstance().TriggerOnMissionCompleteEvent(pMission, true);
             }
         }
     }
@@ -152,12 +153,13 @@ public class TestPerformanceComponent : MonoBehaviour
 			SingletonComponent<GameManager>.GetInstance().Restart();
         }
        
+        RenderWorlds();
     }
 
     //-----------------------------------------------------
     void RenderWorlds()
     {
-        // m_lWorlds is never assigned in this class, so this method returns here every time.
+        // m_lWorlds is filled by CompleteWorld, so the worlds show once one has been completed.
         if (m_lWorlds == null)
         {
             return;

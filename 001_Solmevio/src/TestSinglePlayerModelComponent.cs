@@ -15,6 +15,8 @@ public class TestSinglePlayerModelComponent : MonoBehaviour
 	List<WorldData> m_lWorlds;
 
     public string m_sSecret = "YOUR_SERVER_SECRET";
+    /// <summary>The test server that Start adds.</summary>
+    public string m_sServerUrl = "http://gameserver.example:8888/app/index.php";
     //----------------------------------------------------- UNITY METHODS
     void Start()
     {
@@ -32,7 +34,7 @@ public class TestSinglePlayerModelComponent : MonoBehaviour
         OktWebServerConfig pWebServerConfig = new OktWebServerConfig(m_sSecret, 5, 1, pExtraParameters, true);
         GameWebService.GetInstance().Init(pWebServerConfig);
         
-        GameWebService.GetInstance().AddServer(new OktServerConfig("http://gameserver.example:8888/app/index.php", "", "http://gameserver.example:8888/app/index.php/"));
+        GameWebService.GetInstance().AddServer(new OktServerConfig(m_sServerUrl, "", m_sServerUrl + "/"));
         GameWebService.GetInstance().TestServer();
     }
 

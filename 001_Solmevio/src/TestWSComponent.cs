@@ -12,6 +12,8 @@ using Solmevio.JSON;
 public class TestWSComponent : MonoBehaviour {
 
 	public string m_sSecret = "YOUR_SECRET_HERE";
+	/// <summary>The test server that Start adds.</summary>
+	public string m_sServerUrl = "http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php";
 
 	// Use this for initialization
 	void Start () {
@@ -28,7 +30,7 @@ public class TestWSComponent : MonoBehaviour {
 		OktWebServerConfig pWebConfig = new OktWebServerConfig(m_sSecret, 5f, 1.0f, lDefaultParams, true, "md5", false, 30f);
 
 		GameWebService.GetInstance().Init(pWebConfig);
-		GameWebService.GetInstance().AddServer(new OktServerConfig("http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php", string.Empty, "http://quizservices.example/olympic-quiz-server/www/api/1.0.0/app/index.php/"));
+		GameWebService.GetInstance().AddServer(new OktServerConfig(m_sServerUrl, string.Empty, m_sServerUrl + "/"));
 		// END: Initialization
 
 	

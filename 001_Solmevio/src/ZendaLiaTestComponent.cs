@@ -3,8 +3,8 @@ using UnityEngine;
 using Solmevio.Web; 
 
 /// <summary>
-/// Test panel for the ZendaLia social component, which is added at runtime instead of being set up
-/// in the scene.
+/// Test panel for the ZendaLia social component, the game's Facebook (OktDirect.Facebook) with its
+/// implementation set.
 /// </summary>
 public class ZendaLiaTestComponent : MonoBehaviour
 {
@@ -14,7 +14,7 @@ public class ZendaLiaTestComponent : MonoBehaviour
 	void Start ()
 	{
 		// Init runs once here; OnInit sets m_bStarted when it reports back.
-		m_pTest = this.gameObject.AddComponent<ZendaLia>();
+		m_pTest = OktDirect.Facebook;
 		m_pTest.Init(OnInit);
 	}
 	void Update () {

@@ -15,7 +15,7 @@ public class HubJobsTests
 {
 	/// <summary>Starts the device sData (a new one when null) and runs to HomeWindow; a new device signs in as a
 	/// guest and (with bPick) picks Brazil in the country popup of its first Home.</summary>
-	private static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true)
+	internal static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true)
 	{
 		bool bNew = sData == null;
 		sData = TestEngine.StartDevice(pServer, sData);
