@@ -94,4 +94,26 @@ public class ServicesTests
 		Assert.Equal(new[] { "start", "theme:Sprints", "answer:B", "spin:", "end" }, pController.m_vSeen);
 		Assert.True(pReplay.IsFinished);
 	}
+
+	[Fact]
+	public void AReplayCheckpointTakenMidRecordingPlaysBackOnlyTheActionsBeforeIt()
+	{
+		TestEngine.Start();
+		OktDirect.FileSystem.Initialize(new OktFileSystemConfig(true, "secret", CompressionType.COMPRESSION_ZLIB, HashType.HASH_MURMUR3, "meta/"));
+		FlowController pController = new FlowController();
+		ReplaySystem pReplay = ReplaySystem.Instance;
+		pReplay.Initialize(new ReplaySystemConfig { m_pFlowController = pController, m_fCheckpointInterval = 100f });
+
+		pReplay.StartRecording();
+		pReplay.ReplayRecorder.RecordAction("answer", "B");
+		UnityStandIn.Engine.Run(0.5f);
+		ReplayRecording pCheckpoint = pReplay.ReplayRecorder.GenerateRecordingCheckpoint();
+		pReplay.ReplayRecorder.RecordAction("spin");
+		pReplay.StopRecording();
+
+		pReplay.InitializeRecording(pCheckpoint);
+		pReplay.Play();
+		UnityStandIn.Engine.Run(1f);
+		Assert.Equal(new[] { "start", "answer:B", "end" }, pController.m_vSeen);
+	}
 }

@@ -189,8 +189,8 @@ namespace Solmevio.Replay
 		/// </summary>
 		private void SaveReplayCheckpoint()
 		{
-			// The checkpoint shares the recorder's live lists, so actions added while the pool
-			// thread encodes can change what gets written.
+			// The checkpoint holds copies of the recorder's lists, so actions added while the pool
+			// thread encodes don't change what gets written.
 			ReplayRecording pCheckpoint = ReplayRecorder.GenerateRecordingCheckpoint ();
 
 			System.Threading.ThreadPool.QueueUserWorkItem (obj => {

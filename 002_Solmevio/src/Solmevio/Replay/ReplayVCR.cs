@@ -70,6 +70,9 @@ namespace Solmevio.Replay
 		public ReplayRecording GenerateRecordingCheckpoint()
 		{
 			ReplayRecording pCurrentRecording = GetCurrentRecording ();
+			pCurrentRecording.m_lActions = new List<ReplayBattleAction>(m_lActions);
+			pCurrentRecording.m_lStaticDataList = new List<ReplayStaticData>(m_lStaticDataList);
+			pCurrentRecording.m_dSeedsDictionary = (Hashtable)m_dSeedsDictionary.Clone();
 			pCurrentRecording.m_fEndTime = CurrentRecordingTime;
 			pCurrentRecording.m_bIsFullRecording = false;
 			return pCurrentRecording;
