@@ -517,10 +517,11 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
             if (pJsonHelper.ContainsKey("power_up")) {
                 int iPowerUp = pJsonHelper.GetInt("power_up", -1);
                 Dictionary<POWER_UP, int> dPowerUpCount = new Dictionary<POWER_UP, int>();
-                // Each power-up unit picks a random type, and the picks are grouped per type. For
-                // example, 3 units could become two of one type and one of another.
+                // Each power-up unit picks a random type (UNKNOWN is none), and the picks are grouped per
+                // type. For example, 3 units could become two of one type and one of another.
+                POWER_UP[] vPowerUps = Array.FindAll(UtilityScript.GetEnumValues<POWER_UP>(), e => e != POWER_UP.UNKNOWN);
                 for (int i = 0; i < iPowerUp; i++) {
-                    POWER_UP ePowerUp = UtilityScript.GetRandomValue(UtilityScript.GetEnumValues<POWER_UP>());
+                    POWER_UP ePowerUp = UtilityScript.GetRandomValue(vPowerUps);
                     if (dPowerUpCount.ContainsKey(ePowerUp)) {
                         dPowerUpCount[ePowerUp]++;
                     }

@@ -1,5 +1,6 @@
 // Stand-in for the game's web server: console entry point. Starts GameServer.Server on 127.0.0.1 and runs until
 // Ctrl+C or SIGTERM. Options: --port N (or env GAMESERVER_PORT, default 8765), --settings DIR (or env GAMESERVER_SETTINGS).
+// Each line typed on its console is an operator command (Operator.cs), answered on the console.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -38,6 +39,14 @@ namespace GameServer
 				{
 					pServer.Start();
 					Console.WriteLine("GameServer listening on " + pServer.BaseUrl + " (settings: " + pServer.SettingsFolder + ")");
+					Console.WriteLine(Server.OPERATOR_HELP);
+					new Thread(() =>
+					{
+						for (string sLine = Console.ReadLine(); sLine != null; sLine = Console.ReadLine())
+						{
+							Console.WriteLine(pServer.Operate(sLine));
+						}
+					}) { IsBackground = true }.Start();
 					pExit.Wait();
 				}
 				pServer.Stop();

@@ -1,9 +1,10 @@
 // Stand-in for the game's web server (the real one is not part of this repository; see
 // shared/reference/data-and-server.md section 4). Plain HTTP on 127.0.0.1 only, through HttpListener. It answers the
 // server list, "#test", the settings-file change dates and downloads (served from the settings folder), and every
-// "act" in the client's envelope {"passed":1,"time":...,"result":...}. What it returns comes only from what clients
-// sent to it (kept in memory, per player id) or from the settings files. Signatures are ignored. Every known player
-// counts as a friend of every other one (there is no social network here).
+// "act" in the client's envelope {"passed":1,"time":...,"result":...} (an unknown act or path: passed 0); also house
+// ads and their images (HouseAds.cs) and its operator's commands (Operator.cs). What it returns comes only from what
+// clients sent to it (kept in memory, per player id), from its operator or from the settings files. Signatures are
+// ignored. Every known player counts as a friend of every other one (there is no social network here).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -24,7 +25,7 @@ namespace GameServer
 	/// <summary>
 	/// The game server stand-in. Construct with a port and the settings folder, then Start() / Stop().
 	/// </summary>
-	public class Server : IDisposable
+	public partial class Server : IDisposable
 	{
 		#region Constants
 		public const int DEFAULT_PORT = 8765;
@@ -158,7 +159,7 @@ namespace GameServer
 					string sFile = FindSettingsFile(Path.GetFileName(sLast));
 					if (sFile != null)
 					{
-						vBody = File.ReadAllBytes(sFile);
+						vBody = SettingsFileBody(sFile);
 						sType = sLast.EndsWith(".db") ? "application/octet-stream" : "text/plain; charset=utf-8";
 					}
 					else
@@ -167,6 +168,10 @@ namespace GameServer
 						vBody = Encoding.UTF8.GetBytes("ERROR_NO_DATA");
 						sType = "text/plain";
 					}
+				}
+				else if (sPath.StartsWith("/availableads/") || sPath.StartsWith("/images/"))
+				{
+					vBody = HouseAdsBody(sPath, ref iStatus, ref sType);
 				}
 				else if (sLast.StartsWith("server.list."))
 				{
@@ -307,7 +312,7 @@ namespace GameServer
 				case "ProcessMprankUpdate": pResult = MprankUpdate(iPlayerId, ToLong(p["score"]), p["replace"] == "1"); break;
 				case "RequestGlobalRankWithOffset": pResult = GlobalRank(ToLong(p["offset"]), ToLong(p["step"], 20)); break;
 				case "RequestCountriesRank": pResult = CountriesRank(); break;
-				case "RequestPlayerMedals": pResult = new JsonObject { ["Medals"] = Medals() }; break;
+				case "RequestPlayerMedals": pResult = new JsonObject { ["Medals"] = Medals(m_vPlayerMedals, iPlayerId) }; break;
 				case "RequestPlayerFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, -1, -1) }; break;
 				case "RequestWorldFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, ToLong(p["world_id"]), -1) }; break;
 				case "RequestMissionFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, ToLong(p["world_id"]), ToLong(p["mission_id"], -1)) }; break;
@@ -323,7 +328,7 @@ namespace GameServer
 				case "ProcessSendEnergyMessage": pResult = SendEnergy(ToLong(p["sender_id"]), p["player_id"]); break;
 				case "ProcessOfferView": pResult = OfferView(iPlayerId, p["offer_id"]); break;
 				case "ProcessCollectPlayerLog": pResult = CollectLog(iPlayerId, p["content"]); break;
-				default: pResult = new JsonObject(); break;
+				default: pResult = null; break;
 			}
 			JsonObject pEnvelope = new JsonObject
 			{
@@ -337,7 +342,8 @@ namespace GameServer
 		#region Accounts and progress
 		/// <summary>
 		/// Stores the sent player (adopting its id, unless that id belongs to another device) with synched=1. A known,
-		/// already synched account is up to date; otherwise the reply is mandatory, so the client takes the stored player.
+		/// already synched account is up to date, unless a season ended since its last start; otherwise the reply is
+		/// mandatory, so the client takes the stored player.
 		/// </summary>
 		private JsonNode VerifyAccount(string sPlayerJson)
 		{
@@ -348,7 +354,7 @@ namespace GameServer
 			}
 			bool bKnown;
 			long iId = StorePlayer(pSent, true, out bKnown);
-			bool bUptodate = bKnown && Get(pSent, "synched") == "1";
+			bool bUptodate = !m_vSeasonUnsent.Remove(iId) && bKnown && Get(pSent, "synched") == "1";
 			JsonObject pResult = AccountData(iId);
 			pResult["existing"] = bKnown ? 1 : 0;
 			pResult["uptodate"] = bUptodate;
@@ -420,6 +426,7 @@ namespace GameServer
 			{
 				iId = m_vPlayers.Keys.DefaultIfEmpty(0).Max() + 1;
 			}
+			KeepSeasonEnd(iId, pSent);
 			pSent.Remove("Cyvoria");
 			pSent["id"] = iId.ToString();
 			pSent["synched"] = "1";
@@ -465,7 +472,7 @@ namespace GameServer
 			{
 				["player"] = ToJson(m_vPlayers[iId]),
 				["progress"] = pProgress,
-				["syncdata"] = new JsonObject { ["friend_list"] = vFriends, ["gift_list"] = new JsonArray() }
+				["syncdata"] = new JsonObject { ["friend_list"] = vFriends, ["gift_list"] = Gifts(iId) }
 			};
 		}
 		#endregion
@@ -556,16 +563,10 @@ namespace GameServer
 					["id"] = pCountry.iId,
 					["lokaki_id_name"] = ToLong(pCountry.sLokaki),
 					["rank"] = vRanking.Count + 1,
-					["medals"] = Medals()
+					["medals"] = Medals(m_vCountryMedals, pCountry.iId)
 				});
 			}
 			return new JsonObject { ["ranking"] = vRanking };
-		}
-
-		/// <summary>No seasons run here, so nobody has medals.</summary>
-		private static JsonObject Medals()
-		{
-			return new JsonObject { ["gold"] = 0, ["silver"] = 0, ["bronze"] = 0 };
 		}
 
 		/// <summary>The other players, optionally only those at a world (and mission, when above 0).</summary>

@@ -3,18 +3,18 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
-using Solmevio.Patterns;
 using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs J3 and J14 to J23 (the hub, shop, offers, challenges, invites, gifts, rankings, profile, country,
-/// settings), from the host's boot of a device through typed commands.
+/// Jobs J3, J14 to J23 and the house ad of J25 (the hub, shop, offers, challenges, invites, gifts and seasons, rankings,
+/// profile, country, settings, the summary's ad), from the host's boot of a device through typed commands and the
+/// server operator's commands.
 /// </summary>
 public class HubJobsTests
 {
 	/// <summary>Starts the device sData (a new one when null) and runs to HomeWindow; a new device signs in as a
-	/// guest and (with bPick) picks Brazil in the country popup of its first Home.</summary>
+	/// guest and (with bPick) picks Brazil in the country popup of its first Home and closes the login offer after it.</summary>
 	private static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true)
 	{
 		bool bNew = sData == null;
@@ -28,7 +28,8 @@ public class HubJobsTests
 		Run("wait 2");
 		if (bNew && bPick)
 		{
-			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1", "tap GenericPopup.OnClickClose", "wait 1");
+			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1", "tap GenericPopup.OnClickClose", "wait 1",
+				"tap OfferPopup.OnClickClose", "wait 1");
 		}
 		return sData;
 	}
@@ -53,10 +54,26 @@ public class HubJobsTests
 			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1");
 			Assert.Contains("m_labelDescription: You are now competing for Brazil!", Run("screen"));
 			Run("tap GenericPopup.OnClickClose", "wait 1");
-			Assert.DoesNotContain("popup", Run("screen"));
+			Assert.DoesNotContain("popup SelectCountryPopup", Run("screen"));
 			Assert.Equal(27, PlayerDataManager.GetData().RepresentingCountryId);
-			// J15: with no offer in the shipped OfferPopup data the offers manager stays off, so closing popups shows none.
-			Assert.False(SingletonClass<OffersManager>.GetInstance().IsAvailable());
+		}
+	}
+
+	[Fact]
+	public void J15_TheLoginOfferShowsOnceADayAndItsBuyEndsCancelled()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sData = Boot(pServer, null, false);
+			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1", "tap GenericPopup.OnClickClose", "wait 1");
+			Assert.Contains("popup OfferPopup\n  [tap] OnClickBuy OnClickClose\n  m_labelPrice: USD 4.99", Run("screen").Replace("\r", ""));
+			Run("tap OfferPopup.OnClickBuy", "wait 2");
+			Assert.False(ShopManager.GetInstance().IsExecuting());
+			Assert.Equal(500, PlayerDataManager.GetData().GetCoin());
+			Run("tap OfferPopup.OnClickClose", "wait 1");
+
+			Boot(pServer, sData);
+			Assert.DoesNotContain("popup", Run("screen"));
 		}
 	}
 
@@ -92,6 +109,10 @@ public class HubJobsTests
 				Run("tap GenericPopup.OnClickClose", "wait 1");
 			}
 			Assert.Equal(500, PlayerDataManager.GetData().GetCoin());
+
+			Run("tap HeaderFrame.OnClickMoreEnergy", "wait 1");
+			Assert.Contains("m_labelName: Energy refill\n  m_labelPrice: USD 1.99\n  m_labelName: Energy pack\n  m_labelPrice: USD 0.99\n  m_labelName: Free energy\n",
+				Run("screen").Replace("\r", ""));
 		}
 	}
 
@@ -165,19 +186,67 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J19_AGiftWaitingOnTheServerIsPaidOnceAtTheNextStart()
+	public void J19_AGiftOfTheOperatorIsPaidOnceAtTheNextStart()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
 			string sData = Boot(pServer);
 			long iId = PlayerDataManager.GetData().GetId();
-			Get(pServer, "ProcessSendEnergyMessage?sender_id=0&player_id=" + iId);
+			Assert.Equal("gift 1 for player " + iId + ": 100 Coin", pServer.Operate("gift " + iId + " Coin Coin 100"));
 			Boot(pServer, sData);
 			string sScreen = Run("screen");
-			Assert.Contains("popup RewardPopup", sScreen);
-			Assert.Contains("m_labelRewardName: Energy", sScreen);
+			Assert.Contains("m_labelRewardName: Coins\n  m_labelQuantity: x100", sScreen.Replace("\r", ""));
+			Run("tap RewardPopup.OnClickCollect", "wait 2");
+			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
 			Assert.Contains("\"result\":[]", Get(pServer, "RequestGifts?player_id=" + iId));
-			Assert.True(UnityEngine.PlayerPrefs.HasKey("QG" + iId + "c1"));
+
+			Boot(pServer, sData);
+			Assert.DoesNotContain("popup", Run("screen"));
+			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
+		}
+	}
+
+	[Fact]
+	public void J19_J20_J21_TheSeasonEndPaysTheSeasonRewardAndTheMedalsShowInTheRankingAndTheProfile()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sData = Boot(pServer);
+			long iId = PlayerDataManager.GetData().GetId();
+			// The ranking score that a won challenge sends.
+			Get(pServer, "ProcessMprankUpdate?score=30&player_id=" + iId);
+			Assert.Equal("season 1 ended: 1 players placed", pServer.Operate("season"));
+
+			Boot(pServer, sData);
+			Assert.Contains("m_labelRewardName: Coins\n  m_labelQuantity: x1,000", Run("screen").Replace("\r", ""));
+			for (int i = 0; i < 4 && UIPopupManager.IsOpen<RewardPopup>(); i++) Run("tap RewardPopup.OnClickCollect", "wait 2");
+			Assert.False(UIPopupManager.IsOpen<RewardPopup>());
+			Assert.Equal(1500, PlayerDataManager.GetData().GetCoin());
+			Assert.Equal(1, PlayerDataManager.GetData().LastSeasonPlacement);
+
+			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2");
+			Assert.Contains("m_labelName: Brazil\n  m_labelGoldMedals: 1\n  m_labelSilverMedals: 0", Run("screen").Replace("\r", ""));
+			Run("tap HeaderFrame.OnClickAccessButton 3-ProfileWindow", "wait 2");
+			Assert.Contains("m_labelMedalGold: 1", Run("screen"));
+		}
+	}
+
+	[Fact]
+	public void J25_AfterADefeatTheSummarysAdButtonShowsTheHouseAdAndCollectingItPaysItsReward()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			Boot(pServer);
+			MissionJobsTests.PlayFirstMission();
+			Run("press GameplayQuestionPopup m_buttonClose", "wait 1", "press GenericPopup \"Give up\"", "wait 4");
+			Assert.Contains("m_labelTitle: Defeat", Run("screen"));
+			// What the summary asked when it showed its ad button.
+			Assert.True(OktDirect.AdSystem.CanShowEvent("Defeat_Powerup"));
+			Run("tap SummaryPopup.OnClickAds", "wait 2");
+			Assert.Contains("m_labelDescription: Try our other quiz game! Collect 100 coins.", Run("screen"));
+			Run("tap QuizAdsNetworkPopup.OnClickAction", "wait 2");
+			Assert.DoesNotContain("QuizAdsNetworkPopup", Run("screen"));
+			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
 		}
 	}
 

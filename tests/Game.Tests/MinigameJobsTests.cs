@@ -15,7 +15,7 @@ using Xunit;
 public class MinigameJobsTests
 {
 	/// <summary>A new device started against an in-process server (whose ServerDefs has sDefs' replacements made),
-	/// signed in as a guest, at HomeWindow with the country question closed.</summary>
+	/// signed in as a guest, at HomeWindow with the country question and the login offer closed.</summary>
 	private static GameServer.Server Boot(params (string sOld, string sNew)[] vDefs)
 	{
 		var pServer = TestEngine.StartServer(vDefs);
@@ -26,7 +26,10 @@ public class MinigameJobsTests
 		SelectCountryPopup pCountry = UIPopupManager.GetPopup<SelectCountryPopup>(false);
 		Assert.True(PlayerHost.Host.RunUntil(() => pCountry.IsOpen() && !pCountry.IsAnimating(), 10));
 		Run("tap SelectCountryPopup.OnClickClose");
-		Assert.True(PlayerHost.Host.RunUntil(() => !pCountry.IsAnimating(), 10));
+		OfferPopup pOffer = UIPopupManager.GetPopup<OfferPopup>(false);
+		Assert.True(PlayerHost.Host.RunUntil(() => pOffer.IsOpen() && !pOffer.IsAnimating(), 10));
+		Run("tap OfferPopup.OnClickClose");
+		Assert.True(PlayerHost.Host.RunUntil(() => !pOffer.IsAnimating(), 10));
 		Assert.StartsWith("window HomeWindow (current)", Run("screen"));
 		return pServer;
 	}

@@ -22,7 +22,8 @@ public class MissionJobsTests
 	private static string s_sData;
 	private static readonly List<string> s_vAsked = new List<string>();
 
-	/// <summary>A new device booted against an in-process server, signed in as a guest, at HomeWindow.</summary>
+	/// <summary>A new device booted against an in-process server, signed in as a guest, at HomeWindow (the country
+	/// question and the login offer closed).</summary>
 	private static GameServer.Server Boot()
 	{
 		s_pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<"));
@@ -30,7 +31,10 @@ public class MissionJobsTests
 		Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
 		Run("tap LoginWindow.OnClickGuest");
 		Assert.True(PlayerHost.Host.RunUntil(() => UIPopupManager.IsOpen<SelectCountryPopup>(), 60));
-		Run("wait 1", "tap SelectCountryPopup.OnClickClose", "wait 1");
+		Run("wait 1", "tap SelectCountryPopup.OnClickClose");
+		OfferPopup pOffer = UIPopupManager.GetPopup<OfferPopup>(false);
+		Assert.True(PlayerHost.Host.RunUntil(() => pOffer.IsOpen() && !pOffer.IsAnimating(), 10));
+		Run("tap OfferPopup.OnClickClose", "wait 1");
 		Assert.StartsWith("window HomeWindow (current)", Run("screen"));
 		return s_pServer;
 	}
@@ -80,7 +84,7 @@ public class MissionJobsTests
 	}
 
 	/// <summary>Home to the first mission of Stage 1 (its rules first) and into its quiz.</summary>
-	private static void PlayFirstMission()
+	internal static void PlayFirstMission()
 	{
 		Run("tap HomeWindow.OnClickSinglePlayer", "wait 2", "tap StageSelectWindow.OnClickWorldItem \"Stage 1\"", "wait 2",
 			"tap MissionMapWindow.OnClickMissionItem 1", "wait 2", "tap GameplayRulesPopup.OnClickOk", "wait 2",

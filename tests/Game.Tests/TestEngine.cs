@@ -70,6 +70,7 @@ public static class TestEngine
 		SinglePlayerModeManager.ClearInstance();
 		GameDataReaderUtility.ClearCache();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(Solmevio.Patterns.SingletonClass<OffersManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
 		return sData ?? sFresh;
 	}
