@@ -2,8 +2,8 @@
 // shared/reference/data-and-server.md section 4). Plain HTTP on 127.0.0.1 only, through HttpListener. It answers the
 // server list, "#test", the settings-file change dates and downloads (served from the settings folder), and every
 // "act" in the client's envelope {"passed":1,"time":...,"result":...}. What it returns comes only from what clients
-// sent to it (kept in memory, per player id) or from the settings files. Signatures are ignored. Every known player
-// counts as a friend of every other one (there is no social network here).
+// sent to it (kept in memory, per player id) or from the settings files. Signatures are ignored. The Facebook
+// stand-in lives here too (FacebookGraph.cs): players are friends when they are linked to Facebook friends.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -24,7 +24,7 @@ namespace GameServer
 	/// <summary>
 	/// The game server stand-in. Construct with a port and the settings folder, then Start() / Stop().
 	/// </summary>
-	public class Server : IDisposable
+	public partial class Server : IDisposable
 	{
 		#region Constants
 		public const int DEFAULT_PORT = 8765;
@@ -168,6 +168,10 @@ namespace GameServer
 						sType = "text/plain";
 					}
 				}
+				else if (sPath.StartsWith("/graph/"))
+				{
+					vBody = Encoding.UTF8.GetBytes(Graph(pContext.Request.HttpMethod, sPath.Substring(7), ReadParameters(pContext.Request)));
+				}
 				else if (sLast.StartsWith("server.list."))
 				{
 					vBody = Encoding.UTF8.GetBytes(new JsonArray(BaseUrl).ToJsonString(JSON_OPTIONS));
@@ -299,20 +303,20 @@ namespace GameServer
 				case "#test": pResult = new JsonObject { ["fu"] = "0", ["um"] = "0" }; break;
 				case "RequestSettingsChangedDates": pResult = SettingsChangedDates(); break;
 				case "ProcessVerifyAccountSynchronization":
-				case "ProcessVerifyPlayerSyncFacebook": pResult = VerifyAccount(p["player_json"]); break;
-				case "RequestPlayerProgress": pResult = PlayerProgress(p["player_json"]); break;
+				case "ProcessVerifyPlayerSyncFacebook": pResult = FacebookAccount(p["player_json"], true) ?? LinkFacebook(VerifyAccount(p["player_json"])); break;
+				case "RequestPlayerProgress": pResult = FacebookAccount(p["player_json"], false) ?? PlayerProgress(p["player_json"]); break;
 				case "ProcessSavePlayerProgress": pResult = SavePlayerProgress(p["player_json"], p["progress_data_json"]); break;
 				case "ProcessMissionRankUpdate": pResult = MissionRankUpdate(iPlayerId, ToLong(p["mission_id"]), (int)ToLong(p["score"])); break;
 				case "RequestMissionRank": pResult = MissionRank(iPlayerId, ToLong(p["mission_id"])); break;
 				case "ProcessMprankUpdate": pResult = MprankUpdate(iPlayerId, ToLong(p["score"]), p["replace"] == "1"); break;
-				case "RequestGlobalRankWithOffset": pResult = GlobalRank(ToLong(p["offset"]), ToLong(p["step"], 20)); break;
+				case "RequestGlobalRankWithOffset": pResult = GlobalRank(iPlayerId, p["only_friends"] == "1", ToLong(p["offset"]), ToLong(p["step"], 20)); break;
 				case "RequestCountriesRank": pResult = CountriesRank(); break;
 				case "RequestPlayerMedals": pResult = new JsonObject { ["Medals"] = Medals() }; break;
 				case "RequestPlayerFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, -1, -1) }; break;
 				case "RequestWorldFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, ToLong(p["world_id"]), -1) }; break;
 				case "RequestMissionFriends": pResult = new JsonObject { ["list"] = Friends(iPlayerId, ToLong(p["world_id"]), ToLong(p["mission_id"], -1)) }; break;
 				case "RequestPlayerData": pResult = PlayerData(p["id_list"]); break;
-				case "ProcessFacebookFriends": pResult = FacebookFriends(p["friends_json"]); break;
+				case "ProcessFacebookFriends": pResult = FacebookFriends(iPlayerId, p["friends_json"]); break;
 				case "RequestRandomOpponent": pResult = RandomOpponent(iPlayerId); break;
 				case "ProcessPreChallengeVerification": pResult = PreChallengeVerification(iPlayerId, ToLong(p["opponent_id"])); break;
 				case "RequestMPData": pResult = MPData(iPlayerId); break;
@@ -438,7 +442,9 @@ namespace GameServer
 			{
 				return true;
 			}
-			return (!string.IsNullOrEmpty(sUid) && sUid == Get(pSent, "uid")) || (!string.IsNullOrEmpty(sDevice) && sDevice == Get(pSent, "device_uid"));
+			// A synched account loaded on another device through its Facebook user is the same account.
+			return (!string.IsNullOrEmpty(sUid) && sUid == Get(pSent, "uid")) || (!string.IsNullOrEmpty(sDevice) && sDevice == Get(pSent, "device_uid"))
+				|| (Get(pSent, "synched") == "1" && !string.IsNullOrEmpty(Get(pStored, "fb_id")) && Get(pStored, "fb_id") == Get(pSent, "fb_id"));
 		}
 
 		/// <summary>player, progress {missionsave, worldsave, inventorysave} and syncdata {friend_list, gift_list}.</summary>
@@ -457,7 +463,7 @@ namespace GameServer
 			}
 			// Friend ids must be strings: the client reads them with foreach (string ...).
 			JsonArray vFriends = new JsonArray();
-			foreach (long iOther in m_vPlayers.Keys.Where(i => i != iId))
+			foreach (long iOther in m_vPlayers.Keys.Where(i => IsFriend(iId, i)))
 			{
 				vFriends.Add(iOther.ToString());
 			}
@@ -518,10 +524,11 @@ namespace GameServer
 			return m_vMpScores.TryGetValue(iPlayerId, out iScore) ? iScore : 0;
 		}
 
-		/// <summary>Every player by multiplayer score, highest first; top-level array of players with score, coin and rank.</summary>
-		private JsonNode GlobalRank(long iOffset, long iStep)
+		/// <summary>Every player (or the player and its friends) by multiplayer score, highest first; top-level array of players
+		/// with score, coin and rank.</summary>
+		private JsonNode GlobalRank(long iPlayerId, bool bOnlyFriends, long iOffset, long iStep)
 		{
-			List<long> vIds = m_vPlayers.Keys.OrderByDescending(MpScore).ThenBy(i => i).ToList();
+			List<long> vIds = m_vPlayers.Keys.Where(i => !bOnlyFriends || i == iPlayerId || IsFriend(iPlayerId, i)).OrderByDescending(MpScore).ThenBy(i => i).ToList();
 			JsonArray vList = new JsonArray();
 			for (int i = (int)Math.Max(0, iOffset); i < vIds.Count && i < iOffset + iStep; i++)
 			{
@@ -568,13 +575,13 @@ namespace GameServer
 			return new JsonObject { ["gold"] = 0, ["silver"] = 0, ["bronze"] = 0 };
 		}
 
-		/// <summary>The other players, optionally only those at a world (and mission, when above 0).</summary>
+		/// <summary>The player's friends, optionally only those at a world (and mission, when above 0).</summary>
 		private JsonArray Friends(long iPlayerId, long iWorldId, long iMissionId)
 		{
 			JsonArray vList = new JsonArray();
 			foreach (KeyValuePair<long, Dictionary<string, string>> pPlayer in m_vPlayers)
 			{
-				if (pPlayer.Key != iPlayerId
+				if (IsFriend(iPlayerId, pPlayer.Key)
 					&& (iWorldId < 0 || ToLong(Get(pPlayer.Value, "current_world")) == iWorldId)
 					&& (iMissionId <= 0 || ToLong(Get(pPlayer.Value, "current_mission")) == iMissionId))
 				{
@@ -598,19 +605,20 @@ namespace GameServer
 			return vList;
 		}
 
-		/// <summary>The number of sent Facebook users that are known players (matched by fb_id).</summary>
-		private JsonNode FacebookFriends(string sFriendsJson)
+		/// <summary>Keeps the player's Facebook friends (their fbid); answers the number of its friends among the players.</summary>
+		private JsonNode FacebookFriends(long iPlayerId, string sFriendsJson)
 		{
-			int iCount = 0;
+			HashSet<string> vFbIds = new HashSet<string>();
 			foreach (JsonNode pFriend in ParseNode(sFriendsJson) as JsonArray ?? new JsonArray())
 			{
 				string sFbId = pFriend?["fbid"]?.ToString();
-				if (!string.IsNullOrEmpty(sFbId) && m_vPlayers.Values.Any(p => Get(p, "fb_id") == sFbId))
+				if (!string.IsNullOrEmpty(sFbId))
 				{
-					iCount++;
+					vFbIds.Add(sFbId);
 				}
 			}
-			return iCount;
+			m_vFacebookFriends[iPlayerId] = vFbIds;
+			return m_vPlayers.Keys.Count(i => IsFriend(iPlayerId, i));
 		}
 		#endregion
 
