@@ -213,6 +213,11 @@ public class ChallengeFriendWindow : UIWindow
         RequestInvites();
     }
 
+    public void OnClickInviteChannels()
+    {
+        UIPopupManager.OpenPopup<InvitePopup>();
+    }
+
     public void OnClickRandom()
     {
         OktAudioList.Play("click-positive1");

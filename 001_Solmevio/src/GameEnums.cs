@@ -104,7 +104,8 @@ public enum MESSAGE_STATE
 	NOT_READ,
 	READ,
 	ACCEPTED,
-	NOT_ACCEPTED
+	// A message the gift window lists to accept: one that came in and is not read yet.
+	NOT_ACCEPTED = NOT_READ
 }
 
 public enum SHOP_ITEM_CURRENCY

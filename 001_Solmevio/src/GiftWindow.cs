@@ -135,9 +135,7 @@ public class GiftWindow : UIWindow
 
     public void OnClickSendEnergy()
     {
-        //// Temporary fake Send Gift
         OktAudioList.Play("click-positive1");
-        OnRequestSent("0123810293812038", new string[] { "100000000000000", "353535" });
         if (OktDirect.Facebook.IsLogged())
         {
             string [] to= null;

@@ -130,6 +130,11 @@ public class HeaderFrame : UIFrame
         TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.MORE_COIN.ToString());
     }
 
+    public void OnClickSideMenu()
+    {
+        UIPopupManager.OpenPopup<SideMenuPopup>();
+    }
+
     public void OnClickAccessButton(UIButton pButton)
     {
         OktAudioList.Play("click-positive2");

@@ -14,15 +14,15 @@ using Xunit;
 public class HubJobsTests
 {
 	/// <summary>Starts the device sData (a new one when null) and runs to HomeWindow; a new device signs in as a
-	/// guest and (with bPick) picks Brazil in the country popup of its first Home.</summary>
-	private static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true)
+	/// guest (or with sLogin, e.g. OnClickFacebook) and (with bPick) picks Brazil in the country popup of its first Home.</summary>
+	internal static string Boot(GameServer.Server pServer, string sData = null, bool bPick = true, string sLogin = "OnClickGuest")
 	{
 		bool bNew = sData == null;
 		sData = TestEngine.StartDevice(pServer, sData);
 		if (bNew)
 		{
 			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
-			Run("tap LoginWindow.OnClickGuest");
+			Run("tap LoginWindow." + sLogin);
 		}
 		Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
 		Run("wait 2");
@@ -35,7 +35,7 @@ public class HubJobsTests
 
 	private static string Run(params string[] vLines) => TestEngine.Run(vLines);
 
-	private static string Get(GameServer.Server pServer, string sAct)
+	internal static string Get(GameServer.Server pServer, string sAct)
 	{
 		using (var pClient = new HttpClient()) return pClient.GetStringAsync(pServer.BaseUrl + "/" + sAct).Result;
 	}
@@ -207,7 +207,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J23_SettingsSwitchTheMusicOffAndEndInTheUnavailableAccountPaths()
+	public void J23_SettingsSwitchTheMusicOffEndInTheUnavailableGameCenterAndConnectFacebook()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -219,8 +219,10 @@ public class HubJobsTests
 			Run("tap SettingsWindow.OnClickConnectGameCenter", "wait 1");
 			Assert.Contains("m_labelDescription: Could not sign in. Please try again.", Run("screen"));
 			Run("tap GenericPopup.OnClickClose", "wait 1", "press SettingsWindow m_buttonToggleConnect", "wait 1");
-			Assert.Contains("m_labelTitle: Connection failed", Run("screen"));
-			Run("tap GenericPopup.OnClickClose", "wait 1", "tap SettingsWindow.OnClickCredits", "wait 1");
+			string sScreen = Run("screen");
+			Assert.Contains("m_pTextLabel: Disconnect", sScreen);
+			Assert.Contains("m_labelName: User 1", sScreen);
+			Run("tap SettingsWindow.OnClickCredits", "wait 1");
 			Assert.Contains("popup CreditsPopup", Run("screen"));
 		}
 	}

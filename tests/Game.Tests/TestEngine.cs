@@ -51,18 +51,21 @@ public static class TestEngine
 
 	/// <summary>
 	/// A new process of the game on the device sData (a new device when null): the engine and the
-	/// game's statics cleared, then the host's boot against pServer. Returns the device's folder.
+	/// game's statics cleared, then the host's boot against pServer (a Facebook login as sFacebook,
+	/// when named). Returns the device's folder.
 	/// </summary>
-	public static string StartDevice(GameServer.Server pServer, string sData = null)
+	public static string StartDevice(GameServer.Server pServer, string sData = null, string sFacebook = null)
 	{
 		string sFresh = Start();
 		ServiceLocator.ClearInstance();
 		PlayerDataManager.ClearInstance();
+		PlayerDataManager.Data = null;
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
 		GameDataReaderUtility.ClearCache();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
+		typeof(Solmevio.Patterns.SingletonClass<MessageDataManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl, Facebook = sFacebook });
 		return sData ?? sFresh;
 	}
 
