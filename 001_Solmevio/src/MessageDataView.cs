@@ -159,7 +159,7 @@ public class MessageDataView : AutoReferenceMonoBehaviour
 					string[] to =  new string[]{string.Copy(m_pMessageData.GetSenderID())};
 					
 					// The word "name" in the localised text is replaced by the player's name.
-					Facebook.GetRequestModule().SendRequest(Solmevio.Types.OktFBRequestType.DIRECT_REQUEST, 
+					Facebook.GetRequestModule().SendRequest(Solmevio.Types.OktFBRequestType.Sent, 
 																 Lokaki.GetText(TextId.data_message_request_message_energy).Replace("name", PlayerDataManager.Data.Name),
 																 "YOUR_FACEBOOK_APP_ID", 
 																 to, 

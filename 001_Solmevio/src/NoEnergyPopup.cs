@@ -235,7 +235,7 @@ public class NoEnergyPopup : QuizBasePopup
             string[] list = null;
             // The word "name" in text 237 is replaced with the player's name before sending; a
             // null recipient list is passed.
-            OktDirect.Facebook.GetRequestModule().SendRequest(OktFBRequestType.SEND_ENERGY, Lokaki.GetText(237).Replace("name", PlayerDataManager.Data.Name), "FACEBOOK_OBJECT_ID_PLACEHOLDER", list, OnFBRequestSent);
+            OktDirect.Facebook.GetRequestModule().SendRequest(OktFBRequestType.AskFor, Lokaki.GetText(237).Replace("name", PlayerDataManager.Data.Name), "FACEBOOK_OBJECT_ID_PLACEHOLDER", list, OnFBRequestSent);
         }
         else
         {

@@ -13,10 +13,6 @@ namespace Solmevio.Types {
 
         AskFor,
 
-        Invite,
-
-        SEND_ENERGY,
-
-        DIRECT_REQUEST
+        Invite
     }
 }
