@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Typed readers over a key/value source. A missing key or an unparsable value returns the default.
@@ -14,8 +15,8 @@ public abstract class BaseSettingsData
     {
         int iValue;
         string sValue = GetKeyValue(sKey);
-        // Parsing uses the current culture, so decimal separators follow device settings.
-        if (sValue != null && int.TryParse(sValue, out iValue))
+        // Parsing uses the invariant culture, so "0.5" reads the same on every device.
+        if (sValue != null && int.TryParse(sValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out iValue))
         {
             return iValue;
         }
@@ -26,7 +27,7 @@ public abstract class BaseSettingsData
     {
         float fValue;
         string sValue = GetKeyValue(sKey);
-        if (sValue != null && float.TryParse(sValue, out fValue))
+        if (sValue != null && float.TryParse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
         {
             return fValue;
         }
@@ -74,7 +75,7 @@ public abstract class BaseSettingsData
         for (int a = 0; a < sValues.Length; ++a)
         {
             float fValue;
-            if (float.TryParse(sValues[a], out fValue))
+            if (float.TryParse(sValues[a], NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
             {
                 vNewValue[a] = fValue;
             }

@@ -160,7 +160,7 @@ public class ConnectionCheckerNode : BaseCoroutineNode
 	}
 
 	/// <summary>
-	/// Counts whole seconds, so with the default of 5 the callback fires after about 6 seconds.
+	/// Counts whole seconds, so with the default of 5 the callback fires after 5 seconds.
 	/// </summary>
 	private IEnumerator _HandleTimeout(System.Action delOnTimeOut = null, float fDefaultTimeOut = 30f)
 	{
@@ -170,7 +170,7 @@ public class ConnectionCheckerNode : BaseCoroutineNode
 			fElapsedTime++;
 			yield return new WaitForSeconds(1f);
 			
-			if(fElapsedTime > fDefaultTimeOut)
+			if(fElapsedTime >= fDefaultTimeOut)
 			{
 				if(delOnTimeOut != null)
 				{

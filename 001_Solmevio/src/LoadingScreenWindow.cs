@@ -28,6 +28,8 @@ public class LoadingScreenWindow : UIWindow
 	protected float			m_fTotal;
 	protected float			m_fCurrent;
 	protected float			m_fProgress;
+	/// <summary>The background's scale as the prefab has it, before any widening.</summary>
+	protected Vector3		m_vBaseScale;
 
 	#endregion
 
@@ -35,6 +37,11 @@ public class LoadingScreenWindow : UIWindow
 
 	protected void Awake()
 	{
+		if(m_tBackground != null)
+		{
+			m_vBaseScale = m_tBackground.localScale;
+		}
+
 		// The version and progress labels are destroyed at start, so SetVersionLabel and
 		// SetProgessText do nothing afterwards.
 		if(m_labelVersion != null)
@@ -244,10 +251,8 @@ public class LoadingScreenWindow : UIWindow
 				
 				fScale = Mathf.Max(1.0f, fScale);
 				
-				Vector3 vScale = m_tBackground.localScale;
-				
-				// Multiplies the current scale, so every wake widens it further if the scale was
-				// not reset.
+				// Scales from the base scale, so every wake gives the same width.
+				Vector3 vScale = m_vBaseScale;
 				vScale.x *= fScale;
 				
 				m_tBackground.localScale = vScale;

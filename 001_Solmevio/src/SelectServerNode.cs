@@ -113,9 +113,10 @@ public class SelectServerNode : BaseCoroutineNode
 				{
 					m_iSelectServerAttempts += 1;
 					yield return new WaitForSeconds(1.0f);
-					// Each retry runs as a nested coroutine and, once it returns, this call still
-					// carries on to the code below.
+					// Each retry runs as a nested coroutine, which parses the list itself; this call
+					// then ends.
 					yield return StartCoroutine(SelectServer());
+					yield break;
 				}
 				else
 				{
@@ -138,7 +139,8 @@ public class SelectServerNode : BaseCoroutineNode
 		StopCoroutine(m_pTimeOutHandler);
 		JsonObjectHelper pTempServerData = new JsonObjectHelper(m_sServerList);
 		
-		if (pTempServerData.IsInitialized())
+		// Fails once every server of the list has been tested.
+		if (pTempServerData.IsInitialized() && pTempServerData.ToArray().Count > m_lServerIndexTested.Count)
 		{
 			ArrayList servers = pTempServerData.ToArray();
 			int iServerSelect = 0;
@@ -148,7 +150,6 @@ public class SelectServerNode : BaseCoroutineNode
 			{
 				iServerSelect = UnityEngine.Random.Range(0, servers.Count);
 				
-				// If every index has already been tested this loop never ends.
 				while(m_lServerIndexTested.Contains(iServerSelect))
 				{
 					iServerSelect = UnityEngine.Random.Range(0, servers.Count);
@@ -185,8 +186,7 @@ public class SelectServerNode : BaseCoroutineNode
 
 	#region TimeOut
 	/// <summary>
-	/// Counts whole seconds, and the check is strict: with a limit of 5 the callback fires after
-	/// about 6 seconds.
+	/// Counts whole seconds: with a limit of 5 the callback fires after 5 seconds.
 	/// </summary>
 	private IEnumerator HandleTimeout
 	(
@@ -202,7 +202,7 @@ public class SelectServerNode : BaseCoroutineNode
 
 			yield return new WaitForSeconds(1);
 
-			if (fElapsedTime > fDefaultTimeOut)
+			if (fElapsedTime >= fDefaultTimeOut)
 			{
 				if(delOnTimeOut != null)
 					delOnTimeOut();
