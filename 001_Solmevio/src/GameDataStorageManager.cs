@@ -539,7 +539,8 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
             {
                 if (pCachedPlayer == null)
                 {
-                    pPlayer.id = m_pDataManager.Insert(pPlayer);
+                    // The row keeps the id the player carries (the server's), not the one SQLite gives it.
+                    m_pDataManager.ExecuteQuery("update player set id=? where id=?", "1", pPlayer.id.ToString(), m_pDataManager.Insert(pPlayer).ToString());
                 }
                 else
                 {

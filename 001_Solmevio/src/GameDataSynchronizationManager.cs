@@ -15,7 +15,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps local saves, friends and queued actions in step with the server. Only one request callback
-/// is held at a time, so the public entry points refuse or overwrite while one is pending.
+/// is held at a time, so the public entry points refuse while one is pending.
 /// </summary>
 public class GameDataSynchronizationManager {
     public struct GameDataSynchronizationResponse {
@@ -39,13 +39,22 @@ public class GameDataSynchronizationManager {
     /// </summary>
     private GameDataSynchronizationCallback m_bCallback;
     private ModelFactoryUtility m_pModelFactoryUtility;
+    /// <summary>
+    /// The instance subscribed to new player data; a new instance replaces it.
+    /// </summary>
+    private static GameDataSynchronizationManager s_pSubscribed;
 
     public GameDataSynchronizationManager(PlayerData pPlayerData, IOktDataManager pDataManager, ModelFactoryUtility pModelFactoryUtility){
         m_pPlayerData = pPlayerData;
         m_pDataManager = pDataManager;
         m_pModelFactoryUtility = pModelFactoryUtility;
-        // Subscribes on a static event and never unsubscribes, so every instance created keeps
-        // reacting to new player data.
+        // Subscribes on a static event in place of the instance it replaces, so only the newest
+        // reacts to new player data.
+        if (s_pSubscribed != null)
+        {
+            TriggerManager.OnNewPlayerDataReceived -= s_pSubscribed.OnNewPlayerDataReceived;
+        }
+        s_pSubscribed = this;
         TriggerManager.OnNewPlayerDataReceived += OnNewPlayerDataReceived;
     }
 
@@ -64,8 +73,7 @@ public class GameDataSynchronizationManager {
     public bool HasConnection(GameDataSynchronizationManager.GameDataSynchronizationCallback pCallback = null)
     {
  
-        // Offline is reported through the stored callback, not pCallback. pCallback only decides
-        // whether to report, so a caller that has not yet stored its callback gets nothing.
+        // Offline is reported to pCallback, when one is given.
         if (!GameWebService.GetInstance().IsReady())
         {
             if (pCallback != null)
@@ -73,7 +81,7 @@ public class GameDataSynchronizationManager {
                 GameDataSynchronizationManager.GameDataSynchronizationResponse pResponse = new GameDataSynchronizationManager.GameDataSynchronizationResponse();
                 pResponse.m_bSuccess 	= false;
                 pResponse.m_sMessage 	= WS_MESSAGES.Offline.ToString();
-                CallCallback(pResponse);
+                pCallback(pResponse);
             }  
             return false;
         }
@@ -89,10 +97,11 @@ public class GameDataSynchronizationManager {
     {
         if(m_bCallback != null)
         {
-            m_bCallback(pResponse);
-            // Cleared after the call, so a callback that starts a new request in turn has that new
-            // callback wiped.
+            // Cleared before the call, so a callback that starts a new request in turn keeps that
+            // new callback.
+            GameDataSynchronizationCallback pCallback = m_bCallback;
             m_bCallback = null;
+            pCallback(pResponse);
         }
     }
 
@@ -256,6 +265,7 @@ public class GameDataSynchronizationManager {
                 PlayerDataManager.SetPlayerCustomData(pJson.GetString("segment_extra_data", null));
 
 				ProcessAccountSynchronizationResponse( iExisting, bUptodate, bMandatory, pPlayer, pPlayerProgress, pSyncData);
+				return;
 			}
 		}
 		else
@@ -267,8 +277,7 @@ public class GameDataSynchronizationManager {
 		}
 
 
-        // After a successful response, CallCallback has already run and cleared the callback, so
-        // this second call does nothing.
+        // A successful response has reported above; the callback may hold a new request's by now.
         CallCallback(pSyncResponse);
 	}
 
@@ -299,6 +308,7 @@ public class GameDataSynchronizationManager {
 				// The server-sent progress is treated as out of date and mandatory, so it always
 				// overwrites local data.
 				ProcessAccountSynchronizationResponse(1, false, true, pPlayer, pPlayerProgress, pSyncData);
+				return;
 			}
 		}
 		else
@@ -313,12 +323,17 @@ public class GameDataSynchronizationManager {
 
     public bool RequestPlayerProgress(PlayerData pPlayerData, GameDataSynchronizationCallback pCallback = null)
     {
-        // HasConnection comes first, so an offline call reports through whatever callback is
-        // already pending.
-        if(HasConnection(pCallback) &&!IsBusy()){
+        // Offline and busy are both reported to pCallback, as a failure.
+        if(!HasConnection(pCallback)){
+            return false;
+        }
+        if(!IsBusy()){
             m_bCallback = pCallback;
 		    GameWebService.GetInstance().CallRequestPlayerProgress(pPlayerData, OnRequestPlayerProgressResponse);
             return true;
+        }
+        if(pCallback != null){
+            pCallback(new GameDataSynchronizationResponse());
         }
 
         return false;
@@ -503,10 +518,8 @@ public class GameDataSynchronizationManager {
     public bool SyncFBFriends(GameDataSynchronizationCallback pCallback = null)
     {
         if (MayGetFriends()){
-            if(OktDirect.Facebook.IsLogged())
+            if(OktDirect.Facebook.IsLogged() && !IsBusy())
             {
-                // Overwrites any pending callback without the IsBusy check the other entry points
-                // use.
                 m_bCallback = pCallback;
 			    OktDirect.Facebook.GetFriendsModule().GetFriends(OnRequestFbFriends, true);
                 return true;

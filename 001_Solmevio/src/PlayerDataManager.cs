@@ -365,6 +365,8 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         }
         int iMaxEnegy = GetMaxEnergy();
         GetData().Energy = Mathf.Clamp(m_pData.Energy - iAmount, 0, iMaxEnegy);
+        // Marked changed, so that CheckOut saves the energy spent.
+        m_bChanged = true;
 
         SingletonClass<TriggerManager>.GetInstance().TriggerOnEnergyConsumedEvent(iAmount);
     }
@@ -881,8 +883,8 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
     /// </summary>
 	/// <returns>Account UID in string format.</returns>
     public string GetAccountUid() {
-        // Always returns an empty string, so every uid assigned from it is empty.
-        string sUid = string.Empty;
+        // The account is the device's: its uid is the device's unique identifier.
+        string sUid = SystemInfo.deviceUniqueIdentifier;
         return sUid;
     }
 
@@ -909,11 +911,9 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         pPlayer.device_model = SystemInfo.deviceModel;
         pPlayer.device_os = SystemInfo.operatingSystem;
 
-        // The device id is immediately overwritten by GetAccountUid below.
         pPlayer.uid = pPlayer.device_uid;
 
         pPlayer.current_version = Defs.GAME_VERSION_NUMBER + "." + Defs.VERSION_NAME;
-        pPlayer.uid = GetAccountUid();
         return pPlayer;
     }
 

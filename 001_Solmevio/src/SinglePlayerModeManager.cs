@@ -36,7 +36,11 @@ public class SinglePlayerModeManager : SingletonClass< SinglePlayerModeManager >
 
 	public static void ClearInstance()
 	{
-		// Handlers subscribed by Init stay attached to TriggerManager.
+		// Handlers subscribed by Init are detached from TriggerManager.
+		if (SingletonClass< SinglePlayerModeManager >.m_pInstance != null)
+		{
+			SingletonClass< SinglePlayerModeManager >.m_pInstance.Clear();
+		}
 		SingletonClass< SinglePlayerModeManager >.m_pInstance = null;
 	}
 
@@ -59,6 +63,17 @@ public class SinglePlayerModeManager : SingletonClass< SinglePlayerModeManager >
 		TriggerManager.OnQuestionAnswered += new TriggerManager.TriggerEventHandler(OnQuestionAnswered);
 		TriggerManager.OnWorldStarChanged += new TriggerManager.TriggerEventHandler(OnWorldStarChanged);
 		TriggerManager.OnQuestionSelected += new TriggerManager.TriggerEventHandler(OnQuestionSelected);
+	}
+
+	// Unsubscribe the events of Init
+	void Clear()
+	{
+		TriggerManager.OnMissionComplete -= OnMissionComplete;
+		TriggerManager.OnMissionUnlocked -= OnMissionUnlocked;
+		TriggerManager.OnWorldComplete -= OnWorldComplete;
+		TriggerManager.OnQuestionAnswered -= OnQuestionAnswered;
+		TriggerManager.OnWorldStarChanged -= OnWorldStarChanged;
+		TriggerManager.OnQuestionSelected -= OnQuestionSelected;
 	}
 
 	// ------------------------------------------------------------------------

@@ -178,15 +178,13 @@ public class SqliteDataManager : OktDataManagerBase
 						Log( "Connect to db " + i + " path: " + sFullPath, 1); 
 						
 						m_vSqliteDb[i].Open( sFullPath );
+						// Marked connected only once the database has opened.
+						m_bIsConnected = true;
 					}
 					catch(System.IO.IOException e)
 					{
 						LogError( "Fail to open Database "+sFile+". Error: " + e.Message); 
 					}
-					
-					// Marked connected even when opening failed, since only the IOException is
-					// caught.
-					m_bIsConnected = true;
 				}
 			}
 			else
