@@ -255,14 +255,10 @@ public class GameplayQuestionPopup : UIPopup
 				string sUrl = pQuestion.GetImagePathFull();
 				ImageToDownload pImageToDownload = new ImageToDownload(m_imageQuestion.gameObject, sUrl, (IObjectToLoad loadedImage) =>
 				{
-					// Only Failure and Error mark the download finished here; on success the
-					// loaded image is handed back to UtilityWWW, and m_bDownloadFinished stays
-					// false unless something else sets it.
-					if (loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.Failure || loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.Error)
-					{
-						m_bDownloadFinished = true;
-					}
-					else
+					// Every outcome marks the download finished; on success the loaded image is
+					// also handed back to UtilityWWW.
+					m_bDownloadFinished = true;
+					if (loadedImage.GetLoadState() != UtilityWWW.LOAD_STATE.Failure && loadedImage.GetLoadState() != UtilityWWW.LOAD_STATE.Error)
 					{
 						UtilityWWW.AddToList(loadedImage);
 					}

@@ -102,7 +102,7 @@ public class Loading
 			// execute with scheduler (managed)
 			Solmevio.Utils.Scheduler.ManagedExecute(sKey, () => 
 				{
-					Loading.CloseLoading(sKey);
+					Loading.CloseLoading();
 				}, fTime);
 		}
 	}
@@ -112,9 +112,12 @@ public class Loading
 	 */
 	public static void CloseLoading(string sKey)
 	{
-		// Called both by the timeout and by callers; each call decrements once, so closing a key
-		// after its timeout already fired removes another caller's lock.
-		Loading.CloseLoading();
-		Solmevio.Utils.Scheduler.CancelManagedCommand(sKey);
+		// Only a key still locked is counted down, so closing a key after its timeout already fired
+		// leaves other callers' locks alone.
+		if (Solmevio.Utils.Scheduler.IsExecuting(sKey))
+		{
+			Solmevio.Utils.Scheduler.CancelManagedCommand(sKey);
+			Loading.CloseLoading();
+		}
 	}
 }

@@ -165,7 +165,8 @@ public class MinigameManager
 		bool bChanged = false;
 		bool bFirstWin = false;
 
-		if (m_pInstance.m_iOldStars == 0 && iNewStars > 0)
+		// A first win: no stars before (0, or -1 when never played).
+		if (m_pInstance.m_iOldStars <= 0 && iNewStars > 0)
 			bFirstWin = true;
 
 		MissionData NewMissionData = new MissionData(m_pInstance.m_pOldMissionData, iNewStars, iNewScore, 1);

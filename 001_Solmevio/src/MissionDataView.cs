@@ -337,6 +337,7 @@ public class MissionDataView : Solmevio.Utils.AutoReferenceMonoBehaviour
 		
 		if (bAnimate) {
 			m_bIsAnimating = true;
+			int iTweens = 0;
 			
 			// Slot 0 is never animated; it stays in place in both states.
 			for (int i = 1; i < m_vPlayerDataView.Length; ++i) {
@@ -361,10 +362,13 @@ public class MissionDataView : Solmevio.Utils.AutoReferenceMonoBehaviour
 							pInterpolator = new EZAnimation.Interpolator(EZAnimation.quadraticIn);
 						}
 						
+						++iTweens;
 						AnimatePosition.Do(m_vPlayerDataView[i].gameObject, EZAnimation.ANIM_MODE.FromTo, vStart, vEnd, pInterpolator, 0.2f, 0.0f, null, (EZAnimation pAnim) => {
-							// Any finished tween clears the flag, so a new toggle can begin once
-							// the first of several tweens ends.
-							m_bIsAnimating = false;
+							// The last tween to finish clears the flag, so a new toggle begins
+							// only once all have ended.
+							if (--iTweens == 0) {
+								m_bIsAnimating = false;
+							}
 							if (!bExpand) {
 								((GameObject)pAnim.GetSubject()).SetActive(false);
 							}

@@ -64,6 +64,7 @@ public class MissionManager
     protected int[]                                 m_vScores       = null;
     
     protected bool                                  m_bEasyModeEnabled = false;
+    protected QuestionData                          m_pEasyModeEliminated = null;
     protected GameplayQuestionPopup                 m_pPopup           = null;
     protected UIPopup                               m_pTipPopup        = null;
 
@@ -132,10 +133,13 @@ public class MissionManager
                     sConfirm: null, sCancel: null,
                     delConfirm: () =>
                     {
-                        // The round starts from the callback whatever the ad result is.
+                        // The round starts only once the ad has been watched to its end.
                         OktDirect.AdSystem.ShowRewardAd("No_More_Lives", (sServiceName, completed, reward) =>
                         {
-                            InitQuestionPopup();
+                            if (completed == Solmevio.AdSystem.OktAdSystem.AdResult.SUCCESS)
+                            {
+                                InitQuestionPopup();
+                            }
                         });
                     },
                     delCancel: () =>
@@ -373,12 +377,12 @@ public class MissionManager
                     {
                         POWER_UP eType = POWER_UP.Eliminate;
                         
-                        if (this.MayUsePowerup(eType))
+                        if (this.MayUsePowerup(eType) && m_pEasyModeEliminated != GetCurrentQuestion())
                         {
-                            // The eliminate here does not use up the player's inventory, but it
-                            // still lowers the per-round count, so MayUsePowerup stops it from
-                            // firing on every frame.
-                            this.UsePowerup(POWER_UP.Eliminate, true);
+                            // The eliminate here leaves the inventory, the per-round count and the
+                            // used event to the player's own use; it runs once per question.
+                            m_pEasyModeEliminated = GetCurrentQuestion();
+                            this.EliminateAnswer();
                             m_pPopup.UpdatePowerups();
                         }
                     }
@@ -817,9 +821,9 @@ public class MissionManager
         bool bIsBeatingTheBestTime = false;
         bool bFirstVictory = false;
 
-        // A first victory means the stored mission had 0 stars before this run and the result
-        // earns at least one.
-        if (iCurrentStars == 0 && pMissionDataResult.GetStars() > 0)
+        // A first victory means the stored mission had no stars before this run (0, or -1 when
+        // never played) and the result earns at least one.
+        if (iCurrentStars <= 0 && pMissionDataResult.GetStars() > 0)
         {
             bFirstVictory = true;
         }
@@ -1232,8 +1236,7 @@ public class MissionManager
                 PlayerDataManager.GetInstance().ConsumePowerUp(ePowerUp);
             }
 
-            // The per-round count drops even when the inventory is left alone, so automatic
-            // eliminations reduce what the player can still use this round.
+            // A free use (the tutorial's) counts against the round too.
             m_dPowerupsAvailable[ePowerUp]--;
 
             TriggerManager.Instance.TriggerOnPowerupUsed(ePowerUp, m_pMissionData);

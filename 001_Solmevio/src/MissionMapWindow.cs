@@ -53,7 +53,7 @@ public class MissionMapWindow : UIWindow, ILineDrawer
     }
 
     // A 5 second timeout stops the loading overlay from staying up if the map is never built.
-    Loading.ShowLoadingWithTimeout("MissonMap", 5f);
+    Loading.ShowLoadingWithTimeout("MissionMap", 5f);
 
     Clear();
 
@@ -216,7 +216,7 @@ public class MissionMapWindow : UIWindow, ILineDrawer
   {
     // Closes the loading overlay before the spring animation starts, so the map is visible while
     // it scrolls.
-    Loading.CloseLoading();
+    Loading.CloseLoading("MissionMap");
 
     Vector3 tempPos = m_pScrollView.panel.cachedTransform.localPosition;
 

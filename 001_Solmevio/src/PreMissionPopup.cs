@@ -140,16 +140,8 @@ public class PreMissionPopup : QuizBasePopup
 
     protected override void OnClickCloseButton()
     {
+        // Closing costs nothing: energy is charged when a mission starts.
         base.OnClickCloseButton();
-
-        // Closing a Random mission while Play is still enabled, that is before a spin began, costs
-        // one energy and saves progress at once.
-        if (m_eCurrentType == MISSION_TYPE.Random && m_buttonPlay.isEnabled)
-        {
-            PlayerDataManager.GetInstance().ConsumeEnergy(1);
-            PlayerDataManager.GetInstance().SavePlayerProgress();
-        }
-
     }
 
     protected override void OnClose()

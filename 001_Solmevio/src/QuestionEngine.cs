@@ -301,14 +301,14 @@ public class QuestionEngine
 			}
 
 			Log("Trying " + tries);
-			// After 15 failures, question 1 is used; if that is also missing the loop keeps
-			// running.
-			if(tries == 15)
-			{
-				pQuestion = m_pModelFactoryUtility.GetQuestion(1);
-			}
-		} while(pQuestion == default(Question));
+			// After 15 failures it gives up: the theme has no question, and null is returned.
+		} while(pQuestion == default(Question) && tries < 15);
 		
+		if(pQuestion == default(Question))
+		{
+			return null;
+		}
+
 		//fetch the answers
 		return CreateQuestionData(pQuestion);
 

@@ -82,7 +82,8 @@ public class Downloader
 
 	/// <summary>
 	/// Starts the download, unless the item is loading, cannot load, or (using the cache) has a
-	/// valid cached value, which is then applied.
+	/// valid cached value, which is then applied: as a finished download (with its callback) for an
+	/// item not loaded yet.
 	/// </summary>
 	public UtilityWWW.ADD_RESULT Start()
 	{
@@ -97,8 +98,16 @@ public class Downloader
 		}
 		if (m_pObject.bUseCache && m_pObject.IsValidValue(GetCacheValue()))
 		{
+			bool bLoaded = m_eState == UtilityWWW.LOAD_STATE.LOADED;
 			m_eState = UtilityWWW.LOAD_STATE.LOADED;
-			m_pObject.ApplyContentValue(m_pCacheValue);
+			if (bLoaded)
+			{
+				m_pObject.ApplyContentValue(m_pCacheValue);
+			}
+			else
+			{
+				m_pObject.OnLoadDone(m_pCacheValue);
+			}
 			return UtilityWWW.ADD_RESULT.AlreadyLoaded;
 		}
 		m_eState = UtilityWWW.LOAD_STATE.LOADING;

@@ -16,7 +16,7 @@ namespace Solmevio.Web
 		{
 			/// <summary>The download started.</summary>
 			Added,
-			/// <summary>The item's value was in the cache and is applied; nothing is downloaded and no callback runs.</summary>
+			/// <summary>The item's value was in the cache and is applied; nothing is downloaded. An item not loaded before is called back.</summary>
 			AlreadyLoaded,
 			/// <summary>The item is already loading.</summary>
 			AlreadyInList,
