@@ -301,13 +301,14 @@ public class BaseMinigameWindow : UIWindow
 	}
 
 	/// <summary>
-	/// Javelin sets no hint, so any hint from an earlier setup stays on screen.
+	/// Javelin clears the hint of an earlier setup; its input states set their own.
 	/// </summary>
 	public void SetupJavelin()
 	{
 		ShowTimeLabel(false);
 		ShowButtonAction(false, false, false);
 		ShowProgressBarAction(false, false, false);
+		SetLabelHint(string.Empty);
 	}
 
     public void SetupJump()

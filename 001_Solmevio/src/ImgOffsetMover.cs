@@ -10,7 +10,7 @@ using Solmevio.Serialization.Config;
 using UnityEngine;
 
 /// <summary>
-/// Scrolls a material's main texture horizontally by a fixed step every frame.
+/// Scrolls a material's main texture horizontally at a fixed speed.
 /// </summary>
 public class ImgOffsetMover : MonoBehaviour {
 
@@ -32,8 +32,8 @@ public class ImgOffsetMover : MonoBehaviour {
         if (m_Material == null) { return; }
 
         Vector2 offset = m_Material.GetTextureOffset("_MainTex");
-        // The step is per frame, not per second, so speed depends on frame rate.
-        offset.x += m_Velocity;
+        // The step is per 50 fps frame, scaled by the frame's time.
+        offset.x += m_Velocity * (Time.deltaTime * 50);
 		// Wraps once past one full texture width; the texture is expected to repeat.
 		if (offset.x > 1.0f) { offset.x = 0;}
 		m_Material.SetTextureOffset ("_MainTex", offset);

@@ -122,16 +122,12 @@ public class JavelinMinigameController : BaseMinigameController
 	}
 
 	/// <summary>
-	/// The base already starts UpdateCountDown by reference; this string call starts another run of
-	/// it, so both coroutines go.
+	/// The base starts UpdateCountDown, once.
 	/// </summary>
 	protected override void OnEnterCountDownState()
 	{
 		// Base enter state
 		base.OnEnterCountDownState();
-
-		// Custom
-		StartCoroutine("UpdateCountDown");
 	}
 	protected void OnEnterWaitInput1State()
 	{

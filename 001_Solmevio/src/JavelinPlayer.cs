@@ -81,9 +81,8 @@ public class JavelinPlayer : BaseMinigamePlayer
         {
             if(m_fCurSpeed < m_fMaxSpeed)
             {
-                // Speed rises by 0.5 per frame, not per second, so acceleration depends on frame
-                // rate.
-                m_fCurSpeed += 0.5f;
+                // Speed rises by 0.5 per 50 fps frame, scaled by the frame's time.
+                m_fCurSpeed += 0.5f * (Time.deltaTime * 50);
             }
 
             // Animation plays faster with speed: at speed 9 it runs at 1.5x.

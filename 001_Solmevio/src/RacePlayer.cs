@@ -100,9 +100,8 @@ public class RacePlayer : BaseMinigamePlayer
 		}
 		else if (GetState() == PLAYER_STATE.Stopping)
 		{
-			// Stopping drains a fixed 0.1 per call, not scaled by time, so braking length depends
-			// on call rate.
-			m_fCurSpeed -= 0.1f;
+			// Stopping drains 0.1 per 50 fps frame, scaled by the frame's time.
+			m_fCurSpeed -= 0.1f * (fTime * 50);
 			if (m_fCurSpeed < 0)
 			{
 				m_fCurSpeed = 0;

@@ -53,8 +53,7 @@ public class SpeedBar : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each call adds the increase rate scaled to a 50 fps frame, so 0.1 at 50 fps adds 0.1 per
-	/// call; the value is capped at 1.
+	/// Each call (a tap) adds the increase rate, whatever the frame rate; the value is capped at 1.
 	/// </summary>
 	public void Increase()
 	{
@@ -62,7 +61,7 @@ public class SpeedBar : MonoBehaviour
 		{
 			if (m_fValue < MAX_VALUE)
 			{
-				m_fValue += (m_fIncreaseSpeed * (Time.deltaTime * 50));
+				m_fValue += m_fIncreaseSpeed;
 				if (m_fValue > MAX_VALUE)
 				{
 					m_fValue = MAX_VALUE;
@@ -116,8 +115,7 @@ public class SpeedBar : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Drops the value by 0.95 at once without touching the slider, so the shown bar lags until the
-	/// next change.
+	/// Drops the value by 0.95 at once, and the slider with it.
 	/// </summary>
 	public void ForceDecrease()
 	{
@@ -125,6 +123,10 @@ public class SpeedBar : MonoBehaviour
 		if (m_fValue < 0)
 		{
 			m_fValue = 0;
+		}
+		if (m_pbrSlider != null)
+		{
+			m_pbrSlider.value = m_fValue;
 		}
 	}
 
