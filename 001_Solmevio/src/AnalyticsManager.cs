@@ -748,28 +748,26 @@ public class AnalyticsManager : SingletonClass<AnalyticsManager>
     }
 
     /// <summary>
-    /// When the new country is null the event is dropped. The old country is not checked before its
-    /// NameLokakiId is read.
+    /// When the new country is null the event is dropped. A first choice has no old country: its id
+    /// is sent as -1.
     /// </summary>
     public void OnCountryChanged(ET eEvent, params object[] parameters)
     {
         if (parameters.Length > 1)
         {
-            CountryData newCountry = parameters[0] as CountryData;
-            CountryData oldCountry = parameters[1] as CountryData;
+            CountryData oldCountry = parameters[0] as CountryData;
+            CountryData newCountry = parameters[1] as CountryData;
 
             if (newCountry == null)
             {
                 return;
             }
 
-            // Names are looked up through Lokaki.GetText, so the event id holds the localized text
-            // and changes with the current language.
-            string oldCountryName = Lokaki.GetText(newCountry.NameLokakiId);
-            string newCountryName = Lokaki.GetText(oldCountry.NameLokakiId);
+            // The event id holds the countries' ids, the same in every language.
+            int iOldCountryId = (oldCountry != null) ? oldCountry.Id : -1;
 
             var pDictionary = new Dictionary<string, object>();
-            pDictionary.Add("eventId", "Settings:{0}:CountryChangedTo{1}".FormatString(oldCountryName, newCountryName));
+            pDictionary.Add("eventId", "Settings:{0}:CountryChangedTo{1}".FormatString(iOldCountryId, newCountry.Id));
             OktDirect.AnalyticsManager.RegisterEvent(OktAnalyticsEventType.Design, pDictionary);
             
         }

@@ -93,8 +93,8 @@ public class GameRateMeController : AutoReferenceMonoBehaviour
 		String sButtonMsgYes = Lokaki.GetText(103);
 		String sButtonMsgNo = Lokaki.GetText(104);
 
-		// Arguments are passed as no then yes, matching the callback order that follows them.
-		GenericPopup.SpawnYesCancel(sTitle, sMsg, sButtonMsgNo, sButtonMsgYes, OnConfirm, OnLater);
+		// "Rate now" confirms and opens the store; "No, thanks" postpones.
+		GenericPopup.SpawnYesCancel(sTitle, sMsg, sButtonMsgYes, sButtonMsgNo, OnConfirm, OnLater);
 	}
 
 	protected void OnConfirm()

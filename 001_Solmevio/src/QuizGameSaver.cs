@@ -128,12 +128,11 @@ public class QuizGameSaver : GameSaverUtility
 	}
 	
 	/// <summary>
-	/// Day of year only, so the same day number a year apart is treated as the same day, and local
-	/// time is used.
+	/// The whole local date as a day number, so the same day a year apart is a new day.
 	/// </summary>
 	protected static int GetSessionCountTodayDayCount()
 	{
-		return DateTime.Now.DayOfYear;
+		return (int)(DateTime.Now.Date.Ticks / TimeSpan.TicksPerDay);
 	}
 	
 	

@@ -525,11 +525,10 @@ public class SummaryPopup : SummaryBasePopup
 			else
 			{
 				StartCoroutine(AnimateStarsFullState());
-				// This wait matches the length of AnimateStarsFullState, ANIM_STAR_DELAY times the
-				// star count, so the bottom frame appears after the last star. For 3 stars it is
-				// 0.6 + 0.9 = 1.5s, a little longer than the 1.8s loop would need only if
-				// intervals change. Keep both formulas in step when editing the star timing.
-				yield return new WaitForSeconds(ANIM_STAR_DELAY + (ANIM_STAR_INTERVAL * (float)m_iStartCount * 1.0f));				
+				// This wait matches the length of AnimateStarsFullState, ANIM_STAR_DELAY per star
+				// shown (1.8s for 3 stars), so the bottom frame appears after the last star. Keep
+				// both formulas in step when editing the star timing.
+				yield return new WaitForSeconds(ANIM_STAR_DELAY * (float)m_iStartCount);				
 			}			
 			AnimateBottom(true);			
 			OnShow();

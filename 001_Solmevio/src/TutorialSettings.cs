@@ -379,12 +379,12 @@ public class TutorialSettings
             {
                 if (m_vFocusTargets[a] != null)
                 {
-                    // m_vFocusTargetsParent is not cleared afterwards, so a later SetFocus(true)
-                    // on this step will not reparent again.
                     m_vFocusTargets[a].cachedTransform.parent = m_vFocusTargetsParent[a];
                     NGUITools.MarkParentAsChanged(m_vFocusTargets[a].gameObject);
                 }
             }
+            // Cleared afterwards, so a later SetFocus(true) on this step reparents again.
+            m_vFocusTargetsParent = null;
         }
     }
 }

@@ -45,7 +45,7 @@ public class TutorialTriggerer : SingletonComponent<TutorialTriggerer>
         }
 
         // The collection tutorial waits until the reward popup is fully open and no longer
-        // animating. Nothing shown here sets m_bWaitRewardPopup.
+        // animating. OnRewardReceived sets m_bWaitRewardPopup.
         if (m_bWaitRewardPopup)
         {
             if (UIPopupManager.GetInstance().GetCurrentPopup() is RewardPopup)
@@ -162,7 +162,8 @@ public class TutorialTriggerer : SingletonComponent<TutorialTriggerer>
 
     protected void OnRewardReceived(TriggerManager.EVENT eEvent, params object[] parameters)
     {
-
+        // A reward given is shown in a reward popup queued after it.
+        m_bWaitRewardPopup = true;
     }
 
     protected void OnGameRestart(TriggerManager.EVENT eEvent, params object[] parameters)

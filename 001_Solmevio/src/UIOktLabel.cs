@@ -115,7 +115,7 @@ public class UIOktLabel : UILabel, Solmevio.Localization.ILokakiText, IStyledSpr
     protected override void OnInit()
     {
         base.OnInit();
-		// Registration stays until RemoveInstance is called.
+		// Registration stays until RemoveInstance is called, at the latest on destroy.
 		Solmevio.Localization.Lokaki.AddText(this);
 			
 		if (Application.isEditor && !Application.isPlaying)
@@ -320,6 +320,11 @@ public class UIOktLabel : UILabel, Solmevio.Localization.ILokakiText, IStyledSpr
 	public void RemoveInstance()
 	{
 		Solmevio.Localization.Lokaki.RemoveText(this);
+	}
+
+	protected void OnDestroy()
+	{
+		RemoveInstance();
 	}
 	
 	#region Private Methods
