@@ -22,10 +22,11 @@ public class MissionJobsTests
 	private static string s_sData;
 	private static readonly List<string> s_vAsked = new List<string>();
 
-	/// <summary>A new device booted against an in-process server, signed in as a guest, at HomeWindow.</summary>
-	private static GameServer.Server Boot()
+	/// <summary>A new device booted against an in-process server (with vDefs' replacements in its ServerDefs too), signed
+	/// in as a guest, at HomeWindow.</summary>
+	private static GameServer.Server Boot(params (string sOld, string sNew)[] vDefs)
 	{
-		s_pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<"));
+		s_pServer = TestEngine.StartServer(vDefs.Append(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<")).ToArray());
 		s_sData = TestEngine.StartDevice(s_pServer);
 		Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
 		Run("tap LoginWindow.OnClickGuest");
@@ -188,13 +189,21 @@ public class MissionJobsTests
 	[Fact]
 	public void AWonMissionIsSavedAndItsStarsLevelThePlayerUp()
 	{
-		using (Boot())
+		// The rate-me prompt comes after a victory from the first mission on.
+		using (Boot(("<RateMeRequirement>9999<", "<RateMeRequirement>1<")))
 		{
 			long iId = PlayerDataManager.GetData().GetId();
 			PlayFirstMission();
 			for (int i = 0; i < 5; i++) Answer(true);
 			string sScreen = Run("screen");
 			Assert.Contains("m_labelTitle: Victory!", sScreen);
+			// The first win of a mission never played before has its bonus; each answer counts once.
+			Assert.Contains("m_labelDescriptionVictory: First win bonus!", sScreen);
+			Assert.Contains("\"m_lQuestionAnswered\":{\"1\":5}", PlayerDataManager.GetData().PlayerStats.ToJson());
+			Assert.Equal(5, Rows("select question_id from knownquestion").Length);
+			// Once the stars are in, "No, thanks" only postpones the rate-me prompt.
+			Run("wait 2", "press GenericPopup \"No, thanks\"", "wait 1");
+			Assert.True(UnityEngine.PlayerPrefs.GetInt(GameRateMeController.PREFS_KEY_LATEST_SEEN, 0) > 0);
 			// Saved on the device and, once the server has the progress, no longer marked changed; the server ranks the score.
 			Assert.Equal(new[] { "3" }, Rows("select stars from missionsave where mission_id = 1 and changed = 0"));
 			using (var pClient = new HttpClient())
@@ -203,13 +212,15 @@ public class MissionJobsTests
 				Assert.Contains("\"player_id\":" + iId, sRank);
 			}
 
-			// 3 stars are 300 experience: level 2, its 100 coins and a full energy bar.
+			// The first win's 50 coins; then 3 stars are 300 experience: level 2, its 100 coins and a full energy bar.
 			Run("tap SummaryPopup.OnClickNext", "wait 4");
+			Assert.Contains("m_labelQuantity: x50", Run("screen"));
+			Run("tap RewardPopup.OnClickCollect", "wait 4");
 			sScreen = Run("screen");
 			Assert.Contains("popup LevelUpPopup", sScreen);
 			Assert.Contains("m_labelLevel: Level 2!", sScreen);
 			Assert.Contains("m_labelReward: 100", sScreen);
-			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
+			Assert.Equal(650, PlayerDataManager.GetData().GetCoin());
 			Assert.Equal(10, PlayerDataManager.GetData().GetEnergy());
 			string sHeader = sScreen.Substring(sScreen.IndexOf("frame HeaderFrame"));
 			Assert.Contains("m_labelLevel: 2", sHeader.Substring(0, sHeader.IndexOf("popup")));
@@ -261,6 +272,11 @@ public class MissionJobsTests
 			sScreen = Run("screen");
 			Assert.Contains("popup NoEnergyPopup", sScreen);
 			Assert.DoesNotContain("The purchase failed", sScreen);
+			Assert.Equal(0, PlayerDataManager.GetData().GetEnergy());
+			// The energy spent stays spent after the app is closed and started again.
+			Run("quit");
+			TestEngine.StartDevice(s_pServer, s_sData);
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
 			Assert.Equal(0, PlayerDataManager.GetData().GetEnergy());
 		}
 	}

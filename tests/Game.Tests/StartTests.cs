@@ -4,7 +4,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.Http;
+using System.Reflection;
 using Solmevio.CoroutineTrees;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -109,6 +111,59 @@ public class StartTests
 			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoadingScreenWindow>(), 5));
 			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
 			Assert.NotSame(pPreload, ScenePreload.GetInstance());
+		}
+	}
+
+	[Fact]
+	public void ThreeDevicesOnOneServerEachKeepTheIdTheServerGaveThem()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			var vIds = new HashSet<string>();
+			for (int i = 0; i < 3; i++)
+			{
+				string sData = TestEngine.StartDevice(pServer);
+				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+				PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest");
+				Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+				// The device's player row is the server's player of that id.
+				var pDb = new SQLiteDB();
+				pDb.Open(Path.Combine(sData, "PlayerData.dat"));
+				var pQuery = new SQLiteQuery(pDb, "select id, name from player");
+				Assert.True(pQuery.Step());
+				var vRow = pQuery.ToDictionary();
+				Assert.Equal(PlayerDataManager.GetData().GetId().ToString(), vRow["id"]);
+				Assert.Contains("\"name\":\"" + vRow["name"] + "\"", ServerPlayers(pServer, long.Parse(vRow["id"])));
+				Assert.True(vIds.Add(vRow["id"]));
+				pQuery.Release();
+				pDb.Close();
+			}
+		}
+	}
+
+	[Fact]
+	public void AStartWhoseServerListRequestFailsOnceSelectsTheServerFromTheRetry()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sData = TestEngine.StartDevice(pServer);
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+			PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+
+			// The server is back in the second before the retry, which selects it.
+			pServer.Stop();
+			TestEngine.StartDevice(pServer, sData);
+			var fAttempts = typeof(SelectServerNode).GetField("m_iSelectServerAttempts", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.True(PlayerHost.Host.RunUntil(() => GameObject.Find("SelectServerNode") is GameObject p && (int)fAttempts.GetValue(p.GetComponent<SelectServerNode>()) == 2, 30));
+			pServer.Start();
+			Action<BaseCoroutineNode, CoroutineTreeContext, string> dFail = (n, c, s) => m_vFailed.Add(n.Name + ": " + s);
+			BaseCoroutineNode.NodeFailure += dFail;
+			bool bHome = PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60);
+			BaseCoroutineNode.NodeFailure -= dFail;
+			Assert.True(bHome);
+			Assert.Empty(m_vFailed);
+			Assert.Single(GameWebService.GetInstance().Servers);
 		}
 	}
 

@@ -69,6 +69,7 @@ public static class TestEngine
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
 		GameDataReaderUtility.ClearCache();
+		((System.Collections.IDictionary)typeof(Solmevio.Trigger.OktTriggerManager).GetField("m_vEvents", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });
 		return sData ?? sFresh;
