@@ -71,6 +71,7 @@ public static class TestEngine
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
 		GameDataReaderUtility.ClearCache();
+		((System.Collections.IDictionary)typeof(Solmevio.Trigger.OktTriggerManager).GetField("m_vEvents", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Solmevio.Patterns.SingletonClass<OffersManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Solmevio.Patterns.SingletonClass<MessageDataManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
