@@ -671,13 +671,13 @@ public class ChallengeFriendWindow : UIWindow
 
     public void SetListView(TAB eTab)
     {
-        // The bottom container is lowered by its own height for invites, and the Friends tab
-        // restores its start position. Switching to Invites twice in a row lowers it twice.
+        // The bottom container is lowered by its own height from its start position for invites,
+        // and the Friends tab restores its start position.
         if (eTab == TAB.Invites)
         {
             if (m_pContainerBottom != null)
             {
-                Vector3 vPosition = m_pContainerBottom.cachedTransform.localPosition;
+                Vector3 vPosition = m_pContainerBottom.GetStartPosition();
                 vPosition.y += -m_pContainerBottom.localSize.y;
                 m_pContainerBottom.cachedTransform.localPosition = vPosition;
             }

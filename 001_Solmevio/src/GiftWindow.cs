@@ -102,7 +102,7 @@ public class GiftWindow : UIWindow
 
             UpdateCooldown();
         }
-        // This registration is not removed in OnSleep.
+        // Removed in OnSleep, so each wake registers it once.
         OktTriggerManager.AddEvent(TriggerManager.EVENT.OnFacebookEnergyAccepted.ToString(), OnFacebookEnergyAccepted);
     }
 
@@ -129,6 +129,7 @@ public class GiftWindow : UIWindow
         base.OnSleep();
         ClearList();
         TriggerManager.OnMessageDataReceived -= OnMessageDataReceived;
+        OktTriggerManager.RemoveEvent(this);
     }
 
     #region Buttons events
@@ -411,8 +412,7 @@ public class GiftWindow : UIWindow
     }
 
     /// <summary>
-    /// Accepting energy from one sender consumes and deletes every other pending message from that
-    /// same sender, whatever its category.
+    /// Accepting energy consumes and deletes the accepted message only; the sender's other messages stay.
     /// </summary>
     protected void OnFacebookEnergyAccepted(Solmevio.Trigger.OktTriggerEvent pEvent)
     {
@@ -420,7 +420,7 @@ public class GiftWindow : UIWindow
         if(messageData != null)
         {
             List<MessageData> lMessageData = MessageDataManager.GetInstance().GetMessageDataList();
-            string senderID = messageData.GetSenderID();
+            string sId = messageData.GetId();
             for(int i = 0; i < lMessageData.Count; i++)
             {
                 MessageData message = lMessageData[i];
@@ -430,7 +430,7 @@ public class GiftWindow : UIWindow
                     {
                         continue;
                     }
-                    if (message.GetSenderID() == senderID)
+                    if (message.GetId() == sId)
                     {
                         message.Consume();
                         OktDirect.Facebook.GetRequestModule().DeleteRequest(message.GetId(), null);

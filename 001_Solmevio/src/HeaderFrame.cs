@@ -190,12 +190,12 @@ public class HeaderFrame : UIFrame
 		{
 			MessageDataManager.GetInstance().RequestList();
 
-            // Only one multiplayer refresh at a time; the flag is set true again only by
-            // OnRefreshData.
+            // Only one multiplayer refresh at a time; the flag is set true again by OnRefreshData
+            // when the refresh ends.
             if (m_bCanRefresh)
             {
                 m_bCanRefresh = false;
-                MultiplayerManager.GetInstance().RefreshData(null);
+                MultiplayerManager.GetInstance().RefreshData(OnRefreshData);
             }
 		}
 		else

@@ -69,8 +69,10 @@ public class InvitePopup : BaseSelectOptionPopup
         m_gridOptions.Reposition();
 
        // The first child of the grid after repositioning is taken as the default selection; if no
-       // channel is available this throws.
+       // channel is available none is chosen.
        Transform selectedOption = m_gridOptions.GetChild(0);
+        if (selectedOption == null)
+            return;
 
         //To force the first option move to the function, we need to recall that function this way
         if (selectedOption.name.Contains("Facebook"))

@@ -16,6 +16,10 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
 
     protected List<MessageData> m_lMessageData;
 	protected bool m_bIsRequesting;
+	/// <summary>
+	/// Replies still awaited from the Facebook queries of the running request.
+	/// </summary>
+	protected int m_iPendingReplies;
     /// <summary>
     /// Read ids are kept only in memory, so they survive Clear but not an app restart.
     /// </summary>
@@ -47,9 +51,9 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
             m_bIsRequesting = true;
            if(OktDirect.Facebook != null && OktDirect.Facebook.IsLogged())
            {
+                // Two queries share one callback. The busy flag clears when both have replied.
+                m_iPendingReplies = 2;
                 OktDirect.Facebook.GetObjectModule().GetObjectsAsked(OnGetAppRequests, true);
-                // Two queries share one callback. The first reply clears the busy flag while the
-                // second may still be on its way.
                 OktDirect.Facebook.GetObjectModule().GetObjectsReceived(OnGetAppRequests, true);
             }
             else{
@@ -60,11 +64,8 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
 
 
     private void OnGetAppRequests(FBRequest[] vRequests){
-        m_bIsRequesting = false;
-        // An empty reply fires no event.
-        if(vRequests.Length == 0){
-            return;
-        }
+        m_bIsRequesting = --m_iPendingReplies > 0;
+        // An empty reply fires the event too, so the badge and the lists are refreshed.
         foreach(FBRequest pRequest in vRequests){
             MessageData pMessageData = new MessageData(pRequest);
             m_lMessageData.Add(pMessageData);

@@ -122,9 +122,9 @@ public class MessageDataView : AutoReferenceMonoBehaviour
 		
 		if(m_buttonAccept != null)
 		{
-			// The accept button is shown only for unread messages, though RequestConsume also
-			// accepts read ones.
-			m_buttonAccept.gameObject.SetActive(eState == MESSAGE_STATE.NOT_READ);		
+			// The accept button is shown for unread and read messages, the ones RequestConsume
+			// accepts.
+			m_buttonAccept.gameObject.SetActive(eState == MESSAGE_STATE.NOT_READ || eState == MESSAGE_STATE.READ);		
 		}
 	}
 	
@@ -151,11 +151,8 @@ public class MessageDataView : AutoReferenceMonoBehaviour
 				SetLoadingVisible(true);
 				if(m_pMessageData.GetCategory() == MESSAGE_CATEGORY.REQUEST_ENERGY)
 				{
-					// An energy request is removed and energy is sent back to the requester as a
-					// new request; both calls are started together and the outcome is handled in
-					// OnRequestSent.
-					Facebook.GetRequestModule().DeleteRequest(m_pMessageData.GetId(), OnDeleteEnergyAskFor);
-			
+					// Energy is sent back to the requester as a new request; OnRequestSent removes
+					// the energy request once the send went through.
 					string[] to =  new string[]{string.Copy(m_pMessageData.GetSenderID())};
 					
 					// The word "name" in the localised text is replaced by the player's name.
@@ -212,6 +209,7 @@ public class MessageDataView : AutoReferenceMonoBehaviour
 			// The trigger receives the number of recipients.
 			SingletonClass<TriggerManager>.GetInstance().TriggerOnFacebookSendEnergy(to.Length);
 			
+			Facebook.GetRequestModule().DeleteRequest(m_pMessageData.GetId(), OnDeleteEnergyAskFor);
 			m_pMessageData.Consume();
 			Refresh();
 		}

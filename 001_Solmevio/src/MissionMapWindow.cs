@@ -335,13 +335,13 @@ public class MissionMapWindow : UIWindow, ILineDrawer
         }
         else
         {
-          // locked!
+          // locked! no ad, no mission
           OktAudioList.Play("click-negative4", 0f);
+          return;
         }
       }
 
-      // The mission opens whatever the ad result is, and locked missions reach StartMission as
-      // well, which ignores them.
+      // The mission opens whatever the ad result is.
       OktDirect.AdSystem.ShowAd("PreMissionEvent", (string sServiceName, OktAdSystem.AdResult eResult) =>
       {
         // Only runs after the ad callback fires, so a callback that never arrives means the

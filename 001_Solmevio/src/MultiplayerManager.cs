@@ -403,9 +403,9 @@ public class MultiplayerManager : SingletonClass<MultiplayerManager>, IoC.IIniti
 	{
 		if (SingletonComponent<GameManager>.GetInstance().IsOnline())
 		{
-			// Only one refresh callback is held at a time. A second refresh before the response
-			// replaces the first callback.
-			m_delOnFinishRefresh = delOnFinish;
+			// A second refresh before the response adds its callback to the first one's, so every
+			// caller is told.
+			m_delOnFinishRefresh += delOnFinish;
 			GameWebService.GetInstance().CallRequestMPData(OnRequestMPDataResponse);
 		}
 		else
@@ -431,21 +431,17 @@ public class MultiplayerManager : SingletonClass<MultiplayerManager>, IoC.IIniti
 
     public void OnRequestRandomOpponentResponse(OktWebRequestData pRequest, OktWebRequestResponse pResponse)
 	{        
-        if(pResponse.Passed())
+        // A passed response without valid JSON fails as a failed one does: no opponent, and the
+        // view stays.
+        JsonObjectHelper m_pJSON = pResponse.Passed() ? GameWebService.GetJsonObjectResult(pResponse) : null;
+        if (m_pJSON != null && m_pJSON.IsInitialized())
         {
-            JsonObjectHelper m_pJSON = GameWebService.GetJsonObjectResult(pResponse);
+            Hashtable pOpponentInfo = m_pJSON.GetHastable("player_data");
 
-            if (m_pJSON != null && m_pJSON.IsInitialized())
-            {
-                Hashtable pOpponentInfo = m_pJSON.GetHastable("player_data");
-
-                Player pPlayer = new Player();
-                pPlayer.FromHashtable(pOpponentInfo);
-                PlayerData pOpponent = new PlayerData(pPlayer);
-                // On a passed response without valid JSON the opponent stays unset, but the view
-                // still moves on.
-                GetActiveChallenge().SetChallenged(pOpponent);
-            }
+            Player pPlayer = new Player();
+            pPlayer.FromHashtable(pOpponentInfo);
+            PlayerData pOpponent = new PlayerData(pPlayer);
+            GetActiveChallenge().SetChallenged(pOpponent);
             FinishStage();
         }
         else

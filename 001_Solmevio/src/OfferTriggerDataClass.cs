@@ -149,13 +149,11 @@ public class OfferTriggerDataClass
 	}
 	
 	/// <summary>
-	/// Substring match in both directions, so an option list of "Shop" also matches "ShopPopup",
-	/// and a short value like "won" can match inside a longer option string.
+	/// Exact match with one of the options, so an option list of "Shop" doesn't match "ShopPopup".
 	/// </summary>
 	private bool ContainsInOptions(string sValue)
 	{
-		if (m_sCompleteOptions.Contains(sValue) ||
-			sValue.Contains(m_sCompleteOptions))
+		if (System.Array.IndexOf(m_vOptions, sValue) >= 0)
 			return true;
 		return false;
 	}

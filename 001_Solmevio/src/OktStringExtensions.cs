@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Parsing uses the overloads without a culture argument, so it follows the current culture.
+/// Parsing uses the invariant culture; a value that doesn't parse gives the default.
 /// </summary>
 public static class OktStringExtensions
 {
@@ -9,7 +9,8 @@ public static class OktStringExtensions
 	{
 		float fResult = fDefault;
 		
-		float.TryParse(sStr, out fResult);
+		if (!float.TryParse(sStr, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fResult))
+			fResult = fDefault;
 		
 		return fResult;
 	}
@@ -18,7 +19,8 @@ public static class OktStringExtensions
     {
         int iResult = iDefault;
 
-        int.TryParse(sStr, out iResult);
+        if (!int.TryParse(sStr, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out iResult))
+            iResult = iDefault;
 
         return iResult;
     }

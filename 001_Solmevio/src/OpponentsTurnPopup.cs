@@ -93,7 +93,7 @@ public class OpponentsTurnPopup : QuizBasePopup
         }
     }
 
-    public void SetDraw(bool bIsDraw)
+    public virtual void SetDraw(bool bIsDraw)
     {
         m_bIsDraw = bIsDraw;
 

@@ -565,12 +565,12 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
         }
         if (fCountReward >= 1) {
             m_bChanged = true;
-            // However many intervals have passed, only one reward is paid. The fractional part of
-            // the elapsed intervals is kept as progress toward the next one.
+            // One reward is paid per whole interval passed. The fractional part of the elapsed
+            // intervals is kept as progress toward the next one.
             int iNumber = Mathf.FloorToInt(fCountReward);
             float fRemainder = fCountReward - iNumber;     //The remainder must be restored as cooldown
             int iVipRewardCoin = GameManager.GetSettings().GetWeeklyVipRewardCoin();
-            GiftData pGift = new GiftData(ITEM_TYPE.Coin, ITEM_TYPE.Coin.ToString(), iVipRewardCoin);
+            GiftData pGift = new GiftData(ITEM_TYPE.Coin, ITEM_TYPE.Coin.ToString(), iVipRewardCoin * iNumber);
             GiveReward(pGift);
             // Consumed before scheduling, so when GiveGift later shows it, it is not paid a second
             // time.

@@ -227,8 +227,8 @@ public class ProfileWindow : UIWindow
 			
 			if(m_barWinRatio != null)
 			{
-				// The win ratio bar is always drawn at half, whatever the wins and losses are.
-				float fValue = 0.50f;
+				// The win ratio bar shows the wins over the games played; half before the first game.
+				float fValue = pPlayerStats.GetPlayCount() > 0 ? (float)pPlayerStats.GetWins() / pPlayerStats.GetPlayCount() : 0.50f;
 				
 				m_barWinRatio.value              = fValue;
 			}	

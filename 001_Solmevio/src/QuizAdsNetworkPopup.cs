@@ -325,16 +325,17 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IOktAdsNetworkAdPopup
 		if(m_pData != null && m_pData.m_sPurpose.ToLower() == "reward")
 		{
 			GiftData pGift = m_pData.GetRewardItem();
-			// A failing grant is only logged; the popup still reports a complete watch and closes.
+			// A failing grant is logged and reported as a failed ad; the popup closes either way.
 			try
 			{
                 SingletonClass<PlayerDataManager>.GetInstance().GiveGift(pGift);
+				m_eAdResult = OktAdSystem.AdResult.WATCHED_COMPLETELLY;
             }
             catch (Exception e)
             {
                 UnityEngine.Debug.LogError(e.Message);
+				m_eAdResult = OktAdSystem.AdResult.FAILED;
             }
-			m_eAdResult = OktAdSystem.AdResult.WATCHED_COMPLETELLY;
 			Close();
 		}
 	}

@@ -77,8 +77,8 @@ public class QuizPurchaseValidator : MonoBehaviour, IPurchaseValidator
 
 				List<GiftData> lReceivedGifts = new List<GiftData>();
 
-				// An expired transaction is the only outcome reported to dDone as false; every
-				// other failure still passes true while showing the failure popup.
+				// Only a parsed "result" array reports validation as successful; every failure
+				// passes false to dDone while showing the failure popup.
 				if (res.IsError() && res.sResponse.Contains("EXPIRED"))
 				{
 					_bPurchaseSuccessful = false;
@@ -113,21 +113,15 @@ public class QuizPurchaseValidator : MonoBehaviour, IPurchaseValidator
 						{
 							Debug.Log("[QuizPurchaseValidator] INVALID JSON RECEIVED FROM THE SERVER FOR THE PURCHASE.");
 						}
-
-						// This runs even when the JSON was invalid or had no "result", so those
-						// cases still report validation as successful while granting nothing.
-						_bValidationSuccessful = true;
 					}
 					else
                     {
 						Debug.Log("[QuizPurchaseValidator] No response sent from server");
-						_bValidationSuccessful = true;
 					}
 				}
 				else
 				{
 					Debug.Log("[QuizPurchaseValidator] Failed in server.");
-					_bValidationSuccessful = true;
 				}
 
 				// Gifts are granted and progress saved only when a "result" array was parsed; an
@@ -170,7 +164,7 @@ public class QuizPurchaseValidator : MonoBehaviour, IPurchaseValidator
 			Loading.CloseLoading();
 
 			if (dDone != null)
-				dDone(true, dPurchaseParameters);
+				dDone(false, dPurchaseParameters);
 		}
 
 		yield break;
@@ -227,19 +221,15 @@ public class QuizPurchaseValidator : MonoBehaviour, IPurchaseValidator
 						{
 							Debug.Log("[QuizPurchaseValidator] INVALID JSON RECEIVED FROM THE SERVER FOR THE PURCHASE.");
 						}
-
-						_bValidationSuccessful = true;
 					}
 					else
 					{
 						Debug.Log("[QuizPurchaseValidator] No response sent from server");
-						_bValidationSuccessful = true;
 					}
 				}
 				else
 				{
 					Debug.Log("[QuizPurchaseValidator] Failed in server.");
-					_bValidationSuccessful = true;
 				}
 
 				if (_bPurchaseSuccessful)
@@ -284,10 +274,9 @@ public class QuizPurchaseValidator : MonoBehaviour, IPurchaseValidator
 
 			Loading.CloseLoading();
 
-			// A missing signature or receipt still reports true to dDone, the same as a server
-			// failure.
+			// A missing signature or receipt reports false to dDone, the same as a server failure.
 			if (dDone != null)
-				dDone(true, dPurchaseParameters);
+				dDone(false, dPurchaseParameters);
 		}
 
 		yield break;

@@ -77,6 +77,10 @@ public class RankingWindow : UIWindow
     private int m_iCountryIndex;
     private int m_iCountryIndexTop;
     private int? m_iInitialHeight;
+    /// <summary>
+    /// The running _AddItemsToList list build, kept so that a tab switch can stop it.
+    /// </summary>
+    private IEnumerator m_pAddItems;
 
     //----------------------------------
     // Messages
@@ -242,9 +246,8 @@ public class RankingWindow : UIWindow
         if (m_labelFindMeButton != null) m_labelFindMeButton.text = Lokaki.GetText("HIGH_TURNAMENTS_FIND_ME_FRIEND");
         m_bGetFriendsOnly = true;
         m_pHelper = new RankingHelper();
-        // Stopped by name. This only affects coroutines started with the string overload, and
-        // StartCoroutine here is called with an IEnumerator.
-        StopCoroutine("_AddItemsToList");
+        // Stopped by its handle, so the old tab's rows stop coming.
+        if (m_pAddItems != null) StopCoroutine(m_pAddItems);
 
         ResetDownloadStatus();
         CleanList();
@@ -274,7 +277,7 @@ public class RankingWindow : UIWindow
 
         OnClickTopRanking();
 
-        StopCoroutine("_AddItemsToList");
+        if (m_pAddItems != null) StopCoroutine(m_pAddItems);
 
         TriggerManager.GetInstance().TriggerOnButtonClicked(this, TRACKED_BUTTONS.GLOBAL_RANKING.ToString());
     }
@@ -411,7 +414,7 @@ public class RankingWindow : UIWindow
                     m_iCountryIndex = i;
                     m_iCountryIndexTop = i;
                     var increase = Mathf.Min(COUNTRY_PAGE_SIZE, m_lCountryData.Count - m_iCountryIndex);
-                    StartCoroutine(_AddItemsToList(true, m_lCountryData.GetRange(m_iCountryIndex, increase).ToArray(), true));
+                    StartCoroutine(m_pAddItems = _AddItemsToList(true, m_lCountryData.GetRange(m_iCountryIndex, increase).ToArray(), true));
                     m_iCountryIndex += increase;
                 }
             }
@@ -568,7 +571,7 @@ public class RankingWindow : UIWindow
         ResetDownloadStatus();
         if (vData != null)
         {
-            StartCoroutine(_AddItemsToList((m_iLastDirection < 0), vData));
+            StartCoroutine(m_pAddItems = _AddItemsToList((m_iLastDirection < 0), vData));
         }
     }
 
@@ -589,7 +592,7 @@ public class RankingWindow : UIWindow
         if (m_poolRankItems != null && m_gridRanking != null && m_scrollRanking != null)
         {
             PlayerData[] vData = GetPopulateData(-1);
-            StartCoroutine(_AddItemsToList(true, vData));
+            StartCoroutine(m_pAddItems = _AddItemsToList(true, vData));
         }
     }
 
@@ -730,7 +733,7 @@ public class RankingWindow : UIWindow
                             PlayerData[] vData = GetPopulateData(m_iLastDirection);
                             if (vData != null)
                             {
-                                StartCoroutine(_AddItemsToList(false, vData));
+                                StartCoroutine(m_pAddItems = _AddItemsToList(false, vData));
                             }
                             else
                             {
@@ -744,7 +747,7 @@ public class RankingWindow : UIWindow
                             PlayerData[] vData = GetPopulateData(m_iLastDirection);
                             if (vData != null)
                             {
-                                StartCoroutine(_AddItemsToList(true, vData));
+                                StartCoroutine(m_pAddItems = _AddItemsToList(true, vData));
                             }
                             else
                             {
@@ -774,21 +777,20 @@ public class RankingWindow : UIWindow
                     {
                         if (pos.y > 0.0f)
                         {
-                            // Paging up steps back one page, clamped at 0. GetRange always asks
-                            // for COUNTRY_PAGE_SIZE entries, so the list must hold at least that
-                            // many from the index onward. The page is reversed because each item
-                            // is prepended.
+                            // Paging up steps back one page, clamped at 0. GetRange asks for at
+                            // most COUNTRY_PAGE_SIZE entries, fewer when the list ends sooner. The
+                            // page is reversed because each item is prepended.
                             var index = Mathf.Max(0, m_iCountryIndexTop - COUNTRY_PAGE_SIZE);
                             if (index >= 0)
                             {
                                 m_bCanUpdateList = false;
                                 m_iLastDirection = 1;
-                                var list = m_lCountryData.GetRange(index, COUNTRY_PAGE_SIZE);
+                                var list = m_lCountryData.GetRange(index, Mathf.Min(COUNTRY_PAGE_SIZE, m_lCountryData.Count - index));
                                 if (list != null)
                                 {
                                     list.Reverse();
                                     m_iCountryIndexTop = index;
-                                    StartCoroutine(_AddItemsToList(false, list.ToArray()));
+                                    StartCoroutine(m_pAddItems = _AddItemsToList(false, list.ToArray()));
                                 }
                                 else
                                 {
@@ -809,7 +811,7 @@ public class RankingWindow : UIWindow
                                 if (list != null)
                                 {
                                     m_iCountryIndex += increase;
-                                    StartCoroutine(_AddItemsToList(true, list.ToArray()));
+                                    StartCoroutine(m_pAddItems = _AddItemsToList(true, list.ToArray()));
                                 }
                                 else
                                 {

@@ -20,6 +20,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 	private const string NETWORK_ID_KEY = "RenrenorAdsNetwork";
 	private const string SERVICE_URL_KEY = "ServiceURL";
 	private bool m_bIsPlaying;
+	private bool m_bIsPlayingBanner;
 	private AdNetworkConfig m_pAdNetworkConfig;
 	private OktAdSystem m_pAdSystem;
 	private IOktAdsNetworkBanner m_pBanner;
@@ -31,6 +32,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 	/// response with "passed" true.
 	/// </summary>
 	private Dictionary<string, string> m_pPreloadedAdEvents;
+	private Dictionary<string, string> m_pPreloadedBanners;
 
 	protected string GameId
 	{
@@ -90,9 +92,10 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 			// come first.
 			m_pServer.Initialize(ServiceURL, GameId);			
 			m_pAdSystem = FindObjectOfType<OktAdSystem>();
-			// The cache is created only here, so InitializeBanner alone leaves it null and
+			// The caches are created only here, so InitializeBanner alone leaves them null and
 			// AreAdsAvailable or PreloadAd would then throw.
 			m_pPreloadedAdEvents = new Dictionary<string, string>();
+			m_pPreloadedBanners = new Dictionary<string, string>();
 		}
 	}
 
@@ -130,8 +133,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 	}
 	
 	/// <summary>
-	/// Ads and banners share one cache keyed by event name, so a preloaded banner also counts as an
-	/// available ad for the same event name.
+	/// Ads and banners have a cache each, keyed by event name, so a preloaded banner is no available ad.
 	/// </summary>
 	public bool AreAdsAvailable (AdEvent pAdEvent)
 	{
@@ -142,11 +144,11 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 	public bool AreBannersAvailable(AdEvent pAdEvent)
 	{
 		return Application.internetReachability != NetworkReachability.NotReachable &&
-				m_pPreloadedAdEvents.ContainsKey(pAdEvent.EventName);				
+				m_pPreloadedBanners.ContainsKey(pAdEvent.EventName);				
 	}
 	
 	/// <summary>
-	/// Popup and banner share one playing flag, so showing either marks both as playing.
+	/// Popup and banner have a playing flag each, so a showing banner doesn't block popup ads.
 	/// </summary>
 	public bool IsPlayingAd ()
 	{
@@ -155,7 +157,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 
 	public bool IsPlayingBanner ()
 	{
-		return m_bIsPlaying;
+		return m_bIsPlayingBanner;
 	}
 
 	public bool IsPreloadingAd ()
@@ -204,7 +206,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 
 	public void PreloadBanner (AdEvent pAdEvent, Action<bool, string> dOnAvailabilityResponse)
 	{
-		if (m_pPreloadedAdEvents.ContainsKey(pAdEvent.EventName))
+		if (m_pPreloadedBanners.ContainsKey(pAdEvent.EventName))
 		{
 			dOnAvailabilityResponse(true, null);
 			return;
@@ -221,8 +223,8 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 				JsonObjectHelper pResponse = new JsonObjectHelper(sResponse);
 				if (pResponse.GetBool("passed"))
 				{
-					if (!m_pPreloadedAdEvents.ContainsKey(pAdEvent.EventName))
-						m_pPreloadedAdEvents.Add(pAdEvent.EventName, sResponse);
+					if (!m_pPreloadedBanners.ContainsKey(pAdEvent.EventName))
+						m_pPreloadedBanners.Add(pAdEvent.EventName, sResponse);
 					dOnAvailabilityResponse(true, null);
 				}				
 				else
@@ -235,7 +237,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 	public void HideBanner ()
 	{
 		m_pBanner.HideBanner();
-		m_bIsPlaying = false;
+		m_bIsPlayingBanner = false;
 	}
 
 	/// <summary>
@@ -261,8 +263,8 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 		m_pBanner.BannerShownCallback = OnAdFinished;		
 		// Same rule as ShowAd: the event must be preloaded, and its entry is removed after the
 		// banner is started.
-		OnRequestBannerResponse(m_pAdNetworkConfig.Zones[pAdEvent.ZoneName], pAdEvent.EventName, m_pPreloadedAdEvents[pAdEvent.EventName]);
-		m_pPreloadedAdEvents.Remove(pAdEvent.EventName);
+		OnRequestBannerResponse(m_pAdNetworkConfig.Zones[pAdEvent.ZoneName], pAdEvent.EventName, m_pPreloadedBanners[pAdEvent.EventName]);
+		m_pPreloadedBanners.Remove(pAdEvent.EventName);
 	}
 	
 	private IEnumerator DownloadAdImage (string sResourceUrl)
@@ -295,7 +297,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 		else
 		{
 			m_pBanner.NotifyError(pDownloadImage.error);
-			m_bIsPlaying = false;			
+			m_bIsPlayingBanner = false;			
 		}
 	}
 
@@ -341,7 +343,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 		if (pResponse.GetBool("passed"))
 		{
 			m_pBanner.ShowBanner();
-			m_bIsPlaying = true;
+			m_bIsPlayingBanner = true;
 			Hashtable pResult = pResponse.GetHastable("result");
 			JsonObjectHelper pAdParameters = new JsonObjectHelper(pResult);
 			string sImageSource = pAdParameters.GetString("resource");

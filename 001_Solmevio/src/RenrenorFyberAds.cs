@@ -206,8 +206,8 @@ public class RenrenorFyberAds : UnityEngine.MonoBehaviour, IOktAdvertisement
 			if (bool.TryParse(m_pAdNetworkConfig.GetConfigValue(DEBUG_KEY), out bDebugAds) == true)
 				FyberLogger.EnableLogging(bDebugAds);
 
-			// A missing or unparsable value sets the wait to 0, not the initial 10.
-			float.TryParse(m_pAdNetworkConfig.GetConfigValue(TIME_TO_PRELOAD_KEY), out m_fTimeToWaitPreload);
+			// A missing or unparsable value keeps the initial wait of 10.
+			m_fTimeToWaitPreload = m_pAdNetworkConfig.GetConfigValue(TIME_TO_PRELOAD_KEY).ToFloat(m_fTimeToWaitPreload);
 
 			if (pSDK != null)
 				m_bInitialized = true;

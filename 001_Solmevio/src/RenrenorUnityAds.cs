@@ -64,7 +64,7 @@ public class RenrenorUnityAds : MonoBehaviour, IOktAdvertisement
 	public void ShowAd (AdEvent pAdEvent, Action<AdResult> OnAdFinished)
 	{
 		string sZone = string.Empty;
-		// If the zone is unknown or not ready, OnAdFinished is never called.
+		// If the zone is unknown or not ready, OnAdFinished gets Error.
 		if (m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out sZone))
 		{
 			if (Advertisement.IsReady(sZone) == true)
@@ -89,8 +89,11 @@ public class RenrenorUnityAds : MonoBehaviour, IOktAdvertisement
 					}
 				};
 				Advertisement.Show(sZone, pOptions);
+				return;
 			}
 		}		
+		if (OnAdFinished != null)
+			OnAdFinished(AdResult.Error);
 	}
 
 	/// <summary>

@@ -237,8 +237,7 @@ public class SelectThemeWindow : UIWindow
         if (QuizUtility.ShowBemobiNoCoin())
             return;
         
-        // If the ad system fails validation, nothing is shown and the selection just stays
-        // pending.
+        // If the ad system fails validation, the no-coins popup offers the shop instead.
         if (OktDirect.AdSystem.ValidateOktAdSystem())
         {
             GenericPopup pPopup = GenericPopup.Spawn();
@@ -274,7 +273,8 @@ public class SelectThemeWindow : UIWindow
                 });
             pPopup.Queue(-5);
         }
-
+        else
+            QuizUtility.ShowConfirmGoToShopping();
     }
 
     protected void AskShowAdAndConfirm()

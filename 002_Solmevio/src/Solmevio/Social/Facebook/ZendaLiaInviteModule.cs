@@ -24,11 +24,6 @@ namespace Solmevio.Social.Facebook
 		protected IFBImplementation m_pFBImpl;
 		protected ZendaLia m_pZendaLia;
 		protected ModuleConfig m_Config;
-		/// <summary>
-		/// Only one pending callback is held. A second Invite before the first completes replaces
-		/// it, and the first caller is never notified.
-		/// </summary>
-		private System.Action<string, string[]> m_delOnSendObject;
 
 		public ZendaLiaInviteModule(ZendaLia pZendaLia)
 		{
@@ -58,36 +53,13 @@ namespace Solmevio.Social.Facebook
 		/// <param name="delOnSendObject">Del on send object.</param>
 		public void Invite(string sMessage, string sObjectId, string[] vFacebookIds, Action<string, string[]> delOnSendObject = null)
 		{
-			// A null callback keeps any callback still pending from an earlier Invite, and that
-			// callback will receive this invite's result.
-			if (delOnSendObject != null)
-			{
-				m_delOnSendObject = delOnSendObject;
-			}
-
-			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId, vFacebookIds, OnInvite);
+			// Each request keeps its own callback, so its result reaches its own caller only.
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId, vFacebookIds, delOnSendObject);
 		}
 
 		public void Invite(string sMessage, string sObjectId, List<object> lFilters, Action<string, string[]> delOnSendObject = null )
 		{
-			if (delOnSendObject != null)
-			{
-				m_delOnSendObject = delOnSendObject;
-			}
-
-
-			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId , lFilters, OnInvite);
-		}
-
-
-		public void OnInvite(string sRequestId, string[] vFbIds)
-		{
-			if (m_delOnSendObject != null)
-			{
-				m_delOnSendObject(sRequestId, vFbIds);
-				// Cleared after one call, so each stored callback fires once.
-				m_delOnSendObject = null;
-			}
+			m_pZendaLia.GetRequestModule().SendRequest(OktFBRequestType.Invite, sMessage, sObjectId , lFilters, delOnSendObject);
 		}
 	}
 }
