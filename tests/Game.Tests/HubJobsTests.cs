@@ -129,7 +129,7 @@ public class HubJobsTests
 	}
 
 	/// <summary>Runs frames at the pace of real time until pDone holds, checking it twice a second.</summary>
-	private static bool RealTime(Func<bool> pDone, float fSeconds)
+	internal static bool RealTime(Func<bool> pDone, float fSeconds)
 	{
 		for (var pClock = Stopwatch.StartNew(); pClock.Elapsed.TotalSeconds < fSeconds;)
 		{

@@ -68,6 +68,7 @@ public static class TestEngine
 		PlayerDataManager.ClearInstance();
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
+		MultiplayerManager.GetInstance().m_lChallengeNotified.Clear();
 		GameDataReaderUtility.ClearCache();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl });

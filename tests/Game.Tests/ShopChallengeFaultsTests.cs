@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using OutsideServices;
+using UnityStandIn;
+using Xunit;
+
+/// <summary>
+/// The shop's validation, the challenges' header refresh and result title, the profile's win ratio and the
+/// invite tab, from the host's boot of a device through typed commands.
+/// </summary>
+public class ShopChallengeFaultsTests
+{
+	private static string Run(params string[] vLines) => TestEngine.Run(vLines);
+
+	private static string Get(GameServer.Server pServer, string sAct)
+	{
+		using (var pClient = new HttpClient()) return pClient.GetStringAsync(pServer.BaseUrl + "/" + sAct).Result;
+	}
+
+	[Fact]
+	public void APaidPurchaseTheServerDoesNotValidateStaysPendingAndGivesNothing()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			HubJobsTests.Boot(pServer);
+			Run("tap HeaderFrame.OnClickMoreCoin", "wait 1");
+			BillingService.AnswerNextPurchase(PurchaseResult.Paid, "{\"orderId\":\"GPA.1\"}", "signature-1");
+			Run("tap ShopItemDataView.OnClickBuy 1,000", "wait 2");
+			Assert.Contains("m_labelDescription: Purchase failed!!", Run("screen"));
+			// The store keeps the purchase to validate again, instead of clearing it as validated.
+			Assert.Contains("signature-1", UnityEngine.PlayerPrefs.GetString("OktStoreManager.PendingValidations"));
+			Assert.Equal(500, PlayerDataManager.GetData().GetCoin());
+		}
+	}
+
+	[Fact]
+	public void TheHeaderRefreshesTheChallengesOnResumeAndAWonMatchIsTitledAndCountedInTheWinRatio()
+	{
+		// The quiz times itself by the clock (here 1 s to read each question).
+		using (var pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<")))
+		{
+			HubJobsTests.Boot(pServer);
+			long iB = PlayerDataManager.GetData().GetId();
+			HubJobsTests.Boot(pServer);
+			long iA = PlayerDataManager.GetData().GetId();
+			// Another player challenges this one, scoring nothing; the header's refresh on the next resume shows it.
+			Get(pServer, "ProcessNewChallenge?player_id=" + iB + "&challenge_json=" + Uri.EscapeDataString("{\"theme_id\":\"1\",\"player1_id\":\"" + iB
+				+ "\",\"player2_id\":\"" + iA + "\",\"questions_json\":\"[18,21,20,19,1]\",\"winner_id\":\"-1\",\"stage\":\"FIRST_MATCH\",\"scores_json\":\"{\\\"" + iB + "\\\":[0,0,0,0,0]}\"}"));
+			Assert.Equal(0, MultiplayerManager.GetInstance().GetNotificationsCount());
+			Run("pause 1", "wait 5");
+			Assert.Equal(1, MultiplayerManager.GetInstance().GetNotificationsCount());
+
+			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickChallengeDataView Guest", "wait 2");
+			Assert.True(HubJobsTests.RealTime(() =>
+			{
+				var pPopup = UnityEngine.Object.FindObjectOfType<GameplayQuestionPopup>();
+				if (pPopup != null && pPopup.GetMissionManager().GetState() == MissionManager.STATE.WaitAnswer)
+				{
+					string s = Run("screen");
+					foreach (string sPowerup in new[] { "Skip", "BonusTime", "Eliminate", "Tip" })
+					{
+						if (s.Contains("popup TutorialPopup") && s.Contains("]" + sPowerup + "[")) Run("tap GameplayQuestionPopup.OnClickPowerup " + sPowerup);
+					}
+					Run("press GameplayQuestionPopup \"" + pPopup.GetMissionManager().GetCurrentQuestion().GetCorrectAnswer().answer + "\"");
+				}
+				return UIPopupManager.IsOpen<SummaryPvpPopup>();
+			}, 120));
+			Assert.Contains("popup SummaryPvpPopup\n  [tap] OnClickClose\n  m_labelTitle: Victory!", Run("screen").Replace("\r", ""));
+			Run("tap SummaryPvpPopup.OnClickClose", "wait 2", "tap HeaderFrame.OnClickAccessButton 3-ProfileWindow", "wait 2");
+			Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<ProfileWindow>().GetComponentsInChildren<UIProgressBar>().First(b => b.name == "m_barWinRatio").value);
+		}
+	}
+
+	[Fact]
+	public void SwitchingToTheInvitesTabTwiceLowersTheBottomOfTheListOnce()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			HubJobsTests.Boot(pServer);
+			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickNewGame", "wait 2");
+			Run("tap ChallengeFriendWindow.OnClickInvite", "wait 1", "tap ChallengeFriendWindow.OnClickInvite", "wait 1");
+			UIWidget pBottom = UnityEngine.Object.FindObjectOfType<ChallengeFriendWindow>().GetComponentsInChildren<UIWidget>().First(w => w.name == "m_pContainerBottom");
+			Assert.Equal(pBottom.GetStartPosition().y - pBottom.localSize.y, pBottom.cachedTransform.localPosition.y);
+		}
+	}
+}
