@@ -70,6 +70,7 @@ public static class TestEngine
 		PlayerDataManager.Data = null;
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
+		MultiplayerManager.GetInstance().m_lChallengeNotified.Clear();
 		GameDataReaderUtility.ClearCache();
 		((System.Collections.IDictionary)typeof(Solmevio.Trigger.OktTriggerManager).GetField("m_vEvents", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
