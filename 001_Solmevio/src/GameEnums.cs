@@ -104,8 +104,7 @@ public enum MESSAGE_STATE
 	NOT_READ,
 	READ,
 	ACCEPTED,
-	// A message the gift window lists to accept: one that came in and is not read yet.
-	NOT_ACCEPTED = NOT_READ
+	NOT_ACCEPTED
 }
 
 public enum SHOP_ITEM_CURRENCY

@@ -211,9 +211,9 @@ public class GiftWindow : UIWindow
             {
                 MESSAGE_CATEGORY eMessageCategory = pData.GetCategory();
                 MESSAGE_STATE eMessage_State = pData.GetState();
-                // Only messages that have not been accepted are listed. The category is read but
-                // does not affect the filter.
-                if (eMessage_State == MESSAGE_STATE.NOT_ACCEPTED)
+                // Only messages that have not been accepted (unread or read) are listed. The category
+                // is read but does not affect the filter.
+                if (eMessage_State != MESSAGE_STATE.ACCEPTED)
                 {
                     lData.Add(pData);
                 }

@@ -75,17 +75,25 @@ public class FriendsJobsTests
 			Run("tap GiftWindow.OnClickSendEnergy", "wait 1");
 			Assert.Contains("m_labelCooldown: Next gift in", Run("screen"));
 
-			// B's energy is full at the first tap (the window keeps the gift), below the maximum at the second.
+			// B's energy is full at the first tap (the window keeps the gift). Below the maximum, each reopening offers the
+			// next gift of A, the read one first, until none is left.
 			HubJobsTests.Boot(pServer, sDeviceB);
 			Run("tap HeaderFrame.OnClickAccessButton 5-GiftWindow", "wait 1");
 			PlayerDataManager.GetInstance().SetEnergy(10);
 			Run("tap GiftWindow.OnClickMessageView \"User 1\"", "wait 1");
 			Assert.Equal(new[] { "Sent", "Sent" }, Requests(pServer, sUserB));
 			PlayerDataManager.GetInstance().SetEnergy(8);
-			Run("tap GiftWindow.OnClickMessageView \"User 1\"", "wait 1");
+			foreach (int iEnergy in new[] { 9, 10 })
+			{
+				Run("tap HeaderFrame.OnClickAccessButton 1-HomeWindow", "wait 1", "tap HeaderFrame.OnClickAccessButton 5-GiftWindow", "wait 1");
+				Assert.Contains("m_pTextLabel: Take", Run("screen"));
+				Run("tap GiftWindow.OnClickMessageView \"User 1\"", "wait 1");
+				Assert.Equal(iEnergy, PlayerDataManager.GetData().GetEnergy());
+				Assert.Equal(2 - (iEnergy - 8), Requests(pServer, sUserB).Length);
+			}
 			Assert.Contains("m_labelRewardName: Energy", Run("screen"));
-			Assert.Equal(9, PlayerDataManager.GetData().GetEnergy());
-			Assert.True(Requests(pServer, sUserB).Length < 2);
+			Run("tap HeaderFrame.OnClickAccessButton 1-HomeWindow", "wait 1", "tap HeaderFrame.OnClickAccessButton 5-GiftWindow", "wait 1");
+			Assert.Contains("m_labelNoFriends: You have no messages.", Run("screen"));
 		}
 	}
 

@@ -35,6 +35,41 @@ public class ShopChallengeFaultsTests
 	}
 
 	[Fact]
+	public void TheLoginOfferShowsAtLoginWithoutOddsAndTheNoEnergyOfferOnlyOnClosingNoEnergyPopup()
+	{
+		// The login offer has no odds; a third offer, listed before the no-energy one, is for closing a popup named
+		// "EnergyPopup", a part of NoEnergyPopup's name.
+		using (var pServer = TestEngine.StartServer(("<trigger name=\"OnLogin\" odds=\"1\"/>", "<trigger name=\"OnLogin\"/>"), ("<Offer id=\"2\"",
+			"<Offer id=\"3\" data=\"coin.pack1\" image=\"\" time=\"0\" daily_frequency=\"1\"><trigger name=\"OnClosePopup\" option=\"EnergyPopup\" odds=\"1\"/></Offer><Offer id=\"2\"")))
+		{
+			HubJobsTests.Boot(pServer, null, false);
+			Run("tap SelectCountryPopup.OnClickCountryOption Brazil", "tap SelectCountryPopup.OnClickConfirm", "wait 1", "tap GenericPopup.OnClickClose", "wait 1");
+			Assert.Contains("m_labelPrice: USD 4.99", Run("screen"));
+			PlayerDataManager.GetInstance().SetEnergy(0);
+			Run("tap OfferPopup.OnClickClose", "wait 1", "tap HomeWindow.OnClickSinglePlayer", "wait 2", "tap StageSelectWindow.OnClickWorldItem \"Stage 1\"", "wait 2",
+				"tap MissionMapWindow.OnClickMissionItem 1", "wait 2", "tap GameplayRulesPopup.OnClickOk", "wait 2", "tap PreMissionPopup.OnClickPlay", "wait 2");
+			Assert.DoesNotContain("OfferPopup", Run("screen"));
+			Run("tap NoEnergyPopup.OnClickClose", "wait 2");
+			Assert.Contains("popup OfferPopup\n  [tap] OnClickBuy OnClickClose\n  m_labelPrice: USD 1.99", Run("screen").Replace("\r", ""));
+		}
+	}
+
+	[Fact]
+	public void ALockedMissionPlaysNoPreMissionAdAndAnUnlockedOneDoes()
+	{
+		using (var pServer = TestEngine.StartServer(("</HouseAds>", "<Ad zone=\"interstitial\" event=\"PreMissionEvent\" resource=\"{GameServer}/images/HouseAd.png\" text=\"Before the mission\"/></HouseAds>")))
+		{
+			HubJobsTests.Boot(pServer);
+			// The house ad filled (the game itself preloads no pre-mission ad), then past the ad's start-up cooldown.
+			OktDirect.AdSystem.PreloadAd("PreMissionEvent");
+			Run("wait 60", "tap HomeWindow.OnClickSinglePlayer", "wait 2", "tap StageSelectWindow.OnClickWorldItem \"Stage 1\"", "wait 2", "tap MissionMapWindow.OnClickMissionItem 2", "wait 2");
+			Assert.DoesNotContain("QuizAdsNetworkPopup", Run("screen"));
+			Run("tap MissionMapWindow.OnClickMissionItem 1", "wait 2");
+			Assert.Contains("m_labelDescription: Before the mission", Run("screen"));
+		}
+	}
+
+	[Fact]
 	public void TheHeaderRefreshesTheChallengesOnResumeAndAWonMatchIsTitledAndCountedInTheWinRatio()
 	{
 		// The quiz times itself by the clock (here 1 s to read each question).

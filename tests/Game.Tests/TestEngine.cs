@@ -27,7 +27,7 @@ public static class TestEngine
 
 	/// <summary>
 	/// A game server stand-in on a free port, serving a copy of the shipped settings with vDefs'
-	/// replacements made in its ServerDefs.
+	/// replacements made in its XML files (ServerDefs, offers, ads, house ads ...).
 	/// </summary>
 	public static GameServer.Server StartServer(params (string sOld, string sNew)[] vDefs)
 	{
@@ -47,8 +47,7 @@ public static class TestEngine
 		{
 			File.Copy(sFile, Path.Combine(sSettings, Path.GetFileName(sFile)));
 		}
-		string sServerDefs = Path.Combine(sSettings, "ServerDefs.xml");
-		foreach (var v in vDefs) File.WriteAllText(sServerDefs, File.ReadAllText(sServerDefs).Replace(v.sOld, v.sNew));
+		foreach (string sFile in Directory.GetFiles(sSettings, "*.xml")) foreach (var v in vDefs) File.WriteAllText(sFile, File.ReadAllText(sFile).Replace(v.sOld, v.sNew));
 
 		var pListener = new TcpListener(IPAddress.Loopback, 0);
 		pListener.Start();
