@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIScrollView, UICenterOnChild and SpringPanel, written from the game's calls only.
-// A scroll view moves its panel (no input, so it is never dragged); a spring panel moves its object to a target
+// A scroll view moves its panel (dragged only by the host's drag); a spring panel moves its object to a target
 // a little each frame.
 using System;
 using UnityEngine;
@@ -15,12 +15,13 @@ public class UIScrollView : MonoBehaviour
 
 	private UIPanel m_pPanel;
 	private Vector3 m_vStartPosition;
+	private bool m_bDragging;
 
-	/// <summary>The momentum of a drag; nothing drags here, so only what is set on it.</summary>
+	/// <summary>The momentum of a drag, or what is set on it.</summary>
 	public Vector3 currentMomentum { get; set; }
 
-	/// <summary>Nothing drags a scroll view in the stand-in.</summary>
-	public bool isDragging { get { return false; } }
+	/// <summary>Dragged by a finger in this frame.</summary>
+	public bool isDragging { get { return m_bDragging; } }
 
 	public bool canMoveHorizontally { get { return m_bHorizontal; } }
 
@@ -91,9 +92,30 @@ public class UIScrollView : MonoBehaviour
 		return true;
 	}
 
+	/// <summary>
+	/// A finger's drag by fDelta along the view's direction: the view is dragging for this frame, with the drag as its
+	/// momentum and its content moved by it; at the frame's end the finger lets go and the content springs back within
+	/// the panel.
+	/// </summary>
+	public void Drag(float fDelta)
+	{
+		m_bDragging = true;
+		currentMomentum = canMoveVertically ? new Vector3(0f, fDelta, 0f) : new Vector3(fDelta, 0f, 0f);
+		Scroll(fDelta);
+	}
+
 	protected virtual void Awake()
 	{
 		m_vStartPosition = transform.localPosition;
+	}
+
+	protected virtual void LateUpdate()
+	{
+		if (m_bDragging)
+		{
+			m_bDragging = false;
+			RestrictWithinBounds(false);
+		}
 	}
 }
 

@@ -170,6 +170,13 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 
+	public struct Vector4
+	{
+		public float x, y, z, w;
+
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+	}
+
 	public struct Bounds
 	{
 		public Vector3 center, extents;

@@ -6,8 +6,9 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// The shop's validation, the challenges' header refresh and result title, the profile's win ratio and the
-/// invite tab, from the host's boot of a device through typed commands.
+/// The shop's validation, the offers' triggers, the map's pre-mission ad, the challenges' header refresh and result
+/// title, the profile's win ratio, the invite tab and the country ranking's paging, from the host's boot of a device
+/// through typed commands.
 /// </summary>
 public class ShopChallengeFaultsTests
 {
@@ -104,6 +105,27 @@ public class ShopChallengeFaultsTests
 			Assert.Contains("popup SummaryPvpPopup\n  [tap] OnClickClose\n  m_labelTitle: Victory!", Run("screen").Replace("\r", ""));
 			Run("tap SummaryPvpPopup.OnClickClose", "wait 2", "tap HeaderFrame.OnClickAccessButton 3-ProfileWindow", "wait 2");
 			Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<ProfileWindow>().GetComponentsInChildren<UIProgressBar>().First(b => b.name == "m_barWinRatio").value);
+		}
+	}
+
+	[Fact]
+	public void PagingUpTheShortCountryListKeepsEachCountryOnceAndTheFriendsTabTakenMeanwhileGetsNoCountryRows()
+	{
+		string sExceptions = "";
+		UnityEngine.LogCallback dLog = (s, t, e) => sExceptions += e == UnityEngine.LogType.Exception ? s + "\n" : "";
+		using (var pServer = TestEngine.StartServer())
+		{
+			HubJobsTests.Boot(pServer, null, true, "OnClickFacebook");
+			UnityEngine.Application.logMessageReceived += dLog;
+			// Dragged past its top while the country tab builds its list again, the list pages up; the friends tab is taken
+			// before that page is added.
+			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2", "tap RankingWindow.OnClickCountryTab", "drag RankingWindow m_scrollRanking -100",
+				"tap RankingWindow.OnClickFriendsTab", "wait 2");
+			Assert.Equal(new[] { "User 1" }, UnityEngine.Object.FindObjectsOfType<RankingDataView>().Select(v => v.PlayerData?.Name));
+			Run("tap RankingWindow.OnClickCountryTab", "wait 2", "drag RankingWindow m_scrollRanking -100", "wait 2");
+			UnityEngine.Application.logMessageReceived -= dLog;
+			Assert.Equal("", sExceptions);
+			Assert.Equal(Enumerable.Repeat(1, 12), UnityEngine.Object.FindObjectsOfType<RankingDataView>().GroupBy(v => v.CountryData.Id).Select(g => g.Count()));
 		}
 	}
 
