@@ -89,7 +89,7 @@ public class FriendsJobsTests
 				Assert.Contains("m_pTextLabel: Take", Run("screen"));
 				Run("tap GiftWindow.OnClickMessageView \"User 1\"", "wait 1");
 				Assert.Equal(iEnergy, PlayerDataManager.GetData().GetEnergy());
-				Assert.Equal(2 - (iEnergy - 8), Requests(pServer, sUserB).Length);
+				Assert.Equal(10 - iEnergy, Requests(pServer, sUserB).Length);
 			}
 			Assert.Contains("m_labelRewardName: Energy", Run("screen"));
 			Run("tap HeaderFrame.OnClickAccessButton 1-HomeWindow", "wait 1", "tap HeaderFrame.OnClickAccessButton 5-GiftWindow", "wait 1");
