@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using OutsideServices;
 using UnityStandIn;
 using Xunit;
@@ -13,11 +12,6 @@ using Xunit;
 public class ShopChallengeFaultsTests
 {
 	private static string Run(params string[] vLines) => TestEngine.Run(vLines);
-
-	private static string Get(GameServer.Server pServer, string sAct)
-	{
-		using (var pClient = new HttpClient()) return pClient.GetStringAsync(pServer.BaseUrl + "/" + sAct).Result;
-	}
 
 	[Fact]
 	public void APaidPurchaseTheServerDoesNotValidateStaysPendingAndGivesNothing()
@@ -81,7 +75,7 @@ public class ShopChallengeFaultsTests
 			HubJobsTests.Boot(pServer);
 			long iA = PlayerDataManager.GetData().GetId();
 			// Another player challenges this one, scoring nothing; the header's refresh on the next resume shows it.
-			Get(pServer, "ProcessNewChallenge?player_id=" + iB + "&challenge_json=" + Uri.EscapeDataString("{\"theme_id\":\"1\",\"player1_id\":\"" + iB
+			HubJobsTests.Get(pServer, "ProcessNewChallenge?player_id=" + iB + "&challenge_json=" + Uri.EscapeDataString("{\"theme_id\":\"1\",\"player1_id\":\"" + iB
 				+ "\",\"player2_id\":\"" + iA + "\",\"questions_json\":\"[18,21,20,19,1]\",\"winner_id\":\"-1\",\"stage\":\"FIRST_MATCH\",\"scores_json\":\"{\\\"" + iB + "\\\":[0,0,0,0,0]}\"}"));
 			Assert.Equal(0, MultiplayerManager.GetInstance().GetNotificationsCount());
 			Run("pause 1", "wait 5");
