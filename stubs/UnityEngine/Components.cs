@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's built-in components and assets (renderers, colliders, rigid bodies,
 // animator, audio, textures, fonts, text assets), written from the game's calls: plain data, nothing is
-// drawn, played or simulated.
+// drawn or heard. 2D bodies, colliders and the animator's events are stepped by Simulation.cs.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -121,6 +121,8 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		private readonly Dictionary<string, bool> m_vBools = new Dictionary<string, bool>();
+		/// <summary>Seconds played of each clip that plays while its bool is true (Simulation.cs).</summary>
+		internal readonly Dictionary<string, float> m_vClipTimes = new Dictionary<string, float>();
 
 		public float speed { get; set; } = 1f;
 		public bool GetBool(string name) => m_vBools.TryGetValue(name, out bool b) && b;
@@ -161,17 +163,20 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
+		public bool isTrigger { get; set; }
+		public Vector2 offset { get; set; }
 	}
 
 	public class BoxCollider2D : Collider2D
 	{
+		public Vector2 size { get; set; } = Vector2.one;
 	}
 
 	public class Collision2D
 	{
 	}
 
-	/// <summary>Body data only: a force is kept as a velocity change (unit mass), nothing moves by itself.</summary>
+	/// <summary>A 2D body of unit mass, moved each frame by Simulation.cs (angular velocity is kept, nothing turns).</summary>
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity { get; set; }
@@ -179,6 +184,7 @@ namespace UnityEngine
 		public float gravityScale { get; set; } = 1f;
 		public bool isKinematic { get; set; }
 
-		public void AddForce(Vector2 force) => velocity += force;
+		/// <summary>A force acts for one fixed step (0.02 s, the engine's default): the velocity changes by force * 0.02.</summary>
+		public void AddForce(Vector2 force) => velocity += force * 0.02f;
 	}
 }

@@ -103,6 +103,7 @@ namespace UnityStandIn
 				b.m_bStarted = true;
 				if (Call(b, "Start") is IEnumerator e) StartCoroutine(b, e, "Start");
 			}
+			Simulation.Step(); // the 2D physics and animation events, as the engine's fixed step before Update
 			foreach (MonoBehaviour b in vBehaviours)
 			{
 				if (b.m_bLive && b.m_bStarted) Call(b, "Update");
