@@ -214,9 +214,9 @@ public class RaceMinigameController : BaseMinigameController
         }
         
         int questionScoreCorrectMax = (int)GameManager.GetSettings().GetQuestionScoreCorrectMax();
-        // Score grows with time: with gold at 10 s, a max of 100 and 12 s, 12 * 100 * 5 / 10 =
-        // 600.
-        Score = Mathf.RoundToInt(m_fFinalTime * questionScoreCorrectMax * 5.0f / m_fGoldMedalValue);
+        // Score shrinks as the time grows: with gold at 10 s, a max of 100 and 12 s, 10 * 100 * 5 /
+        // 12 = 417.
+        Score = Mathf.RoundToInt(m_fGoldMedalValue * questionScoreCorrectMax * 5.0f / m_fFinalTime);
         
         // Set last, so the final labels written above still show the exact finish values.
         m_bPlayerCrossedFinishLine = true;

@@ -362,8 +362,8 @@ public class SummaryPopup : SummaryBasePopup
 		
 		if (IsMinigame()) {
 			bIsMinigame = true;
-			// The minigame theme is taken from the mission's first theme only.
-			sMinigameThemeName = m_pMissionData.GetTheme(0).GetName();
+			// The minigame played is the first selected theme, as MinigameManager starts it.
+			sMinigameThemeName = m_pMissionData.GetSelectedThemeList()[0].GetName();
 		}
 		
 		if (bIsMinigame)		
