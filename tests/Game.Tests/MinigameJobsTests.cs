@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using UnityEngine;
 using UnityStandIn;
 using Xunit;
 
@@ -33,6 +35,55 @@ public class MinigameJobsTests
 
 	private static string Run(params string[] vLines) => TestEngine.Run(vLines);
 
+	/// <summary>From HomeWindow (Stage 2 open, as after Stage 1) to the fourth node of Stage 2, where the player chooses a
+	/// minigame.</summary>
+	private static void OpenChoice()
+	{
+		SinglePlayerModeManager pManager = SinglePlayerModeManager.GetInstance();
+		pManager.UnlockWorld(pManager.GetAvailableWorlds()[1]);
+		Run("tap HomeWindow.OnClickSinglePlayer", "wait 2", "tap StageSelectWindow.OnClickWorldItem \"Stage 2\"", "wait 3");
+		pManager.GetSelectedWorld().GetMissions()[3].SetStars(0);
+		Run("tap MissionMapWindow.OnClickMissionItem 4", "wait 2");
+	}
+
+	/// <summary>At the open PreMissionPopup of a choice, swipes to the minigame sTheme (its card centred), plays it and lets
+	/// the intro and the countdown pass.</summary>
+	private static void Choose(string sTheme)
+	{
+		ThemeSelectButton pCard = UIPopupManager.GetPopup<PreMissionPopup>(false).GetComponentsInChildren<ThemeSelectButton>().First(b => b.ThemeName == sTheme);
+		pCard.transform.parent.GetComponent<UICenterOnChild>().CenterOn(pCard.transform);
+		Run("tap PreMissionPopup.OnClickPlay", "wait 3", "tap MinigameIntroPopup.OnClickClose", "wait 4.5");
+	}
+
+	/// <summary>Runs frames (pInput before each) until the minigame ends, within a minute; returns the screen once its
+	/// summary shows (after a level-up, if one comes).</summary>
+	private static string Summary(Action pInput = null)
+	{
+		for (int i = 0; i < 1800 && UIWindowManager.IsOpen<BaseMinigameWindow>(); i++)
+		{
+			pInput?.Invoke();
+			Engine.Step();
+		}
+		Assert.False(UIWindowManager.IsOpen<BaseMinigameWindow>());
+		Run("wait 5", "tap LevelUpPopup.OnClickClose", "wait 3");
+		return Run("screen");
+	}
+
+	/// <summary>The fourth mission of Stage 2 as the device's saves have it.</summary>
+	private static MissionData Saved() => SinglePlayerModeManager.GetInstance().GetAvailableWorlds()[1].GetMissions()[3];
+
+	/// <summary>A jump: taps (or not) until the jump trigger shows the angle button, holds it fHold s, lets it go.</summary>
+	private static string Jump(string sButton, bool bTap, float fHold)
+	{
+		for (int i = 0; !Run("hold BaseMinigameWindow " + sButton).StartsWith("holding"); i++)
+		{
+			Assert.True(i < 600, "the runner never reached the jump");
+			Run(bTap ? "press BaseMinigameWindow m_buttonAction1" : "wait 0.05", "wait 0.05");
+		}
+		Run("wait " + fHold.ToString(System.Globalization.CultureInfo.InvariantCulture), "release BaseMinigameWindow " + sButton);
+		return Summary();
+	}
+
 	[Fact]
 	public void TheRaceMissionIsRunToAVictoryAndTheSummaryShowsItsTime()
 	{
@@ -59,6 +110,107 @@ public class MinigameJobsTests
 			Assert.Contains("m_labelTitle: Victory!", sScreen);
 			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
 			Assert.Equal(3, pRace.GetStars());
+			// Under gold's 12 s, the run scores more than gold's 5 correct answers (5 * 100).
+			Assert.True(pRace.GetScore() > 500, pRace.GetScore().ToString());
+
+			// Untapped, the runner jogs: too slow for a medal.
+			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2", "tap PreMissionPopup.OnClickPlay", "wait 3",
+				"tap MinigameIntroPopup.OnClickClose", "wait 4.5");
+			sScreen = Summary();
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
+		}
+	}
+
+	[Fact]
+	public void HurdlesAreWonByJumpingEachHurdleAndLostByHittingThem()
+	{
+		using (Boot())
+		{
+			OpenChoice();
+			Choose("MG_Hurdle");
+			// A tap jumps the runner as it comes 1 to 2 m before a hurdle (8 of them, 8.5675 m apart from 13.72 m).
+			RacePlayer pRunner = UnityEngine.Object.FindObjectOfType<RacePlayer>();
+			string sScreen = Summary(() =>
+			{
+				if (Enumerable.Range(0, 8).Any(i => 13.72f + i * 8.5675f - pRunner.GetCurrentDistance() is > 1 and < 2)) Run("press BaseMinigameWindow m_buttonAction1");
+			});
+			Assert.Contains("m_labelTitle: Victory!", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
+			Assert.Equal(3, Saved().GetStars());
+			Assert.True(Saved().GetScore() > 0);
+
+			// No jump: each hurdle hit slows the runner down.
+			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Choose("MG_Hurdle");
+			sScreen = Summary();
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
+		}
+	}
+
+	[Fact]
+	public void TheLongJumpIsWonFastAtAGoodAngleAndLostByAWeakJump()
+	{
+		using (Boot())
+		{
+			OpenChoice();
+			Choose("MG_LongJump");
+			string sScreen = Jump("m_buttonAction3", true, 0.9f);
+			Assert.Contains("m_labelTitle: Victory!", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your distance: [89]\\.[0-9]{2} m", sScreen);
+			Assert.Equal(3, Saved().GetStars());
+
+			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Choose("MG_LongJump");
+			sScreen = Jump("m_buttonAction3", false, 0.9f);
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your distance: [0-5]\\.[0-9]{2} m", sScreen);
+		}
+	}
+
+	[Fact]
+	public void TheHighJumpIsWonAtAGoodAngleAndLostAtTooSteepAOne()
+	{
+		using (Boot())
+		{
+			OpenChoice();
+			Choose("MG_HighJump");
+			string sScreen = Jump("m_buttonAction2", true, 0.9f);
+			Assert.Contains("m_labelTitle: Victory!", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your height: 2\\.[0-9]{2} m", sScreen);
+			Assert.Equal(3, Saved().GetStars());
+
+			// At 73 degrees the athlete comes down before the bar.
+			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Choose("MG_HighJump");
+			sScreen = Jump("m_buttonAction2", true, 1.9f);
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.Contains("m_labelMinigameResult: Your height: 0.00 m", sScreen);
+		}
+	}
+
+	[Fact]
+	public void TheJavelinIsWonByAStrongThrowAndLostByAWeakOne()
+	{
+		using (Boot())
+		{
+			// The power bar fills in 2 s, the angle bar (0 to 70 degrees) too.
+			OpenChoice();
+			Choose("MG_JavelinThrow");
+			Run("wait 1.9", "press BaseMinigameWindow m_buttonAction1", "wait 1.2", "press BaseMinigameWindow m_buttonAction3");
+			string sScreen = Summary();
+			Assert.Contains("m_labelTitle: Victory!", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your distance: [89][0-9]\\.[0-9]{2} m", sScreen);
+			Assert.Equal(3, Saved().GetStars());
+			Assert.True(Saved().GetScore() > 0);
+
+			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Choose("MG_JavelinThrow");
+			Run("press BaseMinigameWindow m_buttonAction1", "wait 1.2", "press BaseMinigameWindow m_buttonAction3");
+			sScreen = Summary();
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.Matches("m_labelMinigameResult: Your distance: [0-9]\\.[0-9]{2} m", sScreen);
 		}
 	}
 
