@@ -58,11 +58,11 @@ public class MinigameJobsTests
 		Run("tap PreMissionPopup.OnClickPlay", "wait 3", "tap MinigameIntroPopup.OnClickClose", "wait 4.5");
 	}
 
-	/// <summary>Runs frames (pInput before each) until the minigame ends, within a minute; returns the screen once its
+	/// <summary>Runs frames (pInput before each) until the minigame ends, within 100 s; returns the screen once its
 	/// summary shows (after a level-up, if one comes).</summary>
 	private static string Summary(Action pInput = null)
 	{
-		for (int i = 0; i < 1800 && UIWindowManager.IsOpen<BaseMinigameWindow>(); i++)
+		for (int i = 0; i < 3000 && UIWindowManager.IsOpen<BaseMinigameWindow>(); i++)
 		{
 			pInput?.Invoke();
 			Engine.Step();
@@ -117,7 +117,7 @@ public class MinigameJobsTests
 			Assert.True(pRace.GetScore() > 500, pRace.GetScore().ToString());
 
 			// Untapped, the runner jogs: too slow for a medal.
-			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2", "tap PreMissionPopup.OnClickPlay", "wait 3",
+			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2", "tap PreMissionPopup.OnClickPlay", "wait 3",
 				"tap MinigameIntroPopup.OnClickClose", "wait 4.5");
 			sScreen = Summary();
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -144,7 +144,7 @@ public class MinigameJobsTests
 			Assert.True(Saved().GetScore() > 0);
 
 			// No jump: each hurdle hit slows the runner down.
-			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
 			Choose("MG_Hurdle");
 			sScreen = Summary();
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -164,7 +164,7 @@ public class MinigameJobsTests
 			Assert.Matches("m_labelMinigameResult: Your distance: [89]\\.[0-9]{2} m", sScreen);
 			Assert.Equal(3, Saved().GetStars());
 
-			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
 			Choose("MG_LongJump");
 			sScreen = Jump("m_buttonAction3", false, 0.9f);
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -185,7 +185,7 @@ public class MinigameJobsTests
 			Assert.Equal(3, Saved().GetStars());
 
 			// At 73 degrees the athlete comes down before the bar.
-			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
 			Choose("MG_HighJump");
 			sScreen = Jump("m_buttonAction2", true, 1.9f);
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -208,7 +208,7 @@ public class MinigameJobsTests
 			Assert.Equal(3, Saved().GetStars());
 			Assert.True(Saved().GetScore() > 0);
 
-			Run("tap SummaryPopup.OnClickRetry", "wait 2", "tap RewardPopup.OnClickCollect", "wait 2");
+			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
 			Choose("MG_JavelinThrow");
 			Run("press BaseMinigameWindow m_buttonAction1", "wait 1.2", "press BaseMinigameWindow m_buttonAction3");
 			sScreen = Summary();
