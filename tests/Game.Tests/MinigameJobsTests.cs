@@ -122,6 +122,10 @@ public class MinigameJobsTests
 			sScreen = Summary();
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
 			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
+
+			// Next walks the player to the next node in a few seconds (3 s per unit of the map's line).
+			Run("tap SummaryPopup.OnClickNext", "wait 10");
+			Assert.DoesNotContain("popup PlayerWalkPopup", Run("screen"));
 		}
 	}
 
