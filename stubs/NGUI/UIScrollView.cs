@@ -95,7 +95,7 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>
 	/// A finger's drag by fDelta along the view's direction: the view is dragging for this frame, with the drag as its
 	/// momentum and its content moved by it; at the frame's end the finger lets go and the content springs back within
-	/// the panel.
+	/// the panel, or, under a UICenterOnChild, onto the child nearest the centre.
 	/// </summary>
 	public void Drag(float fDelta)
 	{
@@ -114,7 +114,11 @@ public class UIScrollView : MonoBehaviour
 		if (m_bDragging)
 		{
 			m_bDragging = false;
-			RestrictWithinBounds(false);
+			UICenterOnChild pCenter = GetComponentInChildren<UICenterOnChild>();
+			if (pCenter != null)
+				pCenter.Recenter();
+			else
+				RestrictWithinBounds(false);
 		}
 	}
 }
@@ -135,7 +139,7 @@ public class UICenterOnChild : MonoBehaviour
 	/// <summary>Springs the scroll view's panel so that tTarget sits at its centre.</summary>
 	public void CenterOn(Transform tTarget)
 	{
-		UIScrollView pScrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+		UIScrollView pScrollView = ScrollView();
 		if (pScrollView != null && tTarget != null)
 		{
 			Transform tPanel = pScrollView.panel.cachedTransform;
@@ -149,6 +153,39 @@ public class UICenterOnChild : MonoBehaviour
 		m_pCentered = tTarget != null ? tTarget.gameObject : null;
 		if (onCenter != null)
 			onCenter(m_pCentered);
+	}
+
+	/// <summary>The scroll view on this object or above it, looked up without making one on a placeholder.</summary>
+	private UIScrollView ScrollView()
+	{
+		for (Transform t = transform; t != null; t = t.parent)
+		{
+			UIScrollView[] vViews = t.GetComponents<UIScrollView>();
+			if (vViews.Length > 0)
+				return vViews[0];
+		}
+		return null;
+	}
+
+	/// <summary>Centres the active child nearest to the scroll view's centre, as when a drag ends.</summary>
+	public void Recenter()
+	{
+		UIScrollView pScrollView = ScrollView();
+		if (pScrollView == null)
+			return;
+		Transform tPanel = pScrollView.panel.cachedTransform;
+		Transform tNearest = null;
+		float fNearest = float.MaxValue;
+		foreach (Transform tChild in transform)
+		{
+			float fDistance = (tPanel.InverseTransformPoint(tChild.position) + tPanel.localPosition).sqrMagnitude;
+			if (tChild.gameObject.activeInHierarchy && fDistance < fNearest)
+			{
+				tNearest = tChild;
+				fNearest = fDistance;
+			}
+		}
+		CenterOn(tNearest);
 	}
 }
 

@@ -54,7 +54,10 @@ public class MinigameJobsTests
 	private static void Choose(string sTheme)
 	{
 		ThemeSelectButton pCard = UIPopupManager.GetPopup<PreMissionPopup>(false).GetComponentsInChildren<ThemeSelectButton>().First(b => b.ThemeName == sTheme);
-		pCard.transform.parent.GetComponent<UICenterOnChild>().CenterOn(pCard.transform);
+		UICenterOnChild pCenter = pCard.transform.parent.GetComponent<UICenterOnChild>();
+		float fSwipe = pCenter.centeredObject.transform.localPosition.x - pCard.transform.localPosition.x;
+		Run("drag PreMissionPopup m_scrollThemeList " + fSwipe.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		Assert.Same(pCard.gameObject, pCenter.centeredObject);
 		Run("tap PreMissionPopup.OnClickPlay", "wait 3", "tap MinigameIntroPopup.OnClickClose", "wait 4.5");
 	}
 
