@@ -75,6 +75,10 @@ public class MinigameJobsTests
 		return Run("screen");
 	}
 
+	/// <summary>From a first win's summary to the mission's pre-mission popup: the first-win reward is collected once the
+	/// collection tutorial pointing at it shows.</summary>
+	private static void Retry() => Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
+
 	/// <summary>The fourth mission of Stage 2 as the device's saves have it.</summary>
 	private static MissionData Saved() => SinglePlayerModeManager.GetInstance().GetAvailableWorlds()[1].GetMissions()[3];
 
@@ -120,8 +124,8 @@ public class MinigameJobsTests
 			Assert.True(pRace.GetScore() > 500, pRace.GetScore().ToString());
 
 			// Untapped, the runner jogs: too slow for a medal.
-			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2", "tap PreMissionPopup.OnClickPlay", "wait 3",
-				"tap MinigameIntroPopup.OnClickClose", "wait 4.5");
+			Retry();
+			Run("tap PreMissionPopup.OnClickPlay", "wait 3", "tap MinigameIntroPopup.OnClickClose", "wait 4.5");
 			sScreen = Summary();
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
 			Assert.Matches("m_labelMinigameResult: Your time: [0-9]+\\.[0-9]{2} s", sScreen);
@@ -151,7 +155,7 @@ public class MinigameJobsTests
 			Assert.True(Saved().GetScore() > 0);
 
 			// No jump: each hurdle hit slows the runner down.
-			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
+			Retry();
 			Choose("MG_Hurdle");
 			sScreen = Summary();
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -171,7 +175,7 @@ public class MinigameJobsTests
 			Assert.Matches("m_labelMinigameResult: Your distance: [89]\\.[0-9]{2} m", sScreen);
 			Assert.Equal(3, Saved().GetStars());
 
-			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
+			Retry();
 			Choose("MG_LongJump");
 			sScreen = Jump("m_buttonAction3", false, 0.9f);
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -192,7 +196,7 @@ public class MinigameJobsTests
 			Assert.Equal(3, Saved().GetStars());
 
 			// At 73 degrees the athlete comes down before the bar.
-			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
+			Retry();
 			Choose("MG_HighJump");
 			sScreen = Jump("m_buttonAction2", true, 1.9f);
 			Assert.Contains("m_labelTitle: Defeat", sScreen);
@@ -215,7 +219,7 @@ public class MinigameJobsTests
 			Assert.Equal(3, Saved().GetStars());
 			Assert.True(Saved().GetScore() > 0);
 
-			Run("tap SummaryPopup.OnClickRetry", "wait 4", "tap RewardPopup.OnClickCollect", "wait 2");
+			Retry();
 			Choose("MG_JavelinThrow");
 			Run("press BaseMinigameWindow m_buttonAction1", "wait 1.2", "press BaseMinigameWindow m_buttonAction3");
 			sScreen = Summary();
