@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -114,25 +113,12 @@ namespace UnityStandIn
 			if (p.b != null) Send(p.b.gameObject, sName, bTrigger ? p.a : new Collision2D());
 		}
 
-		/// <summary>Calls the method of that name (any access; with the argument's type when there is one) on the object's behaviours.</summary>
+		/// <summary>Calls the method of that name (any access; taking the argument when there is one) on the object's behaviours.</summary>
 		private static void Send(GameObject pObject, string sName, object pArgument)
 		{
-			Type[] vTypes = pArgument == null ? Type.EmptyTypes : new[] { pArgument.GetType().IsSubclassOf(typeof(Collider2D)) ? typeof(Collider2D) : pArgument.GetType() };
 			foreach (MonoBehaviour b in pObject.m_vComponents.OfType<MonoBehaviour>().Where(b => !b.m_bDestroyed).ToArray())
 			{
-				MethodInfo m = null;
-				for (Type t = b.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					m = t.GetMethod(sName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, vTypes, null);
-				}
-				try
-				{
-					m?.Invoke(b, pArgument == null ? null : new[] { pArgument });
-				}
-				catch (TargetInvocationException e)
-				{
-					Debug.LogException(e.InnerException ?? e);
-				}
+				Engine.Call(b, sName, pArgument == null ? Array.Empty<object>() : new[] { pArgument });
 			}
 		}
 	}
