@@ -186,6 +186,10 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         {
             pLocalData = m_pModelFactoryUtility.GetModelUsingSid<Achievementsave>(pData);
         }
+        else if (pData.GetTableName() == "inventory")
+        {
+            pLocalData = m_pModelFactoryUtility.GetModelUsingSid<Inventory>(pData);
+        }
 
         if (pLocalData == null)
         {

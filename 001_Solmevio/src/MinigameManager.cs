@@ -221,6 +221,8 @@ public class MinigameManager
 		yield return null;
 
 		SummaryPopup popup = UIPopupManager.GetPopup<SummaryPopup>(false);
+		// The reused popup shows the first win text only on the result that pays it.
+		popup.SetDescriptionVictory("");
 		
 		if(iNewStars == 0)
 		{

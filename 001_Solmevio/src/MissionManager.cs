@@ -936,6 +936,8 @@ public class MissionManager
 
             // Singleplayer
             SummaryPopup pPopup = UIPopupManager.GetPopup<SummaryPopup>(false);
+            // The reused popup shows the first win text only on the result that pays it.
+            pPopup.SetDescriptionVictory("");
             // Check if the player is victorious
             if (IsWrongReached())
             {

@@ -1161,6 +1161,7 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
             if (iScore > 0) {
                 GameWebService.GetInstance().CallProcessMprankUpdate(iScore, false);
             }
+            SavePlayerProgress();
         }
     }
 

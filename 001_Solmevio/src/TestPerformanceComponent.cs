@@ -64,7 +64,7 @@ public class TestPerformanceComponent : MonoBehaviour
                 pMission.SetScore(Random.Range(100, 300)); // Score always greater than 100, otherwise he get locked in challenges.
                 // Upper bound is exclusive, so stars are 1 or 2, never 3.
                 pMission.SetStars(Random.Range(1, 3));  //Random Stars for Completing the missions.
-				TriggerManager.GetInstance().TriggerOnMissionCompleteEvent(pMission, true);
+				TriggerManager.GetInstance().TriggerOnMissionCompleteEvent(pMission, true, true);
             }
         }
     }

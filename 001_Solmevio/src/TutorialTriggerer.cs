@@ -54,7 +54,8 @@ public class TutorialTriggerer : SingletonComponent<TutorialTriggerer>
                 if (pPopup.IsOpen() && !pPopup.IsAnimating())
                 {
                     m_bWaitRewardPopup = false;
-                    TutorialMisc.GetInstance().StartTutorial(TUTORIAL_TYPE.CollectionItem);
+                    if (!m_pPlayerData.GetTutorialData().IsCompleted(TUTORIAL_TYPE.CollectionItem))
+                        TutorialMisc.GetInstance().StartTutorial(TUTORIAL_TYPE.CollectionItem);
                 }
             }
         }

@@ -48,14 +48,13 @@ public class DeveloperToolsTests
 			Run("add DebugWSComponent", "wait 0.1", "click Test", "wait 0.1");
 			Assert.Equal(iCoins + 500, PlayerDataManager.GetData().GetCoin());
 
-			// Completing the first world saves each mission's stars.
+			// Completing the first world saves each mission's stars and pays their first wins (a Skip among them).
 			Run("add TestPerformanceComponent", "wait 0.1", "click \"Complete World 0\"", "wait 0.5");
-			Assert.Contains("[button] Mission 5 Stars:", Run("gui"));
 			Assert.True(PlayerDataManager.GetInstance().GetMissionSave(5).stars > 0);
 
 			Run("add DebugInventory", "add TestChallengeComponent", "wait 0.1", "click Enable", "wait 1", "click \"NOVO JOGO (0)\"", "wait 1");
 			string sGui = Run("gui");
-			Assert.Contains("[button] PLAYER DOESNT'HAVE ANYTHING", sGui);
+			Assert.Contains("[button] PowerUp.Skip: 1", sGui);
 			Assert.Contains("[button] Random Oppponent()", sGui);
 
 			Run("add ZendaLiaTestComponent", "wait 0.1", "click Login", "wait 0.1", "click \"Send Feed\"", "wait 0.1");

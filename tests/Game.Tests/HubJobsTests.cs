@@ -187,7 +187,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J19_AGiftOfTheOperatorIsPaidOnceAtTheNextStart()
+	public void J19_AGiftOfTheOperatorIsPaidOnceAtTheNextStartAndTheCollectionTutorialShowsOnce()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -197,6 +197,7 @@ public class HubJobsTests
 			Boot(pServer, sData);
 			string sScreen = Run("screen");
 			Assert.Contains("m_labelRewardName: Coins\n  m_labelQuantity: x100", sScreen.Replace("\r", ""));
+			Assert.Contains("popup TutorialPopup", sScreen);
 			Run("tap RewardPopup.OnClickCollect", "wait 2");
 			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
 			Assert.Contains("\"result\":[]", Get(pServer, "RequestGifts?player_id=" + iId));
@@ -204,6 +205,30 @@ public class HubJobsTests
 			Boot(pServer, sData);
 			Assert.DoesNotContain("popup", Run("screen"));
 			Assert.Equal(600, PlayerDataManager.GetData().GetCoin());
+
+			// The collection tutorial, completed with the first reward, does not show with the next one.
+			pServer.Operate("gift " + iId + " Coin Coin 100");
+			Boot(pServer, sData);
+			sScreen = Run("screen");
+			Assert.Contains("popup RewardPopup", sScreen);
+			Assert.DoesNotContain("TutorialPopup", sScreen);
+		}
+	}
+
+	[Fact]
+	public void J19_APowerUpGiftAndTheSeasonEndTakenFromTheServerKeepOneInventoryRowPerItem()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			string sData = Boot(pServer);
+			long iId = PlayerDataManager.GetData().GetId();
+			pServer.Operate("gift " + iId + " PowerUp Skip 2");
+			Boot(pServer, sData);
+			Run("tap RewardPopup.OnClickCollect", "wait 2");
+			pServer.Operate("season");
+			// The season's end makes the next start take the server's data.
+			Boot(pServer, sData);
+			Assert.Single(MissionJobsTests.Rows(sData, "select quantity from inventory where item = 'Skip'"));
 		}
 	}
 

@@ -70,11 +70,13 @@ public class MissionJobsTests
 		return pManager.GetCurrentQuestion();
 	}
 
-	/// <summary>The first column of the device's player data rows that sQuery selects.</summary>
-	private static string[] Rows(string sQuery)
+	private static string[] Rows(string sQuery) => Rows(s_sData, sQuery);
+
+	/// <summary>The first column of the player data rows of the device sData that sQuery selects.</summary>
+	internal static string[] Rows(string sData, string sQuery)
 	{
 		var pDb = new SQLiteDB();
-		pDb.Open(Path.Combine(s_sData, "PlayerData.dat"));
+		pDb.Open(Path.Combine(sData, "PlayerData.dat"));
 		var pQuery = new SQLiteQuery(pDb, sQuery);
 		var vRows = new List<string>();
 		while (pQuery.Step()) vRows.Add(pQuery.ToDictionary().Values.First());
@@ -190,7 +192,7 @@ public class MissionJobsTests
 	}
 
 	[Fact]
-	public void AWonMissionIsSavedAndItsStarsLevelThePlayerUp()
+	public void AWonMissionIsSavedAndItsStarsLevelThePlayerUpAndOnlyItsSummaryShowsTheFirstWinBonus()
 	{
 		// The rate-me prompt comes after a victory from the first mission on.
 		using (Boot(("<RateMeRequirement>9999<", "<RateMeRequirement>1<")))
@@ -230,6 +232,11 @@ public class MissionJobsTests
 			// Then the walk to the next node, and its pre-mission popup.
 			Run("tap LevelUpPopup.OnClickClose", "wait 4");
 			Assert.Contains("m_labelThemeTitle: Random theme", Run("screen"));
+			// Its defeat, in the same (reused) summary, has no first win bonus.
+			Run("tap PreMissionPopup.OnClickStartRandom", "wait 6", "press GameplayQuestionPopup m_buttonClose", "wait 1", "press GenericPopup \"Give up\"", "wait 4");
+			sScreen = Run("screen");
+			Assert.Contains("m_labelTitle: Defeat", sScreen);
+			Assert.DoesNotContain("First win bonus!", sScreen);
 		}
 	}
 

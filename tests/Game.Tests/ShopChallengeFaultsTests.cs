@@ -65,14 +65,14 @@ public class ShopChallengeFaultsTests
 	}
 
 	[Fact]
-	public void TheHeaderRefreshesTheChallengesOnResumeAndAWonMatchIsTitledAndCountedInTheWinRatio()
+	public void TheHeaderRefreshesTheChallengesOnResumeAndAWonMatchIsTitledAndCountedInTheWinRatioAfterARestartToo()
 	{
 		// The quiz times itself by the clock (here 1 s to read each question).
 		using (var pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<")))
 		{
 			HubJobsTests.Boot(pServer);
 			long iB = PlayerDataManager.GetData().GetId();
-			HubJobsTests.Boot(pServer);
+			string sDeviceA = HubJobsTests.Boot(pServer);
 			long iA = PlayerDataManager.GetData().GetId();
 			// Another player challenges this one, scoring nothing; the header's refresh on the next resume shows it.
 			HubJobsTests.Get(pServer, "ProcessNewChallenge?player_id=" + iB + "&challenge_json=" + Uri.EscapeDataString("{\"theme_id\":\"1\",\"player1_id\":\"" + iB
@@ -99,6 +99,9 @@ public class ShopChallengeFaultsTests
 			Assert.Contains("popup SummaryPvpPopup\n  [tap] OnClickClose\n  m_labelTitle: Victory!", Run("screen").Replace("\r", ""));
 			Run("tap SummaryPvpPopup.OnClickClose", "wait 2", "tap HeaderFrame.OnClickAccessButton 3-ProfileWindow", "wait 2");
 			Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<ProfileWindow>().GetComponentsInChildren<UIProgressBar>().First(b => b.name == "m_barWinRatio").value);
+
+			HubJobsTests.Boot(pServer, sDeviceA);
+			Assert.Equal((1, 1), (PlayerDataManager.GetData().PlayerStats.GetChallenges(), PlayerDataManager.GetData().PlayerStats.GetWins()));
 		}
 	}
 
