@@ -361,9 +361,9 @@ namespace GameServer
 			{
 				return null;
 			}
-			bool bKnown;
+			bool bKnown, bSynched = Get(pSent, "synched") == "1";
 			long iId = StorePlayer(pSent, true, out bKnown);
-			bool bUptodate = !m_vSeasonUnsent.Remove(iId) && bKnown && Get(pSent, "synched") == "1";
+			bool bUptodate = !m_vSeasonUnsent.Remove(iId) && bKnown && bSynched;
 			JsonObject pResult = AccountData(iId);
 			pResult["existing"] = bKnown ? 1 : 0;
 			pResult["uptodate"] = bUptodate;

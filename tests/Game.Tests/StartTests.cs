@@ -142,6 +142,33 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ANewAccountAfterTheDevicesRowIsMadeInvalidHasTheServersIdAndLeavesTheOtherPlayer()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			HubJobsTests.Boot(pServer);
+			string sOther = "\"name\":\"" + PlayerDataManager.GetData().Name + "\"";
+			string sData = HubJobsTests.Boot(pServer);
+			// The row no longer fits its hash: the next start makes a new account.
+			var pDb = new SQLiteDB();
+			pDb.Open(Path.Combine(sData, "PlayerData.dat"));
+			var pQuery = new SQLiteQuery(pDb, "update player set coins=coins+1");
+			pQuery.Step();
+			pQuery.Release();
+			pDb.Close();
+			TestEngine.StartDevice(pServer, sData);
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+			PlayerHost.Host.Execute("tap LoginWindow.OnClickGuest");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+
+			HubJobsTests.Boot(pServer, sData);
+			long iId = PlayerDataManager.GetData().GetId();
+			Assert.Contains("\"name\":\"" + PlayerDataManager.GetData().Name + "\"", ServerPlayers(pServer, iId));
+			Assert.Contains(sOther, ServerPlayers(pServer, 1));
+		}
+	}
+
+	[Fact]
 	public void AStartWhoseServerListRequestFailsOnceSelectsTheServerFromTheRetry()
 	{
 		using (var pServer = TestEngine.StartServer())
