@@ -160,6 +160,9 @@ public class GameDataSynchronizationManager {
             SyncPlayerProgressWithServer(false);
         }
 
+        // The row is this device's, as PlayerData.ToModel saves it, so the next login finds it by the
+        // device's id even when the server sent another device's account.
+        pData.m_pPlayer.device_uid = SystemInfo.deviceUniqueIdentifier;
         // The hash is taken over the server model before saving, so the stored row matches its own
         // hash.
         pData.m_pPlayer.hash = SingletonClass<GameDataStorageManager>.GetInstance().GenerateHash(pData.m_pPlayer.ToDictonaryAlternative());

@@ -161,4 +161,29 @@ public class FriendsJobsTests
 			Assert.DoesNotContain("SelectCountryPopup", Run("screen"));
 		}
 	}
+
+	[Fact]
+	public void ADeviceThatLoadedAnotherDevicesFacebookAccountStartsNextTimeToHomeWithIt()
+	{
+		using (var pServer = TestEngine.StartServer())
+		{
+			BootA(pServer);
+			long iA = PlayerDataManager.GetData().GetId();
+			string sDeviceC = TestEngine.StartDevice(pServer, null, "User 1");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
+			Run("tap LoginWindow.OnClickFacebook");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIPopupManager.IsOpen<SelectCountryPopup>(), 60));
+			TestEngine.StartDevice(pServer, sDeviceC, "User 1");
+			Assert.True(PlayerHost.Host.RunUntil(() => Run("screen").Contains("m_labelTitle: Saved progress found"), 60));
+			Run("press GenericPopup \"Load saved\"");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
+			Run("wait 2", "quit");
+
+			TestEngine.StartDevice(pServer, sDeviceC, "User 1");
+			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow || UIWindowManager.IsOpen<LoginWindow>(), 60));
+			Assert.False(UIWindowManager.IsOpen<LoginWindow>());
+			Assert.Equal(iA, PlayerDataManager.GetData().GetId());
+			Assert.Equal(27, PlayerDataManager.GetData().RepresentingCountryId);
+		}
+	}
 }
