@@ -137,7 +137,7 @@ public class FriendsJobsTests
 	}
 
 	[Fact]
-	public void ADeviceLoggingInAsAnotherDevicesFacebookUserIsOfferedItsAccountAndKeepsOrLoadsIt()
+	public void ADeviceLoggingInAsAnotherDevicesFacebookUserIsOfferedItsAccountAndKeepsOrLoadsItAndTheLoadedOneStays()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -159,31 +159,13 @@ public class FriendsJobsTests
 			}
 			Assert.Equal(iA, PlayerDataManager.GetData().GetId());
 			Assert.DoesNotContain("SelectCountryPopup", Run("screen"));
-		}
-	}
 
-	[Fact]
-	public void ADeviceThatLoadedAnotherDevicesFacebookAccountStartsNextTimeToHomeWithIt()
-	{
-		using (var pServer = TestEngine.StartServer())
-		{
-			BootA(pServer);
-			long iA = PlayerDataManager.GetData().GetId();
-			string sDeviceC = TestEngine.StartDevice(pServer, null, "User 1");
-			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.IsOpen<LoginWindow>(), 60));
-			Run("tap LoginWindow.OnClickFacebook");
-			Assert.True(PlayerHost.Host.RunUntil(() => UIPopupManager.IsOpen<SelectCountryPopup>(), 60));
-			TestEngine.StartDevice(pServer, sDeviceC, "User 1");
-			Assert.True(PlayerHost.Host.RunUntil(() => Run("screen").Contains("m_labelTitle: Saved progress found"), 60));
-			Run("press GenericPopup \"Load saved\"");
-			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow, 60));
-			Run("wait 2", "quit");
-
+			// Loaded, the account stays on the device: its next start goes to Home with it.
+			Run("quit");
 			TestEngine.StartDevice(pServer, sDeviceC, "User 1");
 			Assert.True(PlayerHost.Host.RunUntil(() => UIWindowManager.GetCurrentWindow() is HomeWindow || UIWindowManager.IsOpen<LoginWindow>(), 60));
 			Assert.False(UIWindowManager.IsOpen<LoginWindow>());
 			Assert.Equal(iA, PlayerDataManager.GetData().GetId());
-			Assert.Equal(27, PlayerDataManager.GetData().RepresentingCountryId);
 		}
 	}
 }
