@@ -423,6 +423,8 @@ public class PlayerDataManager : SingletonClass<PlayerDataManager>, IInitialize 
             SingletonClass<TriggerManager>.GetInstance().TriggerOnSoftCurrencyChange(iCurrentCoin, iNewValue);
 
             GetData().SetCoin(iNewValue);
+            // Marked changed, so that CheckOut saves the coins spent.
+            m_bChanged = true;
             OktAudioList.Play("button-buy");
         }
     }

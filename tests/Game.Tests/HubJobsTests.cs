@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
@@ -125,7 +126,7 @@ public class HubJobsTests
 		{
 			string sDeviceB = Boot(pServer);
 			long iB = PlayerDataManager.GetData().GetId();
-			Boot(pServer);
+			string sDeviceA = Boot(pServer);
 			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickNewGame", "wait 2",
 				"tap ChallengeFriendWindow.OnClickRandom", "wait 2", "tap SelectThemeWindow.OnClickTheme Theme1");
 			// Answers at real pace; a power-up tutorial waits for a tap on its power-up.
@@ -141,6 +142,10 @@ public class HubJobsTests
 			}, 120));
 			Run("tap OpponentsTurnPopup.OnClickClose", "wait 2");
 			Assert.DoesNotContain("\"challenges\":[]", Get(pServer, "RequestMPData?player_id=" + iB));
+			Assert.Equal(490, PlayerDataManager.GetData().GetCoin());
+			// The coins spent stay spent after the app is closed and started again.
+			Run("quit");
+			Boot(pServer, sDeviceA);
 			Assert.Equal(490, PlayerDataManager.GetData().GetCoin());
 
 			Boot(pServer, sDeviceB);
@@ -242,12 +247,20 @@ public class HubJobsTests
 			// The ranking score that a won challenge sends.
 			Get(pServer, "ProcessMprankUpdate?score=30&player_id=" + iId);
 			Assert.Equal("season 1 ended: 1 players placed", pServer.Operate("season"));
+			pServer.Operate("gift " + iId + " Coin Coin 100");
 
+			// The gift and the season reward, each queueing the one reward popup, show each reward once.
 			Boot(pServer, sData);
-			Assert.Contains("m_labelRewardName: Coins\n  m_labelQuantity: x1,000", Run("screen").Replace("\r", ""));
-			for (int i = 0; i < 4 && UIPopupManager.IsOpen<RewardPopup>(); i++) Run("tap RewardPopup.OnClickCollect", "wait 2");
+			var vShown = new List<string>();
+			for (int i = 0; i < 6 && UIPopupManager.IsOpen<RewardPopup>(); i++)
+			{
+				vShown.Add(Run("screen").Replace("\r", "") + "\n");
+				Run("tap RewardPopup.OnClickCollect", "wait 2");
+			}
 			Assert.False(UIPopupManager.IsOpen<RewardPopup>());
-			Assert.Equal(1500, PlayerDataManager.GetData().GetCoin());
+			Assert.Single(vShown, s => s.Contains("m_labelQuantity: x100\n"));
+			Assert.Contains("m_labelRewardName: Coins\n  m_labelQuantity: x1,000", vShown[0]);
+			Assert.Equal(1600, PlayerDataManager.GetData().GetCoin());
 			Assert.Equal(1, PlayerDataManager.GetData().LastSeasonPlacement);
 
 			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2");

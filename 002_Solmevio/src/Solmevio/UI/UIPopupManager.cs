@@ -140,10 +140,15 @@ public class UIPopupManager : SingletonComponent<UIPopupManager>
 	#region Queue
 	/// <summary>
 	/// Queues pPopup after the queued popups of its priority or higher, then opens queued popups
-	/// if no popup is open.
+	/// if no popup is open. A popup that is open or waiting already gets no second turn: what is
+	/// added to it shows in the turn it has.
 	/// </summary>
 	internal void Enqueue(UIPopup pPopup, DelegateCommand dCommand, int iPriority)
 	{
+		if (pPopup.IsOpen() || m_vQueue.Exists(pItem => pItem.m_pPopup == pPopup))
+		{
+			return;
+		}
 		int iIndex = m_vQueue.FindIndex(pItem => pItem.m_iPriority < iPriority);
 		QueuedPopup pQueued = new QueuedPopup { m_pPopup = pPopup, m_dCommand = dCommand, m_iPriority = iPriority };
 		m_vQueue.Insert((iIndex < 0) ? m_vQueue.Count : iIndex, pQueued);
