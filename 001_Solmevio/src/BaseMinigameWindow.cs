@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class BaseMinigameWindow : UIWindow
 {
@@ -25,6 +26,9 @@ public class BaseMinigameWindow : UIWindow
 
     [Header("Pause")]
     [SerializeField]    protected GameObject                    m_pPausedContent = null;
+
+    private Coroutine m_pMessageCoroutine = null;
+    private readonly HashSet<UIWidget> m_vHidingWidgets = new HashSet<UIWidget>();
 
 
 
@@ -136,8 +140,8 @@ public class BaseMinigameWindow : UIWindow
 
     /// <summary>
     /// The label's active state is read before SetMessageLabel changes it, so the hide animation
-    /// only runs when a visible message is being cleared. Nothing stops earlier message coroutines,
-    /// so a new message can overlap one still fading out.
+    /// only runs when a visible message is being cleared. A new timed message or clear stops the
+    /// previous message coroutine, though animations it already started keep running.
     /// </summary>
     public void SetMessageLabel(string sText, float fTotalDuration)
     {
@@ -146,13 +150,18 @@ public class BaseMinigameWindow : UIWindow
             bool bActive = m_labelMessage.gameObject.activeSelf;
 
             SetMessageLabel(sText);
+            if (m_pMessageCoroutine != null && (m_labelMessage.gameObject.activeSelf || bActive))
+            {
+                StopCoroutine(m_pMessageCoroutine);
+                m_pMessageCoroutine = null;
+            }
             if (m_labelMessage.gameObject.activeSelf)
             {
-                StartCoroutine(AnimateMessage(fTotalDuration));
+                m_pMessageCoroutine = StartCoroutine(AnimateMessage(fTotalDuration));
             }
             else if(bActive && m_spriteMessageBackground != null)
             {
-                StartCoroutine(AnimateMessageHide(fTotalDuration));
+                m_pMessageCoroutine = StartCoroutine(AnimateMessageHide(fTotalDuration));
             }
         }
     }
@@ -544,10 +553,11 @@ public class BaseMinigameWindow : UIWindow
             if (pWidget != null)
             {
                 bool bNewVisible = vVisible[i];
-                if (pWidget.gameObject.activeSelf != bNewVisible)
+                if (pWidget.gameObject.activeSelf != bNewVisible || (bNewVisible && m_vHidingWidgets.Contains(pWidget)))
                 {
                     if (bNewVisible)
                     {
+                        m_vHidingWidgets.Remove(pWidget);
                         // The object is activated before the fade, otherwise the fade would run on
                         // an inactive widget that never shows.
                         pWidget.gameObject.SetActive(true);
@@ -566,6 +576,7 @@ public class BaseMinigameWindow : UIWindow
                         // On hide, the object stays active during the 0.3 s fade and is only
                         // deactivated in the completion callback, so its activeSelf still reads
                         // true meanwhile.
+                        m_vHidingWidgets.Add(pWidget);
                         ClbFade.DoAlpha(pWidget,
                             EZAnimation.ANIM_MODE.To,
                             0.0f,
@@ -578,7 +589,10 @@ public class BaseMinigameWindow : UIWindow
                                 if (anim.GetSubject() is UIWidget)
                                 {
                                     UIWidget pWidget1 = (UIWidget)anim.GetSubject();
-                                    pWidget1.gameObject.SetActive(false);
+                                    if (m_vHidingWidgets.Remove(pWidget1))
+                                    {
+                                        pWidget1.gameObject.SetActive(false);
+                                    }
                                 }
                             }
                          );

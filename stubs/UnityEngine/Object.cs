@@ -199,6 +199,7 @@ namespace UnityEngine
 			Engine.StartCoroutine(this, Engine.Call(this, methodName) as IEnumerator, methodName);
 
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_pRoutine == routine);
+		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_sMethod == methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
