@@ -53,6 +53,7 @@ namespace BridaBex.Wrappers.Util
                 string s = "en" ;
                 if ( s == null )
                     s = "en" ;
+                m_sAppLanguage = s;
             }
 
             return m_sAppLanguage;
