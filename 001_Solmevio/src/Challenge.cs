@@ -113,7 +113,7 @@ public class Challenge : OktModelBase
         }
         set
         {
-            SetData("player1_answers_json", value.ToString());
+            SetData("player1_answers_json", value);
         }
     }
 
@@ -125,7 +125,7 @@ public class Challenge : OktModelBase
         }
         set
         {
-            SetData("player2_answers_json", value.ToString());
+            SetData("player2_answers_json", value);
         }
     }
 
@@ -149,7 +149,7 @@ public class Challenge : OktModelBase
 		}
 		set
 		{
-	 			SetData("questions_json", value.ToString());
+	 			SetData("questions_json", value);
 		}
 	}
 	
@@ -173,7 +173,7 @@ public class Challenge : OktModelBase
 		}
 		set 
 		{
-			SetData ("stage", value.ToString ());
+			SetData ("stage", value);
 		}	
 	}
 	
@@ -185,7 +185,7 @@ public class Challenge : OktModelBase
 		}
 		set 
 		{
-			SetData ("scores_json", value.ToString ());
+			SetData ("scores_json", value);
 		}	
 	}
 	
