@@ -62,6 +62,11 @@ public class ChallengeData : IJsonObject, IModelObject
 		Init();
 		m_pPlayer1 = pChallenger;
 		m_pLoggedPlayer = pChallenger;
+
+		if (pChallenger != null)
+		{
+			m_iPlayer1Id = pChallenger.GetId();
+		}
 	}
 
 	/// <summary>
@@ -158,7 +163,7 @@ public class ChallengeData : IJsonObject, IModelObject
 
 	public long GetChallengeId()
 	{
-		return m_pChallenge.id;
+		return m_iChallengeId;
 	}
 
 	public void SetNotified(bool bNotified = true)
