@@ -51,6 +51,7 @@ public class ConnectionCheckerNode : BaseCoroutineNode
 	{
 		// Reset so a rerun of the node waits for a new test instead of reusing the last result.
 		m_bConectionTested = false;
+		m_bConnectionDetected = false;
 
 		StartCoroutine(_CheckConnection());
 			
