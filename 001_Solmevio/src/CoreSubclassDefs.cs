@@ -1,5 +1,7 @@
 using UnityEngine;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using Solmevio.CoroutineTrees;
 using Solmevio.Localization;
 using Solmevio.Miscellaneous;

@@ -342,8 +342,7 @@ namespace UnityEngine.SocialPlatforms
 	}
 }
 
-// Only make the lines `using UnityEngine.UI;`, `using UnityEngine.VR;` and `using UnityEditor;` compile: the code
+// Only make the lines `using UnityEngine.UI;` and `using UnityEngine.VR;` compile: the code
 // imports these namespaces but uses nothing from them.
 namespace UnityEngine.UI { internal static class ImportOnly { } }
 namespace UnityEngine.VR { internal static class ImportOnly { } }
-namespace UnityEditor { internal static class ImportOnly { } }
