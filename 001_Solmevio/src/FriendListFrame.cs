@@ -396,7 +396,7 @@ public class FriendListFrame : UIFrame
 
     public void Hide(bool bWithAnimation)
     {
-        Hide(true, false);
+        Hide(bWithAnimation, false);
     }
 
     public UIWidget GetContainer()
