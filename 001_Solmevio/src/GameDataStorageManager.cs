@@ -151,7 +151,7 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
     {
         if (pData.GetLong("id") <= 0)
         {
-            m_pDataManager.Insert(pData);
+            pData.SetData("id", m_pDataManager.Insert(pData).ToString());
         }
         else
         {
@@ -239,6 +239,18 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                 m_dPlayerDataRequestCallbacks.Remove(pRequest.sSignature);
             }
         }
+        else
+        {
+            PlayerDataRequestResponse pData;
+            m_dPlayerDataRequestCallbacks.TryGetValue(pRequest.sSignature, out pData);
+
+            if (pData != null)
+            {
+                pData.Invoke(new List<PlayerData>());
+
+                m_dPlayerDataRequestCallbacks.Remove(pRequest.sSignature);
+            }
+        }
     }
 
     public void LoadPlayerData(PlayerDataRequestResponse pCallback, params int[] vId)
@@ -262,7 +274,10 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
                 pLocalContainer.Add(pFriendData);
             }
 
-            pCallback.Invoke(pLocalContainer);
+            if (pCallback != null)
+            {
+                pCallback.Invoke(pLocalContainer);
+            }
         }
     }
 
@@ -399,7 +414,10 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         {
             List<PlayerData> pLocalContainer = QueryLocalMissionRank(iMissionId);
 
-            pCallback.Invoke(pLocalContainer);
+            if (pCallback != null)
+            {
+                pCallback.Invoke(pLocalContainer);
+            }
         }
     }
 
@@ -443,6 +461,8 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
             if (pData != null)
             {
                 pData.Invoke(lPlayerData);
+
+                m_dPlayerDataRequestCallbacks.Remove(pRequest.sSignature);
             }
         }
     }
@@ -464,7 +484,10 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         {
             List<PlayerData> pLocalContainer = m_pModelFactoryUtility.GetWorldFriends(PlayerDataManager.Data.GetId(), iWorldId);
 
-            pCallback.Invoke(pLocalContainer);
+            if (pCallback != null)
+            {
+                pCallback.Invoke(pLocalContainer);
+            }
         }
     }
 
@@ -485,7 +508,10 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         {
             List<PlayerData> pLocalContainer = m_pModelFactoryUtility.GetWorldFriends(PlayerDataManager.Data.GetId(), 1);
 
-            pCallback.Invoke(pLocalContainer);
+            if (pCallback != null)
+            {
+                pCallback.Invoke(pLocalContainer);
+            }
         }
     }
 
@@ -504,9 +530,12 @@ public class GameDataStorageManager : SingletonClass< GameDataStorageManager >, 
         }
         else
         {
-            List<PlayerData> pLocalContainer = m_pModelFactoryUtility.GetMissionFriends(PlayerDataManager.Data.GetId(), iWorldId, -1);
+            List<PlayerData> pLocalContainer = m_pModelFactoryUtility.GetMissionFriends(PlayerDataManager.Data.GetId(), iWorldId, iMissionId);
 
-            pCallback.Invoke(pLocalContainer);
+            if (pCallback != null)
+            {
+                pCallback.Invoke(pLocalContainer);
+            }
         }
     }
 
