@@ -108,21 +108,26 @@ public class GameWebService : OktWebServiceBase
 				{
 					m_iSelectServerAttempts ++;
 					yield return new WaitForSeconds(1);
+					CheckConnection(bShowLoading, bRestartIfNecessary);
+					yield break;
 				}
 				else
 				{
 					yield return null;
 				}
 			}
-			
-			m_sServerList = www.text;
+			else
+			{
+				m_iSelectServerAttempts = 0;
+				m_sServerList = www.text;
+			}
 		}
 		else
 		{
 			m_sServerList = SingletonComponent<SceneInitializer>.GetInstance().ServerList;
 		}
 		JsonObjectHelper pObj = new JsonObjectHelper(m_sServerList);
-		if ( pObj.IsInitialized() )
+		if ( pObj.IsInitialized() && pObj.ToArray().Count > 0 )
 		{
 			ArrayList lServers = pObj.ToArray();
 			int inServerListIndex = 0;
