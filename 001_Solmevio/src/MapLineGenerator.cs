@@ -329,7 +329,7 @@ public class MapLineGenerator : AutoReferenceMonoBehaviour, ILineDrawer, IJsonOb
 		if (window != null) {
 			maskOffset = window.GetContainerOffset();
 		}
-		List<MissionData> missions = m_pWorldData.GetMissions();
+		List<MissionData> missions = m_pWorldData != null ? m_pWorldData.GetMissions() : new List<MissionData>();
 		for (int i = 0; i < m_vDistances.Length; ++i) {
 			float nodePosition = 0f;
 			Vector3 vPoint;
