@@ -89,7 +89,7 @@ public class MinigameManager
 			m_pInstance.m_iOldStars = pMissionData.GetStars();
 			m_pInstance.m_iOldScore = pMissionData.GetScore();
 
-			if(!m_pInstance.m_pOldMissionData.GetSelectedThemeList().TrueForAll((ThemeData theme) => { return theme.IsMinigame(); }))
+			if(m_pInstance.m_pOldMissionData.GetSelectedThemeList().Count == 0 || !m_pInstance.m_pOldMissionData.GetSelectedThemeList().TrueForAll((ThemeData theme) => { return theme.IsMinigame(); }))
 			{
 				Debug.Log("No theme was selected! Can't initialize a minigame without a theme.");
 				return;
@@ -222,20 +222,23 @@ public class MinigameManager
 
 		SummaryPopup popup = UIPopupManager.GetPopup<SummaryPopup>(false);
 		// The reused popup shows the first win text only on the result that pays it.
-		popup.SetDescriptionVictory("");
+		if (popup != null)
+			popup.SetDescriptionVictory("");
 		
 		if(iNewStars == 0)
 		{
-			popup.SetViewMode(SummaryBasePopup.MODE.Defeat);
+			if (popup != null)
+				popup.SetViewMode(SummaryBasePopup.MODE.Defeat);
 			TriggerManager.GetInstance().TriggerOnMissionFailEvent(pNewMissionData);
 		}
 		else
 		{
-			popup.SetViewMode(SummaryBasePopup.MODE.Victory);
+			if (popup != null)
+				popup.SetViewMode(SummaryBasePopup.MODE.Victory);
 
 			TriggerManager.GetInstance().TriggerOnMissionCompleteEvent(pNewMissionData, bChanged, bFirstWin);
 
-			if (bFirstWin && pNewMissionData.GetRewardQuantity() > 0)
+			if (popup != null && bFirstWin && pNewMissionData.GetRewardQuantity() > 0)
 				popup.SetDescriptionVictory(Lokaki.GetText(211));
 		}
 
