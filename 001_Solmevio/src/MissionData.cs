@@ -53,10 +53,12 @@ public class MissionData : IRewardItem {
             this.m_iIndex = pSourceMission.m_iIndex;
             this.m_iWorldIndex = pSourceMission.m_iWorldIndex;
 
-            // Throws NullReferenceException if the source has no m_vScores assigned, because the
-            // array is read directly instead of through GetScores.
-            this.m_vScores = new int[pSourceMission.m_vScores.Length];
-            System.Array.Copy(pSourceMission.m_vScores, this.m_vScores, pSourceMission.m_vScores.Length);
+            // If the source has no m_vScores assigned, they stay unset here and GetScores supplies
+            // the fallback.
+            if (pSourceMission.m_vScores != null) {
+                this.m_vScores = new int[pSourceMission.m_vScores.Length];
+                System.Array.Copy(pSourceMission.m_vScores, this.m_vScores, pSourceMission.m_vScores.Length);
+            }
         }
 
         this.m_iDifficult = iDifficult;
@@ -109,9 +111,11 @@ public class MissionData : IRewardItem {
 
     // Inherited from IRewardItem.
     public ITEM_TYPE GetRewardType() {
-        // Unlike the other reward getters this has no null check, so a mission built only from
-        // themes throws here.
-        return UtilityScript.ConvertEnum<ITEM_TYPE>(m_pMission.reward_type);
+        // A mission built only from themes has no record and gives the default type.
+        if (m_pMission != null) {
+            return UtilityScript.ConvertEnum<ITEM_TYPE>(m_pMission.reward_type);
+        }
+        return default(ITEM_TYPE);
     }
 
     public int GetRewardQuantity() {
