@@ -163,8 +163,8 @@ public class MissionDataView : Solmevio.Utils.AutoReferenceMonoBehaviour
 						nameTexture = null;
 						break;
 				}
-				// A mission type outside the switch leaves the name null, and Replace then throws.
-				Texture2D currentTextureTheme = QuizTextureFactory.GetThemeTexture(nameTexture.Replace(" ", string.Empty));
+				// A mission type outside the switch leaves the name null, and the icon is then cleared.
+				Texture2D currentTextureTheme = nameTexture != null ? QuizTextureFactory.GetThemeTexture(nameTexture.Replace(" ", string.Empty)) : null;
 				m_textureStageIcon.mainTexture = currentTextureTheme;
 			}
 		}
