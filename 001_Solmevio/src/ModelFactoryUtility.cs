@@ -206,7 +206,7 @@ public class ModelFactoryUtility : IInitialize
     {
         Missiontheme pMissionTheme = m_pDataManager.GetOne<Missiontheme>("select * from missiontheme where mission_id=? limit 1", iMissionId.ToString());
 
-        Theme pResult = GetTheme(pMissionTheme.theme_id);
+        Theme pResult = (pMissionTheme != null) ? GetTheme(pMissionTheme.theme_id) : m_pDataManager.GetOne<Theme>("select * from theme limit 1");
 
         return pResult;
     }
