@@ -84,7 +84,10 @@ public class OktDirectInitializationNode : BaseCoroutineNode
 			// Timing out or going offline counts as success, so a slow sign-in never blocks
 			// startup.
 			if (TimedOut || bIsConnected == false)
+			{
 				m_bOktDirectInitialized = true;
+				break;
+			}
 			
 			yield return null;
 		}
