@@ -845,9 +845,10 @@ public class PlayerData
 			m_sTitle = pJson.GetString ("title");
 
 			// A new Facebook object is created on every load and only its fbId is filled;
-			// m_sFacebookId is not set here.
+			// m_sFacebookId holds the same id.
 			m_pFacebookData = new FBUserData();
 			m_pFacebookData.fbId = pJson.GetString ("fb_id");
+			m_sFacebookId = m_pFacebookData.fbId;
 
 			// Stats are replaced with a fresh instance before parsing so values from the earlier
 			// load are not kept.
