@@ -130,6 +130,8 @@ public class PreChallengeFriendWindow : UIWindow
     base.OnSleep();
     ClearList();
 
+    TriggerManager.OnConnectionStatusChanged -= OnConnectionStatusChanged;
+
     if (OktDirect.AdSystem != null)
     {
       OktDirect.AdSystem.HideBanner();
@@ -386,6 +388,10 @@ public class PreChallengeFriendWindow : UIWindow
       // override
       pTargetGrid = m_gridChallenge;
       pLabelEmpty = m_labelNoChallenge;
+      if (pTargetGrid != null)
+      {
+        pTargetGrid.gameObject.SetActive(true);
+      }
     }
 
     if (pTargetGrid == null)
