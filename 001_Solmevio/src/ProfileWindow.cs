@@ -85,8 +85,8 @@ public class ProfileWindow : UIWindow
 		
 		/// <summary>
 		/// Open runs first and SetPlayerData second, so the wake hooks run before any data exists.
-		/// Medals are fetched in AfterWake, which means m_pDatRef is still null there unless it was
-		/// already set.
+		/// Medals are fetched in AfterWake, where m_pDatRef is still null unless it was already set,
+		/// so they are requested again once the data is set.
 		/// </summary>
 		public void Open(PlayerData pData)
 		{
@@ -95,6 +95,8 @@ public class ProfileWindow : UIWindow
 			Open();
 			
 			SetPlayerData(pData);
+			
+			RequestMedals();
 			
 		}
 
