@@ -231,6 +231,14 @@ public class QuestionEngine
 		
 		//get a question
 		Question pQuestion = m_pModelFactoryUtility.GetQuestion(iThemeId);
+		if(pQuestion == default(Question))
+		{
+			pQuestion = m_pModelFactoryUtility.GetQuestion(1);
+		}
+		if(pQuestion == default(Question))
+		{
+			return pQuestionData;
+		}
 		
 		return CreateQuestionData(pQuestion);
 	}
