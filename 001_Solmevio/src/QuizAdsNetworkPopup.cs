@@ -100,7 +100,7 @@ public class QuizAdsNetworkPopup : QuizBasePopup, IOktAdsNetworkAdPopup
 		bool bUse = true;
 		
 		// Prevent closing while loading, see OnClickBackground.
-		if(m_pData != null && m_pData.m_sPurpose == "Reward")
+		if(m_pData != null && !m_pData.HasError() && m_pData.m_sPurpose == "Reward")
 		{
 			DoAction();
 			bUse = false;
