@@ -54,7 +54,7 @@ public class RenrenorUnityAds : MonoBehaviour, IOktAdvertisement
 	{
 		string sZone = string.Empty;
 		// An event zone missing from the config counts as unavailable rather than throwing.
-		if (m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out sZone))
+		if (m_pAdNetworkConfig != null && m_pAdNetworkConfig.Zones.TryGetValue(pAdEvent.ZoneName, out sZone))
 		{
 			return Advertisement.IsReady(sZone);
 		}
