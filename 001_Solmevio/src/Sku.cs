@@ -21,7 +21,7 @@ public class Sku : OktModelBase
 	/// Setters store every value as text; getters convert back by column name.
 	/// </summary>
 	public long id { get { return GetLong("id"); } set { SetData("id", value.ToString() ); } }
-	public string name { get { return GetString("name"); } set { SetData("name", value.ToString() ); } }
-	public string package { get { return GetString("package"); } set { SetData("package", value.ToString() ); } }
-	public string description { get { return GetString("description"); } set { SetData("description", value.ToString() ); } }
+	public string name { get { return GetString("name"); } set { SetData("name", value ); } }
+	public string package { get { return GetString("package"); } set { SetData("package", value ); } }
+	public string description { get { return GetString("description"); } set { SetData("description", value ); } }
 }
