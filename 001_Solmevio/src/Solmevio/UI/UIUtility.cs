@@ -35,12 +35,13 @@ namespace Solmevio.UI
         
         public static AnimationCurve EzAnimationToAnimationCurve(EZAnimation.Interpolator interpolator)
         {
-            // 50 keys at times 0 to 49, sampled at i/50, so the last value is for 0.98, not 1. The
-            // curve's time axis runs 0 to 49, not 0 to 1.
+            // 50 keys spread evenly over times 0 to 1, so the last key holds the value for 1. The
+            // curve's time axis runs 0 to 1.
             Keyframe[] curveKeyFrames = new Keyframe[50];
             for (int i = 0; i < curveKeyFrames.Length; i++)
             {
-                curveKeyFrames[i] = new Keyframe(i, interpolator(i / 50.0f, 0, 1, 1));
+                float t = i / (float)(curveKeyFrames.Length - 1);
+                curveKeyFrames[i] = new Keyframe(t, interpolator(t, 0, 1, 1));
             }
             AnimationCurve animationCurve = new AnimationCurve(curveKeyFrames);
             return animationCurve;
