@@ -172,7 +172,10 @@ public class SplashScreenWindow : UIWindow
 			fAlpha = ((1f) + (-fAlpha));
 		}
 		var pTarget = GetCurrentTarget();
-		pTarget.alpha = fAlpha;
+		if (pTarget != null)
+		{
+			pTarget.alpha = fAlpha;
+		}
 	}
 
 	protected UIWidget GetCurrentTarget()
