@@ -242,8 +242,8 @@ public abstract class SummaryBasePopup : QuizBasePopup
 		if(m_pOriginalFxVictory != null)
 		{
 			m_pFxVictory = (GameObject)Instantiate(m_pOriginalFxVictory);
-			// The victory copy keeps local transform values under the template's parent, but the
-			// defeat copy at 707 keeps world position.
+			// The victory copy keeps local transform values under the template's parent, as does
+			// the defeat copy.
 			m_pFxVictory.transform.SetParent(m_pOriginalFxVictory.transform.parent, false);
 		}
 		
@@ -255,7 +255,7 @@ public abstract class SummaryBasePopup : QuizBasePopup
 		if(m_pOriginalFxDefeat != null)
 		{
 			m_pFxDefeat = (GameObject)Instantiate(m_pOriginalFxDefeat);
-			m_pFxDefeat.transform.SetParent(m_pOriginalFxDefeat.transform.parent);
+			m_pFxDefeat.transform.SetParent(m_pOriginalFxDefeat.transform.parent, false);
 		}
 	}
 }
