@@ -634,9 +634,10 @@ public class SummaryPopup : SummaryBasePopup
 		if(m_pContentTips != null)
 			m_pContentTips.gameObject.SetActive(false);
 						
-		// Requires a friend list frame. OnWake only fetches it if present, and this line has no
-		// null check, so the show animation depends on the frame existing.
-		m_pFriendListFrame.Hide(false);			
+		// The friend list frame is optional. OnWake only fetches it if present, so it is hidden
+		// only when it exists.
+		if (m_pFriendListFrame != null)
+			m_pFriendListFrame.Hide(false);			
 	}
 	
 	
