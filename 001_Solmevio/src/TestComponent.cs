@@ -21,7 +21,7 @@ public class TestComponent : MonoBehaviour
 
 
 			Debug.LogError("baixa");
-			TextAsset bindata= (TextAsset)Resources.Load (sPath, typeof(TextAsset));
+			TextAsset bindata= (TextAsset)Resources.Load (System.IO.Path.ChangeExtension(sPath, null), typeof(TextAsset));
 			// The file is saved under the name field, which has to match the name checked above or
 			// the copy runs again on every start.
 			FileUtility.SaveFile(name , bindata.bytes); 
