@@ -233,7 +233,7 @@ public class TestServerNode : BaseCoroutineNode
 		}
 		
 		// A popup closed early on a normal login falls through to offline mode.
-		if (bForceWait || fRemaining <= 0)
+		if (fTimeLeft > 0 && (bForceWait || fRemaining <= 0))
 		{
 			// restart
 			GameManager.GetInstance().Restart();
