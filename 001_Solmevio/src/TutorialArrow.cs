@@ -80,8 +80,11 @@ public class TutorialArrow : AutoReferenceMonoBehaviour, IColorable
 
     protected Vector3 GetTargetPosition()
     {
-        // Needs a UIWidget on the target; a target without one leaves m_pUITargetRenderer null and
-        // this throws.
+        // Uses the target's UIWidget when present; a target without one falls back to its own transform.
+        if(m_pUITargetRenderer == null)
+        {
+            return m_tTarget.position;
+        }
         return m_pUITargetRenderer.cachedTransform.position;
     }
 
@@ -138,7 +141,7 @@ public class TutorialArrow : AutoReferenceMonoBehaviour, IColorable
         Vector3 vRotation = Vector3.zero;
         Vector3 vSize     = Vector3.zero;
 
-        if(IsTargetUIObject())
+        if(IsTargetUIObject() && m_pUITargetRenderer != null)
         {
             // Half size, because the offset is measured from the widget centre.
             vSize = m_pUITargetRenderer.localSize * 0.5f;
