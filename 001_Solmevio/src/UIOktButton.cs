@@ -215,7 +215,7 @@ public class UIOktButton : UIButton, IStyledSprite
 		if (state == UIButtonColor.State.Pressed && m_tTweenTransform != null)
 		{
 			BoxCollider pBoxCollider = GetTargetCollider();
-			if (pBoxCollider != null)
+			if (pBoxCollider != null && m_tTweenTransform.localScale == Vector3.one)
 				m_vColliderSize = pBoxCollider.size;
 		}
 
