@@ -79,7 +79,7 @@ public class UIOktTabManager : UIWidget
 			{
                 // Every tab's label takes its sub-style from the selected button's style, not from
                 // its own tab's style.
-                SpriteStyle pStyle = Solmevio.UI.SpriteStyleManager.GetInstance().GetStyle(btn.GetStyleName());
+                SpriteStyle pStyle = btn != null ? Solmevio.UI.SpriteStyleManager.GetInstance().GetStyle(btn.GetStyleName()) : null;
                 // If a sub-style exists for the state, the label switches to it at index 0;
                 // otherwise it keeps its style and uses the state as the index.
                 if (pStyle != null && pStyle.HasSubStyle(iTabState))
