@@ -307,7 +307,7 @@ public class WorldDataView : AutoReferenceMonoBehaviour {
 	public void SetFriendList(PlayerData[] vPlayers) {
 		if(m_vFriendView != null){
 			for(int i=0; i<m_vFriendView.Length; i++){
-                if(vPlayers == null || i >= vPlayers.Length){
+                if(m_vFriendView[i] != null && (vPlayers == null || i >= vPlayers.Length)){
 					m_vFriendView[i].SetData(null);
 					m_vFriendView[i].gameObject.SetActive(false);
 				}
