@@ -36,8 +36,7 @@ namespace Solmevio.Social.Facebook
 			System.Collections.Hashtable h = new System.Collections.Hashtable ();
 
 			h ["name"] = name;
-			// The key is "fbid", not "id", so this output does not round-trip through FromJson,
-			// which reads "id".
+			// The key is "fbid", not "id"; FromJson accepts either key.
 			h ["fbid"] = fbId;
 			h ["url"] = url;
 			
@@ -50,7 +49,7 @@ namespace Solmevio.Social.Facebook
 		}
 
 		/// <summary>
-		/// When a dictionary is parsed, "name" and "id" must both be present, or the indexer throws
+		/// When a dictionary is parsed, "name" and either "id" or "fbid" must be present, or the indexer throws
 		/// KeyNotFoundException. The picture URL is optional.
 		/// </summary>
 		public void FromJson (string sJson)
@@ -59,7 +58,10 @@ namespace Solmevio.Social.Facebook
 			Dictionary<string, object> dictionaryPic = (dictionary != null && dictionary.ContainsKey ("picture")) ? dictionary ["picture"] as Dictionary<string, object> : null;
 			if (dictionary != null) {
 				name = dictionary ["name"].ToString ();
-				fbId = dictionary ["id"].ToString ();
+				fbId = (dictionary.ContainsKey ("id") ? dictionary ["id"] : dictionary ["fbid"]).ToString ();
+				if (dictionary.ContainsKey ("url") && dictionary ["url"] != null) {
+					url = dictionary ["url"].ToString ();
+				}
 			}
 			if (dictionaryPic != null) {
 				Dictionary<string, object> dictionaryPicData = dictionaryPic ["data"] as Dictionary<string, object>;
