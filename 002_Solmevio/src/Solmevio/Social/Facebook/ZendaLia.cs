@@ -328,13 +328,13 @@ namespace Solmevio.Social.Facebook
 		//----------------------------------------------------------------------------/
 		public void API(string endpoint, OktFBApiMethod method, System.Action<string,string> callback, WWWForm wwwform=null) 
 		{
-			// The form argument is never forwarded; null is always passed to the implementation.
-			m_pFBImpl.API (endpoint, method, callback, null);
+			// The form argument is forwarded to the implementation.
+			m_pFBImpl.API (endpoint, method, callback, wwwform);
 		}
 		//----------------------------------------------------------------------------/
 		public void API(string endpoint, OktFBApiMethod method, System.Action<Texture2D, string> callback, WWWForm wwwform=null) 
 		{
-			m_pFBImpl.API (endpoint, method, callback, null);
+			m_pFBImpl.API (endpoint, method, callback, wwwform);
 		}
 		//----------------------------------------------------------------------------/
 		public void AppInvite(string appLinkUrl, string appImageUrl = "", Action<bool, string, string> callback = null)
@@ -383,10 +383,10 @@ namespace Solmevio.Social.Facebook
 							}
 							else
 							{
-								// After a refused second check the callback reports true with
+								// After a refused second check the callback reports false with
 								// empty strings and no feed is posted.
 								if(callback != null)
-									callback(true, string.Empty, string.Empty);
+									callback(false, string.Empty, string.Empty);
 							}
 						}
 					}, null);
