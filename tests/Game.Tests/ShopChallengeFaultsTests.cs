@@ -81,7 +81,10 @@ public class ShopChallengeFaultsTests
 			Run("pause 1", "wait 5");
 			Assert.Equal(1, MultiplayerManager.GetInstance().GetNotificationsCount());
 
-			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickChallengeDataView Guest", "wait 2");
+			// The my-turn tab lists the challenge waiting for this player.
+			Run("tap HomeWindow.OnClickChallenge", "wait 2", "tap PreChallengeFriendWindow.OnClickMyTurn", "wait 1");
+			Assert.Contains("m_labelScores: Guest 0 x 0 Guest", Run("screen"));
+			Run("tap PreChallengeFriendWindow.OnClickChallengeDataView Guest", "wait 2");
 			Assert.True(HubJobsTests.RealTime(() =>
 			{
 				var pPopup = UnityEngine.Object.FindObjectOfType<GameplayQuestionPopup>();
