@@ -67,7 +67,7 @@ public class OktDirectInitializationNode : BaseCoroutineNode
 		{
 			dNotifySuccess("Successfully initialized the OktDirect services!");
 		    // Reading GameCenter only touches the property; the node has already succeeded here.
-		    OktSocialGameCenter pMellonPan = OktDirect.GameCenter;
+		    OktSocialGameCenter pGameCenter = OktDirect.GameCenter;
             yield break;
 		}
 		
