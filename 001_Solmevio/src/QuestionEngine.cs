@@ -226,11 +226,11 @@ public class QuestionEngine
 	{
 		QuestionData pQuestionData = null;
 
-		// Range with ints excludes the upper bound, so theme ids are 1 to 99.
-		int iThemeId = UnityEngine.Random.Range(1, 100);
+		// Range with ints excludes the upper bound, so question ids are 1 to 99.
+		int iQuestionId = UnityEngine.Random.Range(1, 100);
 		
 		//get a question
-		Question pQuestion = m_pModelFactoryUtility.GetQuestion(iThemeId);
+		Question pQuestion = m_pModelFactoryUtility.GetQuestion(iQuestionId);
 		if(pQuestion == default(Question))
 		{
 			pQuestion = m_pModelFactoryUtility.GetQuestion(1);
