@@ -8,8 +8,8 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs J3, J14 to J23 and the house ad of J25 (the hub, shop, offers, challenges, invites, gifts and seasons, rankings,
-/// profile, country, settings, the summary's ad), from the host's boot of a device through typed commands and the
+/// The hub, shop, offers, challenges, invites, gifts and seasons, rankings, profile, country, settings and the
+/// summary's house ad, from the host's boot of a device through typed commands and the
 /// server operator's commands.
 /// </summary>
 public class HubJobsTests
@@ -44,7 +44,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J22_TheFirstHomeListsTheCountriesAndSavesTheOnePicked()
+	public void TheFirstHomeListsTheCountriesAndSavesTheOnePicked()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -62,7 +62,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J15_TheLoginOfferShowsOnceADayAndItsBuyEndsCancelled()
+	public void TheLoginOfferShowsOnceADayAndItsBuyEndsCancelled()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -80,7 +80,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J3_TheHeaderShowsEnergyAndCoinsAndItsAccessButtonsOpenTheirWindows()
+	public void TheHeaderShowsEnergyAndCoinsAndItsAccessButtonsOpenTheirWindows()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -97,7 +97,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J14_TheShopListsTheStoresPricesAndEachPackEndsCancelledAndGivesNothing()
+	public void TheShopListsTheStoresPricesAndEachPackEndsCancelledAndGivesNothing()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -119,7 +119,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J16_ARandomChallengeMadeOnOneDeviceIsTheOtherDevicesTurn()
+	public void ARandomChallengeMadeOnOneDeviceIsTheOtherDevicesTurn()
 	{
 		// The quiz times itself by the clock (here 1 s to read each question, 2 s between questions).
 		using (var pServer = TestEngine.StartServer(("<QuestionPrepareDuration>5<", "<QuestionPrepareDuration>1<")))
@@ -167,7 +167,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J17_InvitingWithoutFacebookFindsNobodyAndOffersTheConnectButton()
+	public void InvitingWithoutFacebookFindsNobodyAndOffersTheConnectButton()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -179,7 +179,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J18_TheGiftWindowWithoutFacebookHasNoFriendsToSendTo()
+	public void TheGiftWindowWithoutFacebookHasNoFriendsToSendTo()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -192,7 +192,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J19_AGiftOfTheOperatorIsPaidOnceAtTheNextStartAndTheCollectionTutorialShowsOnce()
+	public void AGiftOfTheOperatorIsPaidOnceAtTheNextStartAndTheCollectionTutorialShowsOnce()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -221,7 +221,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J19_APowerUpGiftAndTheSeasonEndTakenFromTheServerKeepOneInventoryRowPerItem()
+	public void APowerUpGiftAndTheSeasonEndTakenFromTheServerKeepOneInventoryRowPerItem()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -238,7 +238,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J19_J20_J21_TheSeasonEndPaysTheSeasonRewardAndTheMedalsShowInTheRankingAndTheProfile()
+	public void TheSeasonEndPaysTheSeasonRewardAndTheMedalsShowInTheRankingAndTheProfile()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -271,7 +271,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J25_AfterADefeatTheSummarysAdButtonShowsTheHouseAdAndCollectingItPaysItsReward()
+	public void AfterADefeatTheSummarysAdButtonShowsTheHouseAdAndCollectingItPaysItsReward()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -290,7 +290,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J20_TheCountryRankingListsTheCountriesAndTheFriendsTabIsOffline()
+	public void TheCountryRankingListsTheCountriesAndTheFriendsTabIsOffline()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -304,7 +304,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J21_TheOwnProfileShowsTheStatsAndChangesTheCountryOnTheServer()
+	public void TheOwnProfileShowsTheStatsAndChangesTheCountryOnTheServer()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{
@@ -319,7 +319,7 @@ public class HubJobsTests
 	}
 
 	[Fact]
-	public void J23_SettingsSwitchTheMusicOffEndInTheUnavailableGameCenterAndConnectFacebook()
+	public void SettingsSwitchTheMusicOffEndInTheUnavailableGameCenterAndConnectFacebook()
 	{
 		using (var pServer = TestEngine.StartServer())
 		{

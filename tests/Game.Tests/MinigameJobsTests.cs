@@ -11,7 +11,7 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs J9 (an Olympic minigame), J24 (tutorials) and J25 (ads), from the host's boot of a new device
+/// The Olympic minigames, tutorials and ads, from the host's boot of a new device
 /// through typed commands.
 /// </summary>
 public class MinigameJobsTests

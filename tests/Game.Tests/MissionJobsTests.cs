@@ -11,8 +11,8 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// Jobs J4 to J8 and J10 to J13 (worlds, map, themes, the quiz, power-ups, the summary, level-up,
-/// the daily question, energy), from the host's boot of a new device through typed commands. The
+/// Worlds, map, themes, the quiz, power-ups, the summary, level-up, the daily question and energy,
+/// from the host's boot of a new device through typed commands. The
 /// quiz times its read and next-question waits with a real clock, so the tests let real time pass
 /// there; the server serves the shipped settings with a 1 s read time to keep that short.
 /// </summary>
