@@ -59,13 +59,12 @@ public class GameDataDownloader
 	{
 		m_bDownloadComplete = false;
 
-		m_bDownloadComplete = true;
-
-		// The question database is handled first, then the general files, and the callback runs
-		// only after both coroutines have finished.
+		// The question database is handled first, then the general files, and the download is
+		// complete and the callback runs only after both coroutines have finished.
 		yield return Scheduler.GetInstance().StartCoroutine(InitDownloadQuestionsDatabase());
 		yield return Scheduler.GetInstance().StartCoroutine(InitDownloadGameGeneralFiles());
 
+		m_bDownloadComplete = true;
 		OnDownloadComplete(pCallback);
 	}
 
@@ -488,7 +487,7 @@ public class GameDataDownloader
 	
 	protected void OnDownloadComplete(Action<bool> pCallback)
 	{
-		pCallback (m_bDownloadComplete);
+		pCallback (m_bDownloadSuccess);
 		
 		SingletonClass<OffersManager>.GetInstance().Initialize();
 	}

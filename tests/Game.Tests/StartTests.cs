@@ -194,6 +194,23 @@ public class StartTests
 		}
 	}
 
+	[Fact]
+	public void TheSettingsDownloadIsCompleteOnlyAtItsEndAndAFileThatFailsStopsTheFirstStart()
+	{
+		using (var pServer = TestEngine.StartServer(("</MapStyle>\n", "</MapStyle>ERROR_NO_DATA")))
+		{
+			TestEngine.StartDevice(pServer);
+			var vComplete = new List<bool>();
+			Solmevio.Trigger.OktTriggerManager.AddEvent(TriggerManager.EVENT.OnGameSettingFileDownloaded.ToString(),
+				p => vComplete.Add(GameDataDownloader.GetInstance().IsDownloadComplete()));
+			Assert.True(PlayerHost.Host.RunUntil(() => PlayerHost.Host.Screen().Contains("popup GenericPopup"), 60));
+			Assert.Contains("m_labelDescription: No internet connection. Check your connection and try again.", PlayerHost.Host.Screen());
+			Assert.False(UIWindowManager.IsOpen<LoginWindow>());
+			Assert.NotEmpty(vComplete);
+			Assert.DoesNotContain(true, vComplete);
+		}
+	}
+
 	private static string ServerPlayers(GameServer.Server pServer, long iId)
 	{
 		using (var pClient = new HttpClient())
