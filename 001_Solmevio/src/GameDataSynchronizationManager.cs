@@ -107,8 +107,8 @@ public class GameDataSynchronizationManager {
 
     /// <summary>
     /// Moves local saves from the old id to the new one. Each sid is rebuilt as the new id followed
-    /// by the row key, for example id 42 and item "bomb" give "42bomb". The first bound value "1"
-    /// has no placeholder of its own, so the remaining values bind shifted by one.
+    /// by the row key, for example id 42 and item "bomb" give "42bomb". The first value "1" is not
+    /// bound: ExecuteQuery takes it as the database slot, that of the player's data.
     /// </summary>
     public void UpdateLocalReferences( long iOldPlayerId, long iNewPlayerId )
 	{
@@ -140,6 +140,8 @@ public class GameDataSynchronizationManager {
                     Player mPlayer = new Player();
                     m_pPlayerData.ToModel(mPlayer);
                     m_pDataManager.Delete(mPlayer);
+                    // The upload below reads the saves by the id they were moved to.
+                    m_pPlayerData.SetId((int)pData.m_pPlayer.id);
                     bChangedProgress = true;
                 }
                 else

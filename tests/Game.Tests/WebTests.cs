@@ -119,4 +119,32 @@ public class WebTests
 		Assert.Equal("/ProcessMissionRankUpdate", pSent.sPath);
 		Assert.Equal(new[] { "3", "420", "1.4.13" }, new[] { "mission_id", "score", "ci" }.Select(s => pSent.vForm[s]));
 	}
+
+	[Fact]
+	public void AnUnsynchedPlayerGivenAnotherAccountMovesItsSavesToThatIdAndUploadsThem()
+	{
+		PlayerData pPlayer = TestGame.StartPlayer();
+		using Listener pServer = new Listener(18814);
+		TestGame.StartWebService(pServer.Url);
+		ModelFactoryUtility pModels = SingletonClass<ServiceLocator>.GetInstance().GetModelFactoryUtility();
+		long iOldId = pPlayer.GetId(), iNewId = iOldId + 100;
+		SingletonClass<GameDataStorageManager>.GetInstance().SaveMissionProgress(new Missionsave { player_id = iOldId, mission_id = 3, stars = 2, score = 420 });
+
+		Player pServerPlayer = new Player();
+		pServerPlayer.id = iNewId;
+		bool bAnswered = false;
+		TriggerManager.TriggerEventHandler dAnswered = (e, p) => bAnswered = true;
+		TriggerManager.OnSyncPlayerProgressWithServerResponse += dAnswered;
+		PlayerDataManager.GetInstance().GetDataSyncManager().SyncAccount(new PlayerSaveData(pServerPlayer, new System.Collections.Hashtable()));
+
+		Missionsave pMoved = Assert.Single(pModels.GetPlayerMissionSaveList(iNewId));
+		Assert.Equal(iNewId + "3", pMoved.sid);
+		Assert.Empty(pModels.GetPlayerMissionSaveList(iOldId));
+		bool bUploaded = TestGame.RunUntil(() => bAnswered);
+		TriggerManager.OnSyncPlayerProgressWithServerResponse -= dAnswered;
+		Assert.True(bUploaded);
+		var pUpload = pServer.m_vRequests.First(r => r.sPath == "/ProcessSavePlayerProgress");
+		Assert.Contains("\"score\":\"420\"", pUpload.vForm["progress_data_json"]);
+		Assert.Contains("\"id\":\"" + iNewId + "\"", pUpload.vForm["player_json"]);
+	}
 }
