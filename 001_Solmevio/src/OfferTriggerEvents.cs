@@ -95,8 +95,7 @@ public static class OfferTriggerEvents
 			
 			int iOfferId = offer.GetId();
 			bool bFound = false;
-			// Only these five triggers are evaluated here; any other trigger leaves bFound false
-			// and shows nothing.
+			// Each trigger is evaluated by its own check.
 			switch(eTrigger)
 			{
 			case OfferTriggerDefs.OnLogin:
@@ -130,6 +129,48 @@ public static class OfferTriggerEvents
 
 			case OfferTriggerDefs.OnWorldUnlock:
 				if(dataClass.CheckWorldUnlock(sParam1.ToInt(0)))
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnHeroLevelUp:
+				if (dataClass.CheckHeroLevelUp())
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnBalanceChange:
+				if (dataClass.CheckBalanceChange(sParam1.ToInt(0)))
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnBattleFinish:
+				if (dataClass.CheckBattleFinish(sParam1))
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnWarFinish:
+				if (dataClass.CheckWarFinish(sParam1))
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnColonyAttacked:
+				if (dataClass.CheckColonyAttacked())
+				{
+					bFound = true;
+				}
+				break;
+
+			case OfferTriggerDefs.OnCancelSpeedup:
+				if (dataClass.CheckCancelSpeedup(sParam1.ToInt(0)))
 				{
 					bFound = true;
 				}
@@ -177,7 +218,7 @@ public static class OfferTriggerEvents
 	
 	public static void OnBalanceChanged(int iOldAmount, int iNewAmount)
 	{
-		TriggerPass(OfferTriggerDefs.OnBalanceChange, string.Empty);
+		TriggerPass(OfferTriggerDefs.OnBalanceChange, iNewAmount.ToString());
 	}
 	
 	public static void OnHeroLevelUp()

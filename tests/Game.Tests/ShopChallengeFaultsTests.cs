@@ -50,6 +50,20 @@ public class ShopChallengeFaultsTests
 	}
 
 	[Fact]
+	public void ABalanceOfferOpensOnlyWhenTheNewBalanceFallsBelowItsMinimum()
+	{
+		using (var pServer = TestEngine.StartServer(("<Offer id=\"2\"",
+			"<Offer id=\"3\" data=\"coin.pack1\" image=\"\" time=\"0\" daily_frequency=\"1\"><trigger name=\"OnBalanceChange\" option=\"0,100\" odds=\"1\"/></Offer><Offer id=\"2\"")))
+		{
+			HubJobsTests.Boot(pServer);
+			OfferTriggerEvents.OnBalanceChanged(50, 500);
+			Assert.DoesNotContain("OfferPopup", Run("wait 1", "screen"));
+			OfferTriggerEvents.OnBalanceChanged(500, 50);
+			Assert.Contains("popup OfferPopup", Run("wait 1", "screen"));
+		}
+	}
+
+	[Fact]
 	public void ALockedMissionPlaysNoPreMissionAdAndAnUnlockedOneDoes()
 	{
 		using (var pServer = TestEngine.StartServer(("</HouseAds>", "<Ad zone=\"interstitial\" event=\"PreMissionEvent\" resource=\"{GameServer}/images/HouseAd.png\" text=\"Before the mission\"/></HouseAds>")))
