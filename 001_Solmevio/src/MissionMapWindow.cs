@@ -125,8 +125,12 @@ public class MissionMapWindow : UIWindow, ILineDrawer
     {
       UnityEngine.Object.DestroyImmediate(m_tBackgroundFBX.gameObject);
     }
-    // Builds the plane background path by replacing every <ID> with the style's asset name; this
-    // requires a style to exist for the world.
+    // Builds the plane background path by replacing every <ID> with the style's asset name; a world
+    // without a style has no plane background.
+    if (pStyle == null)
+    {
+      return;
+    }
     string sLoadName = RESOURCES_PATH + "/Map<ID>PlaneBG";
     sLoadName = sLoadName.Replace("<ID>", pStyle.GetAssetName());
     Transform pTargetBG = UtilityScript.SafeInstantiateResource<Transform>(sLoadName, false, false);

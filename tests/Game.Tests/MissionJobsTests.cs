@@ -143,6 +143,18 @@ public class MissionJobsTests
 	}
 
 	[Fact]
+	public void AWorldWithNoMapStyleStillShowsItsMissions()
+	{
+		using (Boot(("<Map id=\"1\">", "<Map id=\"9\">")))
+		{
+			Run("tap HomeWindow.OnClickSinglePlayer", "wait 2", "tap StageSelectWindow.OnClickWorldItem \"Stage 1\"", "wait 3");
+			string sScreen = Run("screen");
+			Assert.Equal(5, sScreen.Split('\n').Count(s => s.Contains("StageNumber:")));
+			Assert.DoesNotContain("LoadingScreenFrame", sScreen);
+		}
+	}
+
+	[Fact]
 	public void TheThirdWrongAnswerLosesTheMission()
 	{
 		using (Boot())
