@@ -92,8 +92,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 			// come first.
 			m_pServer.Initialize(ServiceURL, GameId);			
 			m_pAdSystem = FindObjectOfType<OktAdSystem>();
-			// The caches are created only here, so InitializeBanner alone leaves them null and
-			// AreAdsAvailable or PreloadAd would then throw.
+			// The caches are created only here; InitializeBanner sets up through this method.
 			m_pPreloadedAdEvents = new Dictionary<string, string>();
 			m_pPreloadedBanners = new Dictionary<string, string>();
 		}
@@ -105,7 +104,7 @@ public class RenrenorAdsNetwork : MonoBehaviour, IOktAdvertisement, IOktBanner
 		if (m_pAdNetworkConfig == null && pConfiguration != null &&
 			pConfiguration.AdNetworks.TryGetValue(NETWORK_ID_KEY, out pConfiguredNetwork))
 		{
-			m_pAdNetworkConfig = pConfiguredNetwork;
+			InitializeAd(pConfiguration);
 		}
 	}
 
