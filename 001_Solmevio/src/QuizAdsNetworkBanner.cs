@@ -62,13 +62,12 @@ public class QuizAdsNetworkBanner : UIFrame, IOktAdsNetworkBanner
 	
 	public void NotifyReady()
 	{
-		// Ready calls made before the banner opens are ignored; OnWake refreshes from whatever
-		// data is already set.
+		// A ready call made before the banner opens only keeps the data; OnWake refreshes from it.
+		m_pData = CreateAdData();
 		if(!IsOpen())
 		{
 			return; // Things might resolve slower if the banner is not shown yet (which is often the case, because the popup window is still being created).
 		}
-		m_pData = CreateAdData();
 		Refresh();
 	}
 
