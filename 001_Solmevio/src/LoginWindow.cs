@@ -208,7 +208,7 @@ public class LoginWindow : UIWindow
 		
 		if(servFb != null)
 		{
-			while(servFb.IsAvailable())
+			while(!servFb.IsAvailable())
 			{
 				yield return null;
 			}
