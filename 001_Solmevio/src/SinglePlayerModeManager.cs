@@ -342,11 +342,11 @@ public class SinglePlayerModeManager : SingletonClass< SinglePlayerModeManager >
 		lThemes = m_pModelFactoryUtility.GetThemesFromWorld( pWorld.GetWorldId() );
 		foreach( Theme theme in lThemes )
 		{
-			// Ids beyond the number of available themes are logged and reset before the lookup.
+			// Ids beyond the number of available themes are logged and reset to the first theme.
 			if( theme.id > lAvailableThemeData.Count )
 			{
 				Debug.LogWarning( "World " + pWorld.GetWorldId() + " have a problem due to a invalid theme id: " + theme.id );
-				theme.id = 0;
+				theme.id = 1;
 			}
 			// Theme ids are 1-based positions in the available theme list, so id 3 maps to index
 			// 2.
