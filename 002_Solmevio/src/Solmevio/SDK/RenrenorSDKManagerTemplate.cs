@@ -5,11 +5,11 @@ using System.Collections.Generic;
 namespace Solmevio.SDK
 {
 	/// <summary>
-	/// A component singleton that collects serialized MonoBehaviours as SDK entries of type T.
+	/// A component singleton that collects serialized MonoBehaviours as SDK entries.
 	/// </summary>
 	public abstract class RenrenorSDKManagerTemplate<T> : SingletonComponent<T> where T : RenrenorSDKManagerTemplate<T>
 	{
-		private List <T>		 m_pSDKList			= new List <T>();
+		private List <BaseSDKBehaviour>		 m_pSDKList			= new List <BaseSDKBehaviour>();
 		[SerializeField] MonoBehaviour[] m_MonoRefList;
 
 		#region LifeCycle functions
@@ -23,15 +23,15 @@ namespace Solmevio.SDK
 				foreach(MonoBehaviour m in m_MonoRefList)
 				{
 					// The cast throws InvalidCastException in Awake if any serialized entry is not
-					// a T. A null entry is added as null.
-					m_pSDKList.Add((T)(object)m);
+					// an SDK behaviour. A null entry is added as null.
+					m_pSDKList.Add((BaseSDKBehaviour)m);
 				}
 			}
 		}
 
 		#endregion 
 
-		protected List <T> GetComponents()
+		protected List <BaseSDKBehaviour> GetComponents()
 		{
 			return m_pSDKList;
 		}
