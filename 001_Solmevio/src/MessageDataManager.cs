@@ -65,8 +65,8 @@ public class MessageDataManager : SingletonClass<MessageDataManager> {
 
     private void OnGetAppRequests(FBRequest[] vRequests){
         m_bIsRequesting = --m_iPendingReplies > 0;
-        // An empty reply fires the event too, so the badge and the lists are refreshed.
-        foreach(FBRequest pRequest in vRequests){
+        // An empty or failed (null) reply fires the event too, so the badge and the lists are refreshed.
+        foreach(FBRequest pRequest in vRequests ?? new FBRequest[0]){
             MessageData pMessageData = new MessageData(pRequest);
             m_lMessageData.Add(pMessageData);
         }

@@ -201,7 +201,7 @@ namespace Solmevio.Social.Facebook
 		public FBRequest[] FilterRequests(FBRequest[] vRequests, OktFBRequestType eType)
 		{
 			List<FBRequest> vFilteredRequests = new List<FBRequest>();
-			// vRequests must not be null; a null list from a failed load throws here.
+			// vRequests must not be null.
 			foreach(FBRequest pRequest in vRequests)
 			{
 				// None acts as a wildcard and keeps every request.
@@ -237,8 +237,9 @@ namespace Solmevio.Social.Facebook
 			// after a failed load this stores null.
 			m_vRequests = vRequests;
 
-			// The delegate is called without a null check, unlike the other handlers here.
-			delOnLoadRequests(FilterRequests(vRequests, eType));
+			// The delegate is called without a null check, unlike the other handlers here. A failed
+			// load is reported as null.
+			delOnLoadRequests(vRequests != null ? FilterRequests(vRequests, eType) : null);
 
 		}
 		//----------------------------------------------------------------------------/
