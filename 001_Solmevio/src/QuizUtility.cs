@@ -362,7 +362,7 @@ public abstract class QuizUtility
         if (loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.Removed
         ||  loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.ToDelete
         ) {
-        } else if (loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.Error) {
+        } else if (loadedImage.GetLoadState() == UtilityWWW.LOAD_STATE.LOADED) {
         } else {
             UtilityWWW.AddToList(loadedImage);
             bReload = true;
