@@ -447,7 +447,8 @@ public class RankingWindow : UIWindow
             if (pResponse.Completed() && pResponse.Passed())
             {
                 m_pHelper.ParseResult(pResponse);
-                m_bCanDownloadBot = true;
+                // The page just answered: an empty one asks for no other below it until the next scroll.
+                m_bCanDownloadBot = false;
                 OnFinishGetMore();
             }
         }
