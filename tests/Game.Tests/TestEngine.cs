@@ -73,6 +73,8 @@ public static class TestEngine
 		GameDataReaderUtility.ClearCache();
 		((System.Collections.IDictionary)typeof(Solmevio.Trigger.OktTriggerManager).GetField("m_vEvents", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		typeof(GameDataDownloader).GetField("m_bIsDownloadFromServer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		// A new process holds no loading lock (a test that ended mid-loading leaves its lock in the statics).
+		typeof(Loading).GetField("m_iLockCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		typeof(Solmevio.Patterns.SingletonClass<OffersManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Solmevio.Patterns.SingletonClass<MessageDataManager>).GetField("m_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PlayerHost.Host.Boot(new PlayerHost.Settings { DataPath = sData ?? sFresh, ServerUrl = pServer.BaseUrl, Facebook = sFacebook });
