@@ -17,6 +17,8 @@ public static class TestGame
 		TestEngine.Start();
 		ServiceLocator.ClearInstance();
 		PlayerDataManager.ClearInstance();
+		// No player (nor its Facebook user) is left from an earlier test.
+		PlayerDataManager.Data = null;
 		GameDataStorageManager.ClearInstance();
 		SinglePlayerModeManager.ClearInstance();
 		new GameObject("GameManager").AddComponent<GameManager>();
