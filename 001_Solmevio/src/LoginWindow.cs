@@ -24,6 +24,9 @@ public class LoginWindow : UIWindow
 	//to wait for facebook response on user info.
 	private bool m_bGotPlayerInfo = false;
 
+	//set when the facebook login fails or is cancelled, so the loading stops waiting.
+	private bool m_bLoginFailed = false;
+
 	#region engine events
 
 	protected override void OnWake()
@@ -94,6 +97,7 @@ public class LoginWindow : UIWindow
 
 		if(pFb != null)
 		{
+			m_bLoginFailed = false;
 			StartCoroutine(_ShowLoading());
 			pFb.Login("publish_actions", OnLoginSuccess);
 		}
@@ -116,6 +120,7 @@ public class LoginWindow : UIWindow
 		}	
 		else
 		{
+			m_bLoginFailed = true;
 			Loading.CloseLoading("LoginWindowFacebook");
 		}
 	}
@@ -129,8 +134,8 @@ public class LoginWindow : UIWindow
 			Handheld.SetActivityIndicatorStyle(AndroidActivityIndicatorStyle.Small);
 			Handheld.StartActivityIndicator();		
 		#endif
-		//wait for facebook LoginStatus.
-		while(!OktDirect.Facebook.IsLogged())
+		//wait for facebook LoginStatus, or for the login to fail.
+		while(!OktDirect.Facebook.IsLogged() && !m_bLoginFailed)
 		{
 			yield return null;
 		}
