@@ -401,11 +401,12 @@ public class RankingWindow : UIWindow
             }
         }
 
-        if(itemNotFound == null)
+        if(itemNotFound == null && m_lCountryData != null)
         {
             // If the player's country is not among the visible rows, the list is rebuilt starting
-            // at that country. The page holds up to COUNTRY_PAGE_SIZE entries, but fewer near the
-            // end: at index 95 of 100, only 5 entries. The loop does not stop after a match.
+            // at that country, once the country ranking has arrived. The page holds up to
+            // COUNTRY_PAGE_SIZE entries, but fewer near the end: at index 95 of 100, only 5
+            // entries. The loop does not stop after a match.
             for (int i = 0; i < m_lCountryData.Count; i++)
             {
                 if(m_lCountryData[i].Id == PlayerDataManager.GetData().RepresentingCountryId)
@@ -483,9 +484,8 @@ public class RankingWindow : UIWindow
 
             CountryData[] countryArray = m_lCountryData.ToArray();
             StartCoroutine(_AddItemsToList_SemBugar(true, countryArray));
-            // The index moves forward by a full page even though the whole list was added, and
-            // even when there are fewer than 30 countries.
-            m_iCountryIndex += COUNTRY_PAGE_SIZE;
+            // The whole list was added, so the index moves past its end and paging down adds nothing.
+            m_iCountryIndex += m_lCountryData.Count;
         }
         else
         {
@@ -780,9 +780,10 @@ public class RankingWindow : UIWindow
                         {
                             // Paging up steps back one page, clamped at 0. GetRange asks for at
                             // most COUNTRY_PAGE_SIZE entries, fewer when the list ends sooner. The
-                            // page is reversed because each item is prepended.
+                            // page is reversed because each item is prepended. Above a first row at
+                            // index 0 there is nothing to add.
                             var index = Mathf.Max(0, m_iCountryIndexTop - COUNTRY_PAGE_SIZE);
-                            if (index >= 0)
+                            if (index < m_iCountryIndexTop)
                             {
                                 m_bCanUpdateList = false;
                                 m_iLastDirection = 1;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using UnityStandIn;
@@ -295,11 +296,27 @@ public class HubJobsTests
 		using (var pServer = TestEngine.StartServer())
 		{
 			Boot(pServer);
-			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2");
+			// Find me before the country ranking has arrived has nothing to look in yet.
+			Assert.Equal("tapped RankingWindow.OnClickFindMe", Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "tap RankingWindow.OnClickFindMe"));
+			Run("wait 2");
 			Assert.Equal(12, UnityEngine.Object.FindObjectsOfType<RankingDataView>().Length);
 			Assert.Equal("tapped RankingWindow.OnClickFindMe", Run("tap RankingWindow.OnClickFindMe"));
 			Run("tap RankingWindow.OnClickFriendsTab", "wait 1");
 			Assert.Contains("label title: The ranking is not available offline.", Run("screen"));
+		}
+	}
+
+	[Fact]
+	public void ALongCountryRankingPulledPastItsBottomAndItsTopKeepsAllItsCountries()
+	{
+		string sCountries = string.Concat(Enumerable.Range(300, 38).Select(i => "<Country id=\"" + i + "\" flag=\"BR\" lokaki=\"1301\"/>"));
+		using (var pServer = TestEngine.StartServer(("</CountriesConfig>", sCountries + "</CountriesConfig>")))
+		{
+			Boot(pServer);
+			Run("tap HeaderFrame.OnClickAccessButton 2-RankingWindow", "wait 2", "drag RankingWindow m_scrollRanking 20000", "wait 2");
+			Assert.Equal(50, UnityEngine.Object.FindObjectsOfType<RankingDataView>().Length);
+			Run("drag RankingWindow m_scrollRanking -20000", "wait 2");
+			Assert.Equal(50, UnityEngine.Object.FindObjectsOfType<RankingDataView>().Length);
 		}
 	}
 
